@@ -1,0 +1,226 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Interop;
+using SDI = System.Drawing;
+using System.Windows.Media.Imaging;
+using ControllerResources = Ralbevio.LannoRex.Update.Controller.Properties.Resources;
+
+namespace Ralbevio.LannoRex.Update.Wpf.Converters
+{
+    /// <summary>
+    /// UpdateStateはImageSourceに変換します。
+    /// </summary>
+    [ValueConversion(typeof(Ralbevio.LannoRex.Update.Controller.UpdateState), typeof(System.Windows.Media.ImageSource))]
+    public class UpdateStateToSmallImageConverter : IMultiValueConverter
+    {
+        /// <summary>
+        /// Idle時のソース。
+        /// </summary>
+        private static BitmapSource IdleImage;
+        /// <summary>
+        /// 確認中時のソース。
+        /// </summary>
+        private static BitmapSource CheckingImage;
+        /// <summary>
+        /// 確認中（エラー化）時のソース。
+        /// </summary>
+        private static BitmapSource CheckingImageError;
+        /// <summary>
+        /// NoUpdateAvailable時のソース。
+        /// </summary>
+        private static BitmapSource NoUpdateAvailableImage;
+        /// <summary>
+        /// Downloading時のソース。
+        /// </summary>
+        private static BitmapSource DownloadingImage;
+        /// <summary>
+        /// Downloading（エラー化）時のソース。
+        /// </summary>
+        private static BitmapSource DownloadingImageError;
+        /// <summary>
+        /// ReadyToApply時のソース。
+        /// </summary>
+        private static BitmapSource ReadyToApplyImage;
+        /// <summary>
+        /// Updating時のソース。
+        /// </summary>
+        private static BitmapSource UpdatingImage;
+        /// <summary>
+        /// Updating（エラー化）時のソース。
+        /// </summary>
+        private static BitmapSource UpdatingImageError;
+
+        #region IMultiValueConverter メンバ
+
+        /// <summary>
+        /// Picks the small status picture from a multi-binding of state and error. Pictures are
+        /// cached in static fields separate from the large converter's, so each size is converted
+        /// once per process.
+        /// </summary>
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            // 引数チェック。
+            if (values == null)
+            {
+                // A missing array is treated as a caller error, while a wrong count only makes the
+                // target fall back.
+                throw new ArgumentNullException("values");
+            }
+            // 引数に入るバインディングの正規順。
+            //  #0: コントローラの状態。
+            //  #1: エラー状態を持つ場合は顛末、正常時はnull。
+            if (values.Length != 2)
+            {
+                // UnsetValue lets the binding use its fallback value or the target's default
+                // instead of a picture.
+                return DependencyProperty.UnsetValue;
+            }
+
+            // values[0] must be the state enum or a boxed integral value, because Enum.ToObject
+            // throws on null or on any other type. A number with no named state reaches no case
+            // below.
+            Ralbevio.LannoRex.Update.Controller.UpdateState state =
+                (Ralbevio.LannoRex.Update.Controller.UpdateState)System.Enum.ToObject(
+                    typeof(Ralbevio.LannoRex.Update.Controller.UpdateState), values[0]);
+            // Stays null for any state the switch does not handle, so no picture is shown.
+            System.Windows.Media.ImageSource result = null;
+
+            // 顛末の取得。
+            Exception ex = values[1] as Exception;
+
+            // 更新の処理が進む度に状態をここで設定していく必要がある。
+            switch (state)
+            {
+                // Only Checking, Downloading and Updating have an error picture. Idle,
+                // NoUpdateAvailable and ReadyToApply ignore values[1].
+                case Controller.UpdateState.Idle:
+                    // Built lazily, so a picture is only converted when its state is first shown.
+                    // Later calls reuse the same instance.
+                    if (UpdateStateToSmallImageConverter.IdleImage == null)
+                    {
+                        UpdateStateToSmallImageConverter.IdleImage =
+                            loadBitmap(ControllerResources.ControllerIdleSmall);
+                    }
+                    result = UpdateStateToSmallImageConverter.IdleImage;
+                    break;
+
+                case Controller.UpdateState.Checking:
+                    // Only an Exception in values[1] counts as failure. Null or any other object
+                    // gives the normal picture.
+                    if (ex == null)
+                    {
+                        if (UpdateStateToSmallImageConverter.CheckingImage == null)
+                        {
+                            UpdateStateToSmallImageConverter.CheckingImage =
+                                loadBitmap(Update.Wpf.Properties.Resources.Checking_16_Frame4);
+                        }
+                        result = UpdateStateToSmallImageConverter.CheckingImage;
+                    }
+                    else
+                    {
+                        if (UpdateStateToSmallImageConverter.CheckingImageError == null)
+                        {
+                            UpdateStateToSmallImageConverter.CheckingImageError =
+                                loadBitmap(ControllerResources.ControllerCheckingSmallError);
+                        }
+                        result = UpdateStateToSmallImageConverter.CheckingImageError;
+                    }
+                    break;
+
+                case Controller.UpdateState.NoUpdateAvailable:
+                    if (UpdateStateToSmallImageConverter.NoUpdateAvailableImage == null)
+                    {
+                        UpdateStateToSmallImageConverter.NoUpdateAvailableImage =
+                            loadBitmap(ControllerResources.ControllerNoUpdateAvailableSmall);
+                    }
+                    result = UpdateStateToSmallImageConverter.NoUpdateAvailableImage;
+                    break;
+
+                case Controller.UpdateState.Downloading:
+                    if (ex == null)
+                    {
+                        if (UpdateStateToSmallImageConverter.DownloadingImage == null)
+                        {
+                            UpdateStateToSmallImageConverter.DownloadingImage =
+                                loadBitmap(Update.Wpf.Properties.Resources.Downloading_16_Frame12);
+                        }
+                        result = UpdateStateToSmallImageConverter.DownloadingImage;
+                    }
+                    else
+                    {
+                        if (UpdateStateToSmallImageConverter.DownloadingImageError == null)
+                        {
+                            UpdateStateToSmallImageConverter.DownloadingImageError =
+                                loadBitmap(ControllerResources.ControllerDownloadingSmallError);
+                        }
+                        result = UpdateStateToSmallImageConverter.DownloadingImageError;
+                    }
+                    break;
+
+                case Controller.UpdateState.ReadyToApply:
+                    if (UpdateStateToSmallImageConverter.ReadyToApplyImage == null)
+                    {
+                        UpdateStateToSmallImageConverter.ReadyToApplyImage =
+                            loadBitmap(ControllerResources.ControllerReadyToApplySmall);
+                    }
+                    result = UpdateStateToSmallImageConverter.ReadyToApplyImage;
+                    break;
+
+                case Controller.UpdateState.Updating:
+                    if (ex == null)
+                    {
+                        // ※ Updating画像が未定であるので、とりあえずReadyToApply画像を使用しておく。
+                        if (UpdateStateToSmallImageConverter.UpdatingImage == null)
+                        {
+                            // This cache is separate from ReadyToApplyImage, so the same picture
+                            // is built a second time when both states occur.
+                            UpdateStateToSmallImageConverter.UpdatingImage =
+                                loadBitmap(ControllerResources.ControllerReadyToApplySmall);
+                        }
+                        result = UpdateStateToSmallImageConverter.UpdatingImage;
+                    }
+                    else
+                    {
+                        // ※ UpdatingのError画像が未定であるので、とりあえずReadyToApplyのError画像を使用しておく。
+                        if (UpdateStateToSmallImageConverter.UpdatingImageError == null)
+                        {
+                            UpdateStateToSmallImageConverter.UpdatingImageError =
+                                loadBitmap(ControllerResources.ControllerReadyToApplySmallError);
+                        }
+                        result = UpdateStateToSmallImageConverter.UpdatingImageError;
+                    }
+                    break;
+            }
+
+            return result;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            // One-way only. DoNothing leaves the bound sources unchanged.
+            return new object[] { Binding.DoNothing };
+        }
+
+        #endregion
+
+        /// <summary>
+        /// ソースからビットマップを構築します。
+        /// </summary>
+        /// <param name="source">変換元のビットマップ。</param>
+        /// <returns>構築したビットマップ。</returns>
+        private static BitmapSource loadBitmap(SDI.Bitmap source)
+        {
+            // Int32Rect.Empty copies the whole bitmap, IntPtr.Zero means no palette, and the empty
+            // size options keep the source's pixel size.
+            return
+                Imaging.CreateBitmapSourceFromHBitmap(
+                    source.GetHbitmap(),
+                    IntPtr.Zero,
+                    Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
+        }
+    }
+}

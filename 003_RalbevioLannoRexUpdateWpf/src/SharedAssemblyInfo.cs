@@ -1,0 +1,42 @@
+namespace Ralbevio.LannoRex.Update.Wpf {
+    /// <summary>
+    /// Enumeration of the states that the updater can be in.
+    /// </summary>
+    public enum UpdateState {
+        /// <summary>
+        /// Nothing is going on.
+        /// </summary>
+        Idle,
+        /// <summary>
+        /// Check for updates have been started.
+        /// </summary>
+        Checking,
+        /// <summary>
+        /// Latest update has been verified. Nothing to do.
+        /// </summary>
+        NoUpdateAvailable,
+        /// <summary>
+        /// Downloading update.
+        /// </summary>
+        Downloading,
+        /// <summary>
+        /// Update has been downloaded and verified.
+        /// </summary>
+        ReadyToApply,
+        /// <summary>
+        /// Extracting and running updater. This should result in the
+        /// application exiting.
+        /// </summary>
+        Updating
+    }
+
+    /// <summary>
+    /// Build specific information about the assembly.
+    /// </summary>
+    internal static class AssemblyInfo {
+        public const string CurrentVersion = "5.4.0.0";
+        public const string CurrentFileVersion = "5.4.0.0";
+        public const string PublicKeyToken = "28aeef7cc998407d";
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010093679691a4d8dfebd47976ff509ca18de09b2260c02c3c35773ea48dc489f66ff3ffc2679254978cecc378e3a79d3eaa0ba24418ab5b18cf0c25622875473f197b6403448a371c28c4aa6a5247b590921fb279fe784232ae26b4bce8644199f8da13fe0a6acacadc9cc13e83f80678c0b08e1fc600b1858b6de7e946f511d4bc";
+    }
+}
