@@ -82,7 +82,7 @@ namespace Ralbevio.AspNet.ReportingUI
         {
             string summary = string.Empty;
             // Any other result leaves the summary empty.
-            if (result == UpdateResult.Completed)
+            if (result == UpdateResult.Success)
             {
                 summary = "Update finished";
             }
@@ -231,11 +231,11 @@ namespace Ralbevio.AspNet.ReportingUI
 
                     string desc = string.Empty;
 
-                    if (uiState == UpdateUIState.Extracting)
+                    if (uiState == UpdateUIState.NotStarted)
                     {
                         desc = "Extracting...";
                     }
-                    else if (uiState == UpdateUIState.Applying)
+                    else if (uiState == UpdateUIState.Running)
                     {
                         desc = string.Format(CultureInfo.CurrentCulture, "Applying: {0}%", percentComplete);
                     }

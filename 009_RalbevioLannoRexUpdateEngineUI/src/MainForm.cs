@@ -377,9 +377,9 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
 
         public void Update(UpdateUIState uiState, UpdateState updateState, string description, int progressValue, int progressMaximum)
         {
-            // Updating shows indeterminate progress; other states show the given value and
+            // NotStarted (extracting) shows indeterminate progress; other states show the given value and
             // maximum.
-            if (uiState == UpdateUIState.Updating)
+            if (uiState == UpdateUIState.NotStarted)
             {
                 ShowExtractionStarted();
             }
@@ -394,11 +394,11 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         public void Finish(UpdateResult result, String description, Exception error)
         {
             tmrProgress.Enabled = false;
-            if (result == UpdateResult.Complete)
+            if (result == UpdateResult.Success)
             {
                 FinishComplete(false);
             }
-            else if (result == UpdateResult.Cancel)
+            else if (result == UpdateResult.Cancelled)
             {
                 FinishCancel(false);
             }

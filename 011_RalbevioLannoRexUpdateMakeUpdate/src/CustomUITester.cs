@@ -101,7 +101,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
 
                 Thread.Sleep(200);
 
-                update(ui, UpdateUIState.Busy, UpdateState.NotStarted, Resources.CustomUITest_Extracting, 0, 0);
+                update(ui, UpdateUIState.Busy, UpdateState.None, Resources.CustomUITest_Extracting, 0, 0);
 
                 for (int i = 0; i < 30; i++)
                 {
@@ -127,7 +127,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
                 // Prepare
                 for (int i = 0; i < 10; i++)
                 {
-                    update(ui, UpdateUIState.Cancellable, UpdateState.NotStarted, 
+                    update(ui, UpdateUIState.Running, UpdateState.None, 
                         string.Format(CultureInfo.CurrentCulture,
                             Resources.CustomUITest_PrepareFormat, i + 1), 
                             progress + i * 120, maximum);
@@ -154,7 +154,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
                 progress = 1200;
                 for (int i = 0; i < 10; i++)
                 {
-                    update(ui, UpdateUIState.Cancellable, UpdateState.ExecutingCritical,
+                    update(ui, UpdateUIState.Running, UpdateState.ExecutingCritical,
                         string.Format(CultureInfo.CurrentCulture,
                             Resources.CustomUITest_ExecuteFormat, i + 1),
                             progress + i * 800, maximum);
@@ -203,7 +203,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
                     }
                     catch (InvalidOperationException ex)
                     {
-                        finish(ui, UpdateResult.Failure, ex);
+                        finish(ui, UpdateResult.Failed, ex);
                         return;
                     }
                 }
@@ -212,7 +212,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
                 progress = 9200;
                 for (int i = 0; i < 10; i++)
                 {
-                    update(ui, UpdateUIState.Cancellable, UpdateState.ExecutingNonCritical,
+                    update(ui, UpdateUIState.Running, UpdateState.ExecutingNonCritical,
                         string.Format(CultureInfo.CurrentCulture,
                             Resources.CustomUITest_CleanupFormat, i + 1),
                             progress + i * 80, maximum);
@@ -280,14 +280,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
             }
             if (isPausing)
             {
-                update(ui, UpdateUIState.Waiting, mLastUpdateState, mLastDescription, mLastProgressValue, mLastProgressMaximum);
+                update(ui, UpdateUIState.Paused, mLastUpdateState, mLastDescription, mLastProgressValue, mLastProgressMaximum);
                 mPauseEvent.WaitOne();
                 // mCancelling is read without the lock here, after the wait ends.
                 if (mCancelling)
                 {
                     return false;
                 }
-                update(ui, UpdateUIState.Cancellable, mLastUpdateState, mLastDescription, mLastProgressValue, mLastProgressMaximum);
+                update(ui, UpdateUIState.Running, mLastUpdateState, mLastDescription, mLastProgressValue, mLastProgressMaximum);
             }
             else if (mCancelling)
             {
@@ -302,7 +302,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
             string message;
             if (result == UpdateResult.Cancelled)
                 message = Resources.CustomUITest_FinishCancelled;
-            else if (result == UpdateResult.Failure)
+            else if (result == UpdateResult.Failed)
                 message = Resources.CustomUITest_FinishFail;
             else
                 message = Resources.CustomUITest_FinishSuccess;
@@ -312,7 +312,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
             mFinished = true;
             ui.Finish(result, message, error);
             // A failed run always closes the window, whatever the auto-close setting.
-            if (mAutoClose || result == UpdateResult.Failure)
+            if (mAutoClose || result == UpdateResult.Failed)
             {
                 ui.Close();
             }
