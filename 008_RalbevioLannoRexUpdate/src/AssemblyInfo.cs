@@ -1,4 +1,7 @@
 using System;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.Engine")]
 
 namespace Ralbevio.LannoRex.Update
 {

@@ -86,6 +86,7 @@ namespace Ralbevio.LannoRex.Update.Engine.Core
 		private System.Security.Principal.WindowsIdentity mTargetApplicationIdentity;
 		private IUpdateLog mLog;
 		private System.Collections.IDictionary mSharedProperties;
+		private object mEngine;
 
 		/// <summary> 
 		/// Default constructor.
@@ -179,6 +180,22 @@ namespace Ralbevio.LannoRex.Update.Engine.Core
 			get
 			{
 				return this.mSharedProperties;
+			}
+		}
+
+		/// <summary>
+		/// The update engine running the actions (Engine's UpdateEngine), for the actions that need it;
+		/// null outside the engine.
+		/// </summary>
+		internal object Engine
+		{
+			get
+			{
+				return this.mEngine;
+			}
+			set
+			{
+				this.mEngine = value;
 			}
 		}
 
