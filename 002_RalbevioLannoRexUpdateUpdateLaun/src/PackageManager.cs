@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
-using Ralbevio.LannoRex.Update.UpdateLauncher.Zip;
+using Ralbevio.LannoRex.Update.Engine.UI.Zip;
 using Ralbevio.LannoRex.Update.UpdateLauncher.Properties;
 using Microsoft.Win32;
 
@@ -38,6 +38,9 @@ namespace Ralbevio.LannoRex.Update.UpdateLauncher
                     mCoreFileNameTable.Add("Ralbevio.LannoRex.Update.Engine.Core.dll", false);
                     mCoreFileNameTable.Add("Ralbevio.LannoRex.Update.Engine.resources.dll", true);
                     mCoreFileNameTable.Add("Ralbevio.LannoRex.Update.Engine.UI.resources.dll", true);
+                    mCoreFileNameTable.Add("System.Resources.Extensions.dll", false);
+                    mCoreFileNameTable.Add("System.Memory.dll", false);
+                    mCoreFileNameTable.Add("System.Runtime.CompilerServices.Unsafe.dll", false);
                 }
                 return mCoreFileNameTable;
             }

@@ -9,7 +9,7 @@ using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties;
-using Ralbevio.LannoRex.Update.MakeUpdate.Zip;
+using Ralbevio.LannoRex.Update.Engine.UI.Zip;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI {
     /// <summary>

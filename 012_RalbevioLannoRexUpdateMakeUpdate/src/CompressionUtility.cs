@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Zip = Ralbevio.LannoRex.Update.Engine.UI.Zip;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {

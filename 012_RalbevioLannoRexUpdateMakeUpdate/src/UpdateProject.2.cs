@@ -15,7 +15,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
   using System.Security.AccessControl;
   using Csla;
   using Ralbevio.LannoRex.Update.Engine.Core.Design;
-  using Ralbevio.LannoRex.Update.MakeUpdate.Zip;
+  using Ralbevio.LannoRex.Update.Engine.UI.Zip;
   using System.Threading;
   using System.Text.RegularExpressions;
   using System.Reflection;

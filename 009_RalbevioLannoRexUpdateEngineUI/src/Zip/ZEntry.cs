@@ -37,6 +37,17 @@ namespace Ralbevio.LannoRex.Update.Engine.UI.Zip
             mBaseStream = input;
         }
 
+        /// <summary>
+        /// An entry that is not linked to a package stream, for ZWriter to write.
+        /// </summary>
+        internal ZEntry(string name, DateTime lastWriteTimeUtc, bool isUncompressed, ZEntryAttributes attributes)
+        {
+            mName = name;
+            mLastWriteTimeUtc = lastWriteTimeUtc;
+            mIsUncompressed = isUncompressed;
+            mAttributes = attributes;
+        }
+
         public string Name
         {
             get { return mName; }
@@ -290,7 +301,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI.Zip
             }
 
             mNameBytes = reader.ReadBytes(nameBytesLength);
-            if (mNameBytes.Length < 0)
+            if (mNameBytes.Length < nameBytesLength)
             {
                 throw new InvalidOperationException(Resources.Zip_InvalidEntryFormat);
             }
@@ -331,6 +342,24 @@ namespace Ralbevio.LannoRex.Update.Engine.UI.Zip
             // This leaves the base stream at the next entry's header, so entries must be read in
             // order, one after another.
             mBaseStream.Seek(mCompressedLength, SeekOrigin.Current);
+        }
+
+        /// <summary>
+        /// Writes the version 1.11 entry header at the output's position; the stored data follows
+        /// it. A null hash writes zeros, as a placeholder until the data is written.
+        /// </summary>
+        internal void WriteHeader(Stream output, long compressedLength, long uncompressedLength, byte[] hash)
+        {
+            BinaryWriter writer = new BinaryWriter(output);
+            writer.Write(HeaderLength);
+            writer.Write(compressedLength);
+            writer.Write(uncompressedLength);
+            writer.Write(mLastWriteTimeUtc.Ticks);
+            writer.Write(hash ?? new byte[HashSize]);
+            writer.Write(NameBytes.Length);
+            writer.Write(NameBytes);
+            writer.Write(mIsUncompressed);
+            writer.Write((int)mAttributes);
         }
 
         private static bool isInsideDirectory(string directory, string path)

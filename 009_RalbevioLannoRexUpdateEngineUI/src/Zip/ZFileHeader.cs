@@ -87,5 +87,18 @@ namespace Ralbevio.LannoRex.Update.Engine.UI.Zip
                 input.Seek(headerLength, SeekOrigin.Current);
             }
         }
+
+        /// <summary>
+        /// Writes a current-version header with no extra header bytes at the output's position.
+        /// </summary>
+        internal void Write(Stream output, int entryCount)
+        {
+            BinaryWriter writer = new BinaryWriter(output);
+            writer.Write(mHeader);
+            writer.Write(CurrentCompatibleVersion);
+            writer.Write(CurrentVersion);
+            writer.Write(Length);
+            writer.Write(entryCount);
+        }
     }
 }
