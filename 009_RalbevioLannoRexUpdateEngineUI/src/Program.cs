@@ -873,6 +873,9 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                             hashes.Add("update.xml", false);
                             hashes.Add("Ralbevio.LannoRex.Update.Engine.resources.dll", true);
                             hashes.Add("Ralbevio.LannoRex.Update.Engine.UI.resources.dll", true);
+                            hashes.Add("System.Resources.Extensions.dll", false);
+                            hashes.Add("System.Memory.dll", false);
+                            hashes.Add("System.Runtime.CompilerServices.Unsafe.dll", false);
 
                             if (mOperatingState == OperatingState.Uac)
                             {
@@ -1475,6 +1478,12 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
 
         private static int getOSMajorVersion()
         {
+            // The kernel32 version calls exist only on Windows.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return Environment.OSVersion.Version.Major;
+            }
+
             // Use Kernel32 to find out the real version of Vista or later.
             NativeMethods.OSVERSIONINFOEX osviex;
             osviex = new NativeMethods.OSVERSIONINFOEX();
@@ -1768,7 +1777,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
 
                         Dictionary<string, string> translatedTexts = new Dictionary<string, string>(
                             StringComparer.OrdinalIgnoreCase);
-                        if (xr.ReadToDescendant(@"TranslatedTitleTexts") &&
+                        if (xr.ReadToFollowing(@"TranslatedTitleTexts") &&
                             xr.ReadToDescendant(@"Item"))
                         {
                             while (true)
@@ -1999,7 +2008,8 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                  WellKnownSidType.AuthenticatedUserSid, null).Translate(
                  typeof(NTAccount)).Value;
             properties[@"impersonationLevel"] = @"None";
-            ChannelServices.RegisterChannel(new IpcServerChannel(properties, sp), false);
+            // IpcChannel serves and also calls the other process (Mono loads no client channel by itself).
+            ChannelServices.RegisterChannel(new IpcChannel(properties, null, sp), false);
 
             // Register as a service
             UpdateContext.UpdateProgressChanged +=
@@ -2044,7 +2054,8 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                  WellKnownSidType.WorldSid, null).Translate(
                  typeof(NTAccount)).Value;
             properties[@"impersonationLevel"] = @"None";
-            ChannelServices.RegisterChannel(new IpcServerChannel(properties, sp), false);
+            // IpcChannel serves and also calls the other process (Mono loads no client channel by itself).
+            ChannelServices.RegisterChannel(new IpcChannel(properties, null, sp), false);
             UpdateContext.YesNoResponse +=
                 new EventHandler<UpdateYesNoRequestEventArgs>(
                 UpdateContext_YesNoResponse);
@@ -2190,6 +2201,12 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
 
         private static void setTargetIdentityFromUserProcessId(int userProcessId)
         {
+            // Process tokens exist only on Windows; elsewhere the update runs as the current user.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
+
             Process p = Process.GetProcessById(userProcessId);
             IntPtr userToken = IntPtr.Zero;
             try
