@@ -386,7 +386,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
             }
 
             throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture,
-                Resources.InvalidOperationException_CouldNotFindUpdateUIType, searchType.FullName));
+                Resources.InvalidOperationException_CouldNotFindUpdateUIType, assembly.FullName));
         }
 
         private class UIApplicationContext : ApplicationContext

@@ -27,11 +27,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
 		{
             AppDomain.CurrentDomain.AssemblyResolve += AppDomain_AssemblyResolve;
 
-			Application.EnableVisualStyles();
+			// Under Mono this would tie the windowing system to this thread, and the test window's
+			// loop on its own thread would then never end.
+			if (Type.GetType("Mono.Runtime") == null)
+				Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 
-            // Ensure proper number of arguments.
-            if (args == null || args.Length < 3)
+            // Ensure proper number of arguments. The editor passes only the channel name and its
+            // process id; the dependencies folder then defaults to this program's folder.
+            if (args == null || args.Length < 2)
                 return;
 
             // Parse the argument list.
@@ -39,7 +43,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
             int makeUpdateProcessId;
             if (! int.TryParse(args[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out makeUpdateProcessId))
                 return;
-            mDependenciesPath = args[2];
+            mDependenciesPath = args.Length > 2 ? args[2] : Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             // Start the IPC channel.
             RemotingConfiguration.RegisterActivatedServiceType(typeof(Communicator));
@@ -70,7 +74,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
                 Process process = Process.GetProcessById(makeUpdateProcessId);
                 // The name check guards against a reused process id, which would otherwise keep
                 // this process alive after the parent exits.
-                return process.ProcessName == "Ralbevio.LannoRex.Update.MakeUpdate.UI";
+                // Under Mono a managed parent shows as the runtime ("mono", "mono-sgen").
+                return process.ProcessName == "Ralbevio.LannoRex.Update.MakeUpdate.UI" ||
+                    (Type.GetType("Mono.Runtime") != null && process.ProcessName.StartsWith("mono", StringComparison.Ordinal));
             }
             catch (SystemException)
             {
