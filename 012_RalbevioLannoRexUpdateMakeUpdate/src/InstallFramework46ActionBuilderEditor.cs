@@ -92,7 +92,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             // The location box has no enabled state of its own on the action. It is enabled only
             // while the download option is checked.
-            ControlOnlyBinding controlOnlyBinding = ActionBuilderEditor.AddControlOnlyBinding(this.txtInstallerLocation, "Enabled", this.rdoDownloadInstaller, "Checked");
+            ActionBuilderEditor.AddControlOnlyBinding(this.txtInstallerLocation, "Enabled", this.rdoDownloadInstaller, "Checked");
 
             // The radio buttons are not data-bound. They are set by hand from the action here and
             // written back in the CheckedChanged handlers. Any source type other than Full or
@@ -129,13 +129,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 }
 
             // The restart message can only be edited while prompting is turned on.
-            ControlOnlyBinding promptBinding = ActionBuilderEditor.AddControlOnlyBinding(this.pnlMessage, "Enabled", this.chkPromptToRestart, "Checked");
+            ActionBuilderEditor.AddControlOnlyBinding(this.pnlMessage, "Enabled", this.chkPromptToRestart, "Checked");
             this.AddActionBinding(this.chkPromptToRestart, "Checked", "PromptToRestart");
             this.AddActionBinding(this.txtRestartPrompt, "Text", "RestartPrompt");
 
             // The shared property name can only be edited while storing the restart flag is turned
             // on.
-            ControlOnlyBinding restartSharedBinding = ActionBuilderEditor.AddControlOnlyBinding(this.txtRestartNeededSharedProperty, "Enabled", this.chkStoreRestartNeeded, "Checked");
+            ActionBuilderEditor.AddControlOnlyBinding(this.txtRestartNeededSharedProperty, "Enabled", this.chkStoreRestartNeeded, "Checked");
             this.AddActionBinding(this.chkStoreRestartNeeded, "Checked", "StoreRestartNeededInSharedProperty");
             this.AddActionBinding(this.txtRestartNeededSharedProperty, "Text", "RestartNeededSharedPropertyName");
             }

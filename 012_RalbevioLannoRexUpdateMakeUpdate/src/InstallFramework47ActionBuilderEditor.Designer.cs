@@ -7,11 +7,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		private System.Windows.Forms.CheckBox chkStoreRestartNeeded;
 		private System.Windows.Forms.ToolTip toolTip;
 		private System.Windows.Forms.Label label2;
-		private Ralbevio.LannoRex.Update.Engine.Frameworks.ExpansionTextBox txtRestartNeededSharedProperty;
+		private Ralbevio.LannoRex.Update.MakeUpdate.ExpansionTextBox txtRestartNeededSharedProperty;
 		private System.Windows.Forms.Label ActionDescription;
 		private System.Windows.Forms.Panel pnlMessage;
 		private System.Windows.Forms.Label label1;
-		private Ralbevio.LannoRex.Update.Engine.Frameworks.ExpansionTextBox txtRestartPrompt;
+		private Ralbevio.LannoRex.Update.MakeUpdate.ExpansionTextBox txtRestartPrompt;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.TextBox txtInstallerLocation;
 		private System.Windows.Forms.RadioButton rdoDownloadInstaller;
@@ -50,11 +50,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstallFramework47ActionBuilderEditor));
 			this.chkStoreRestartNeeded = new System.Windows.Forms.CheckBox();
 			this.label2 = new System.Windows.Forms.Label();
-			this.txtRestartNeededSharedProperty = new Ralbevio.LannoRex.Update.Engine.Frameworks.ExpansionTextBox();
+			this.txtRestartNeededSharedProperty = new Ralbevio.LannoRex.Update.MakeUpdate.ExpansionTextBox();
 			this.ActionDescription = new System.Windows.Forms.Label();
 			this.pnlMessage = new System.Windows.Forms.Panel();
 			this.label1 = new System.Windows.Forms.Label();
-			this.txtRestartPrompt = new Ralbevio.LannoRex.Update.Engine.Frameworks.ExpansionTextBox();
+			this.txtRestartPrompt = new Ralbevio.LannoRex.Update.MakeUpdate.ExpansionTextBox();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.txtInstallerLocation = new System.Windows.Forms.TextBox();
 			this.rdoDownloadInstaller = new System.Windows.Forms.RadioButton();

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+namespace Ralbevio.LannoRex.Update.MakeUpdate
+{
+	/// <summary>
+	/// A text box for action text that may hold shared-property expansions, written $(Name): its
+	/// tooltip names the expansions the text uses.
+	/// </summary>
+	internal class ExpansionTextBox : TextBox
+	{
+		private ToolTip mToolTip = new ToolTip();
+
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			mToolTip.SetToolTip(this, ExpansionText.GetToolTip(Text));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				mToolTip.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+
+	/// <summary>
+	/// A combo box whose text may hold shared-property expansions; its tooltip names them.
+	/// </summary>
+	internal class ExpansionComboBox : ComboBox
+	{
+		private ToolTip mToolTip = new ToolTip();
+
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			mToolTip.SetToolTip(this, ExpansionText.GetToolTip(Text));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				mToolTip.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+
+	/// <summary>
+	/// A ghost-value text box whose text may hold shared-property expansions; its tooltip names them.
+	/// </summary>
+	internal class ExpansionGhostValueTextBox : GhostValueTextBox
+	{
+		private ToolTip mToolTip = new ToolTip();
+
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			mToolTip.SetToolTip(this, ExpansionText.GetToolTip(Text));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				mToolTip.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+
+	/// <summary>
+	/// A small mark beside a text box that shows whether the box's text uses expansions, and names
+	/// them in its tooltip.
+	/// </summary>
+	internal class ExpansionIndicator : Label
+	{
+		private TextBox mTextBox;
+		private ToolTip mToolTip = new ToolTip();
+
+		public ExpansionIndicator()
+		{
+			AutoSize = true;
+			Text = "$( )";
+		}
+
+		public TextBox TextBox
+		{
+			get { return mTextBox; }
+			set
+			{
+				if (mTextBox != null)
+					mTextBox.TextChanged -= textBox_TextChanged;
+				mTextBox = value;
+				if (mTextBox != null)
+					mTextBox.TextChanged += textBox_TextChanged;
+				update();
+			}
+		}
+
+		private void textBox_TextChanged(object sender, EventArgs e)
+		{
+			update();
+		}
+
+		private void update()
+		{
+			string toolTip = mTextBox == null ? null : ExpansionText.GetToolTip(mTextBox.Text);
+			Enabled = toolTip != null;
+			mToolTip.SetToolTip(this, toolTip);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				TextBox = null;
+				mToolTip.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+	}
+
+	/// <summary>
+	/// Finds the $(Name) expansions in a text.
+	/// </summary>
+	internal static class ExpansionText
+	{
+		private static readonly Regex mExpansion = new Regex(@"\$\(([^()]+)\)", RegexOptions.CultureInvariant);
+
+		/// <summary>
+		/// "Expansions used: A, B" for a text that uses expansions, else null.
+		/// </summary>
+		public static string GetToolTip(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return null;
+			List<string> names = new List<string>();
+			foreach (Match match in mExpansion.Matches(text))
+			{
+				if (!names.Contains(match.Groups[1].Value))
+					names.Add(match.Groups[1].Value);
+			}
+			if (names.Count == 0)
+				return null;
+			return string.Format(CultureInfo.CurrentCulture, Properties.Resources.ExpansionControl_ExpansionsUsed, string.Join(", ", names.ToArray()));
+		}
+	}
+
+	/// <summary>
+	/// A grid column whose cells are edited in an <see cref="ExpansionTextBoxEditingControl"/>.
+	/// </summary>
+	internal class ExpansionTextBoxColumn : DataGridViewTextBoxColumn
+	{
+		public ExpansionTextBoxColumn()
+		{
+			CellTemplate = new ExpansionTextBoxCell();
+		}
+	}
+
+	internal class ExpansionTextBoxCell : DataGridViewTextBoxCell
+	{
+		public override Type EditType
+		{
+			get { return typeof(ExpansionTextBoxEditingControl); }
+		}
+	}
+
+	/// <summary>
+	/// The grid's editing text box for text that may hold expansions; its tooltip names them.
+	/// </summary>
+	internal class ExpansionTextBoxEditingControl : DataGridViewTextBoxEditingControl
+	{
+		private ToolTip mToolTip = new ToolTip();
+
+		protected override void OnTextChanged(EventArgs e)
+		{
+			base.OnTextChanged(e);
+			mToolTip.SetToolTip(this, ExpansionText.GetToolTip(Text));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				mToolTip.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+}
