@@ -149,13 +149,29 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 	}
 
 	/// <summary>
-	/// A grid column whose cells are edited in an <see cref="ExpansionTextBoxEditingControl"/>.
+	/// A grid column whose cells are edited in an <see cref="ExpansionTextBoxEditingControl"/>;
+	/// ShowImage tells whether the editing box names the expansions.
 	/// </summary>
 	internal class ExpansionTextBoxColumn : DataGridViewTextBoxColumn
 	{
 		public ExpansionTextBoxColumn()
+			: this(new ExpansionTextBoxCell())
 		{
-			CellTemplate = new ExpansionTextBoxCell();
+		}
+
+		public ExpansionTextBoxColumn(ExpansionTextBoxCell cellTemplate)
+		{
+			CellTemplate = cellTemplate;
+			ShowImage = true;
+		}
+
+		public bool ShowImage { get; set; }
+
+		public override object Clone()
+		{
+			ExpansionTextBoxColumn column = (ExpansionTextBoxColumn)base.Clone();
+			column.ShowImage = ShowImage;
+			return column;
 		}
 	}
 
@@ -165,6 +181,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		{
 			get { return typeof(ExpansionTextBoxEditingControl); }
 		}
+
+		public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
+		{
+			base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
+			ExpansionTextBoxEditingControl control = DataGridView.EditingControl as ExpansionTextBoxEditingControl;
+			ExpansionTextBoxColumn column = OwningColumn as ExpansionTextBoxColumn;
+			if (control != null && column != null)
+				control.ShowImage = column.ShowImage;
+		}
 	}
 
 	/// <summary>
@@ -173,11 +198,25 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 	internal class ExpansionTextBoxEditingControl : DataGridViewTextBoxEditingControl
 	{
 		private ToolTip mToolTip = new ToolTip();
+		private bool mShowImage = true;
+
+		/// <summary>
+		/// Whether the box names the expansions its text uses.
+		/// </summary>
+		public bool ShowImage
+		{
+			get { return mShowImage; }
+			set
+			{
+				mShowImage = value;
+				OnTextChanged(EventArgs.Empty);
+			}
+		}
 
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged(e);
-			mToolTip.SetToolTip(this, ExpansionText.GetToolTip(Text));
+			mToolTip.SetToolTip(this, mShowImage ? ExpansionText.GetToolTip(Text) : null);
 		}
 
 		protected override void Dispose(bool disposing)

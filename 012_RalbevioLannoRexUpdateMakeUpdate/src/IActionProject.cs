@@ -15,9 +15,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 		DynamicActionAssemblyReferenceCollection DynamicActionAssemblyReferences { get; }
 
-		TargetFramework DynamicActionTargetFramework { get; }
+		TargetFramework DynamicActionTargetFramework { get; set; }
 
-		bool EnableDynamicActionDebugging { get; }
+		bool EnableDynamicActionDebugging { get; set; }
 
 		DotNetProjectResolver ProjectResolver { get; }
 
