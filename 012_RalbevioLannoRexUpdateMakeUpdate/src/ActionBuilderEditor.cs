@@ -160,7 +160,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         private void binding_BindingComplete(object sender, BindingCompleteEventArgs e)
         {
-            if (e.BindingCompleteState != BindingCompleteState.DataError)
+            if (e.BindingCompleteState == BindingCompleteState.DataError)
                 this.OnBindingError(e);
 
             // OnActionUpdated runs only when a value was written into the data source while a
