@@ -1,4 +1,6 @@
 using System.Runtime.CompilerServices;
 
-// The tests build packages with the editor's internal package writer.
+// The editor program (010) and the tests use the library's internal types; the tests also build
+// packages with its internal package writer.
+[assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.MakeUpdate.UI")]
 [assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.Tests")]
