@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
@@ -31,25 +29,6 @@ namespace Ralbevio.LannoRex.Update.Tests
         public void Dispose()
         {
             Directory.Delete(mRoot, true);
-        }
-
-        [Fact]
-        public void FolderActionCopiesPackageFilesAndRollbackRestoresTheFolder()
-        {
-            File.WriteAllText(Path.Combine(mApp, "a.txt"), "old");
-            File.WriteAllText(Path.Combine(mPackage, "f1"), "new");
-            File.WriteAllText(Path.Combine(mPackage, "f2"), "added");
-            var action = new FolderAction();
-            action.FileMappings.Add(new FileMappingInfo("f1", "a.txt"));
-            action.FileMappings.Add(new FileMappingInfo("f2", @"sub\deeper\b.txt"));
-
-            action.Execute(mContext);
-            Assert.Equal("new", File.ReadAllText(Path.Combine(mApp, "a.txt")));
-            Assert.Equal("added", File.ReadAllText(Path.Combine(mApp, "sub", "deeper", "b.txt")));
-
-            action.RollbackExecute(mContext);
-            Assert.Equal("old", File.ReadAllText(Path.Combine(mApp, "a.txt")));
-            Assert.False(Directory.Exists(Path.Combine(mApp, "sub")));
         }
 
         [Fact]
@@ -91,18 +70,10 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
-        public void ReadFileVersionReadsTheFileOrAssemblyVersion()
+        public void ReadFileVersionCanReadTheAssemblyVersion()
         {
-            string source = typeof(Assert).Assembly.Location;
-            File.Copy(source, Path.Combine(mApp, "lib.dll"));
-            var fileVersion = new ReadFileVersionAction { FileName = "lib.dll", PropertyName = "FileVersion" };
-            var assemblyVersion = new ReadFileVersionAction { FileName = "lib.dll", GetAssemblyVersion = true, PropertyName = "AssemblyVersion" };
-
-            fileVersion.Execute(mContext);
-            assemblyVersion.Execute(mContext);
-
-            FileVersionInfo info = FileVersionInfo.GetVersionInfo(source);
-            Assert.Equal(new Version(info.FileMajorPart, info.FileMinorPart, info.FileBuildPart, info.FilePrivatePart).ToString(), mContext.SharedProperties["FileVersion"]);
+            File.Copy(typeof(Assert).Assembly.Location, Path.Combine(mApp, "lib.dll"));
+            new ReadFileVersionAction { FileName = "lib.dll", GetAssemblyVersion = true, PropertyName = "AssemblyVersion" }.Execute(mContext);
             Assert.Equal(typeof(Assert).Assembly.GetName().Version.ToString(), mContext.SharedProperties["AssemblyVersion"]);
         }
     }

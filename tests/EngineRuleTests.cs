@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -128,6 +129,74 @@ namespace Ralbevio.LannoRex.Update.Tests
             PlaceholderAction placeholder = serializer.DeserializeAsPlaceholder(XmlReader.Create(new StringReader(missing)), out info);
             Assert.Equal("Missing.Actions", placeholder.OriginalActionAssemblyName.Name);
             Assert.Equal(missing, Write(serializer, placeholder, info));
+        }
+
+        public static IEnumerable<object[]> BuiltInActionTypes()
+        {
+            return typeof(UpdateEngine).Assembly.GetExportedTypes()
+                .Where(t => typeof(UpdateAction).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(PlaceholderAction))
+                .Select(t => new object[] { t.FullName });
+        }
+
+        /// <summary>
+        /// Every built-in action, its settings filled with a value of each type, is written, read
+        /// back and written again to the same XML.
+        /// </summary>
+        [Theory]
+        [MemberData(nameof(BuiltInActionTypes))]
+        public void BuiltInActionsReadBackAsTheyWereWritten(string typeName)
+        {
+            var action = (UpdateAction)Fill(Activator.CreateInstance(typeof(UpdateEngine).Assembly.GetType(typeName)), 0);
+            var serializer = new ActionSerializer(null);
+            var info = new ActionSerializationInfo(null, false, null);
+            string xml = Write(serializer, action, info);
+            Assert.Equal(xml, Write(serializer, serializer.Deserialize(XmlReader.Create(new StringReader(xml))), info));
+        }
+
+        private static object Fill(object target, int depth)
+        {
+            foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (property.GetIndexParameters().Length > 0)
+                    continue;
+                if (property.CanWrite && property.GetSetMethod() != null)
+                {
+                    object value = Sample(property.PropertyType, property.Name, depth);
+                    if (value != null)
+                        property.SetValue(target, value, null);
+                }
+                else if (property.GetValue(target, null) is IList list)
+                    AddSamples(list, property.PropertyType, depth);
+            }
+            return target;
+        }
+
+        private static void AddSamples(IList list, Type listType, int depth)
+        {
+            Type itemType = listType.GetProperty("Item", new[] { typeof(int) }).PropertyType;
+            list.Add(Sample(itemType, "first", depth));
+            list.Add(Sample(itemType, "second", depth));
+        }
+
+        /// <summary>A value of the type that is not its default; null for types left as they are.</summary>
+        private static object Sample(Type type, string name, int depth)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type == typeof(string)) return name + " <&> $(X)";
+            if (type == typeof(bool)) return true;
+            if (type == typeof(decimal)) return 2.5m;
+            if (type == typeof(DateTime)) return new DateTime(2021, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            if (type == typeof(Version)) return new Version(1, 2, 3, 4);
+            if (type == typeof(byte[])) return new byte[] { 1, 2 };
+            if (type.IsEnum) return Enum.GetValues(type).Cast<object>().Last();
+            if (type.IsPrimitive) return Convert.ChangeType(7, type);
+            if (depth > 2 || type.IsAbstract || type.IsInterface || type == typeof(object) || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            object value = Activator.CreateInstance(type);
+            if (value is IList list)
+                AddSamples(list, type, depth + 1);
+            else
+                Fill(value, depth + 1);
+            return value;
         }
 
         private static string Write(ActionSerializer serializer, UpdateAction action, ActionSerializationInfo info)

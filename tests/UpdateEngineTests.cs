@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -34,19 +35,26 @@ namespace Ralbevio.LannoRex.Update.Tests
     }
 
     /// <summary>
-    /// Jobs E1/E7: a package folder with update.xml written by the ActionSerializer (as the editor's
-    /// build writes it), read and run through UpdateEngine the way 009's Program drives it.
+    /// Issue 3's check (jobs E7, E8): an update.xml with built-in actions and a custom action, written by
+    /// the ActionSerializer as the editor's build writes it, read and run through UpdateEngine the way
+    /// 009's Program drives it.
     /// </summary>
     public class UpdateEngineTests : IDisposable
     {
         private readonly string mRoot = Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N"));
         private readonly string mAppDir;
         private readonly string mPackageDir;
+        private readonly List<UpdateEngineProgressEventArgs> mProgress = new List<UpdateEngineProgressEventArgs>();
+        private readonly List<string> mQuestions = new List<string>();
 
         public UpdateEngineTests()
         {
             mAppDir = Directory.CreateDirectory(Path.Combine(mRoot, "app")).FullName;
             mPackageDir = Directory.CreateDirectory(Path.Combine(mRoot, "package")).FullName;
+            File.WriteAllText(Path.Combine(mAppDir, "app.config"), "<configuration>\n  <appSettings>\n    <add key=\"edition\" value=\"basic\" />\n  </appSettings>\n</configuration>");
+            File.WriteAllText(Path.Combine(mAppDir, "readme.txt"), "old notes");
+            File.Copy(typeof(Assert).Assembly.Location, Path.Combine(mPackageDir, "lib.bin"));
+            File.WriteAllText(Path.Combine(mPackageDir, "notes.txt"), "new notes");
         }
 
         public void Dispose()
@@ -55,51 +63,83 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
-        public void RunsTheActionsSkipsOnAFalseConditionAndRunsASecondaryList()
+        public void TheActionsChangeTheApplicationFolder()
         {
-            var progress = new List<UpdateEngineProgressEventArgs>();
-            UpdateEngine engine = ReadPackage(false, progress);
+            UpdateEngine engine = ReadPackage(false);
             engine.PerformUpdate();
+            engine.PerformPostUpdateTasks();
             engine.CloseLog();
 
+            FileVersionInfo version = FileVersionInfo.GetVersionInfo(Path.Combine(mPackageDir, "lib.bin"));
+            string libVersion = new Version(version.FileMajorPart, version.FileMinorPart, version.FileBuildPart, version.FilePrivatePart).ToString();
             Assert.Equal("SUCCESS", engine.ResultText);
-            Assert.Equal(new[] { "four", "one-basic", "three" }, Array.ConvertAll(Directory.GetFiles(mAppDir), Path.GetFileName).OrderBy(n => n));
-            Assert.Contains(progress, e => e.ProgressDescription == "Writing three");
-            Assert.Equal(10000, progress[progress.Count - 1].ProgressValue);
-            Assert.Contains("SUCCESS", File.ReadAllText(engine.LogFileName));
+            Assert.Equal("/app.config /app.config.seen /bin/ /bin/lib.dll /done /lib-" + libVersion + ".txt /readme.txt", Snapshot(false));
+            Assert.Equal("new notes", File.ReadAllText(Path.Combine(mAppDir, "readme.txt")));
+            Assert.Contains("value=\"pro\"", File.ReadAllText(Path.Combine(mAppDir, "app.config")));
+            Assert.True(engine.SuppressRestart);
+            Assert.Equal(new[] { "Restart Windows for the pro edition?" }, mQuestions);
+            Assert.Contains(mProgress, e => e.ProgressDescription == Path.Combine(mAppDir, @"bin\lib.dll"));
+            Assert.Contains(mProgress, e => e.ProgressDescription == "Writing done");
+            Assert.Equal(10000, mProgress[mProgress.Count - 1].ProgressValue);
         }
 
         [Fact]
         public void AFailingActionRollsBackTheActionsBeforeIt()
         {
-            UpdateEngine engine = ReadPackage(true, new List<UpdateEngineProgressEventArgs>());
+            string before = Snapshot(true);
+            UpdateEngine engine = ReadPackage(true);
             Assert.Throws<InvalidOperationException>(() => engine.PerformUpdate());
             engine.CloseLog();
 
-            Assert.Empty(Directory.GetFiles(mAppDir));
+            Assert.Equal(before, Snapshot(true));
             Assert.Equal("FAIL", engine.ResultText);
             Assert.True(engine.LoggedFailure);
+            Assert.False(engine.SuppressRestart);
         }
 
-        private UpdateEngine ReadPackage(bool failAtEnd, List<UpdateEngineProgressEventArgs> progress)
+        /// <summary>The files (with their text when asked) and folders below the application folder.</summary>
+        private string Snapshot(bool withText)
         {
+            return string.Join(" ", Directory.GetFileSystemEntries(mAppDir, "*", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal)
+                .Select(p => p.Substring(mAppDir.Length).Replace('\\', '/') + (Directory.Exists(p) ? "/" : withText ? "=" + File.ReadAllText(p) : "")));
+        }
+
+        private UpdateEngine ReadPackage(bool failAtEnd)
+        {
+            var copy = new FolderAction();
+            copy.FileMappings.Add(new FileMappingInfo("lib.bin", @"bin\lib.dll"));
+            copy.FileMappings.Add(new FileMappingInfo("notes.txt", "readme.txt"));
+            var deleteReadme = new DeleteFilesAction();
+            deleteReadme.FileNames.Add("readme.txt");
             string xml = Path.Combine(mPackageDir, "update.xml");
             var serializer = new ActionSerializer(null);
+            var always = new ActionSerializationInfo(null, false, null);
             using (XmlWriter writer = XmlWriter.Create(xml, ActionSerializer.CreateWriterSettings()))
             {
                 writer.WriteStartElement("UpdateEngine");
                 writer.WriteAttributeString("applicationID", "0123456789abcdef0123456789abcdef");
                 writer.WriteAttributeString("version", "2.0");
                 writer.WriteStartElement("Actions");
-                serializer.Serialize(writer, new RecordFileAction { FileName = "one-$(Edition)" }, "Action", new ActionSerializationInfo(null, false, null));
-                serializer.Serialize(writer, new RecordFileAction { FileName = "two" }, "Action", new ActionSerializationInfo(null, true, "$(Edition) == \"pro\""));
-                serializer.Serialize(writer, new RunActionListAction { ListName = "Extra" }, "Action", new ActionSerializationInfo(null, false, null));
-                serializer.Serialize(writer, new RecordFileAction { FileName = "four", Fail = failAtEnd }, "Action", new ActionSerializationInfo(null, true, "$(Edition) == 'basic'"));
+                serializer.Serialize(writer, copy, "Action", always);
+                serializer.Serialize(writer, new SetSharedPropertyAction { PropertyName = "Edition", NewValue = "pro" }, "Action", always);
+                serializer.Serialize(writer, new SetXmlNodeTextAction { FileName = "app.config", XPath = "//add[@key='edition']/@value", NewValue = "$(Edition)" }, "Action", always);
+                serializer.Serialize(writer, new ReadFileVersionAction { FileName = @"bin\lib.dll", PropertyName = "LibVersion" }, "Action", always);
+                serializer.Serialize(writer, deleteReadme, "Action", new ActionSerializationInfo(null, true, "$(Edition) == \"basic\""));
+                serializer.Serialize(writer, new RunActionListAction { ListName = "Extra" }, "Action", new ActionSerializationInfo(null, true, "$(Edition) == 'pro'"));
+                serializer.Serialize(writer, new FindFilesAction { SearchPattern = "*.config", SPForResults = "Configs" }, "Action", always);
+                serializer.Serialize(writer, new IterateActionListAction { ActionListName = "PerFile", ListToIterate = "Configs", ItemSPName = "File" }, "Action", always);
+                serializer.Serialize(writer, new PreventApplicationRestartAction(), "Action", always);
+                serializer.Serialize(writer, new RestartWindowsAction { PromptUser = true, Message = "Restart Windows for the $(Edition) edition?" }, "Action", always);
+                serializer.Serialize(writer, new RecordFileAction { FileName = "done", Fail = failAtEnd }, "Action", always);
                 writer.WriteEndElement();
                 writer.WriteStartElement("SecondaryActionLists");
                 writer.WriteStartElement("ActionList");
                 writer.WriteAttributeString("name", "Extra");
-                serializer.Serialize(writer, new RecordFileAction { FileName = "three" }, "Action", new ActionSerializationInfo(null, false, null));
+                serializer.Serialize(writer, new RecordFileAction { FileName = "lib-$(LibVersion).txt" }, "Action", always);
+                writer.WriteEndElement();
+                writer.WriteStartElement("ActionList");
+                writer.WriteAttributeString("name", "PerFile");
+                serializer.Serialize(writer, new RecordFileAction { FileName = "$(File).seen" }, "Action", always);
                 writer.WriteEndDocument();
             }
             byte[] packageHash = { 1, 2, 3 };
@@ -109,7 +149,8 @@ namespace Ralbevio.LannoRex.Update.Tests
             var engine = new UpdateEngine(ApplicationSettings.Default);
             engine.ApplicationPath = mAppDir;
             engine.UpdatePackageLocation = mPackageDir;
-            engine.ProgressChanged += (sender, e) => progress.Add(e);
+            engine.ProgressChanged += (sender, e) => mProgress.Add(e);
+            engine.YesNoRequest += (sender, e) => { mQuestions.Add(e.Message); e.Response = false; };
             using (SHA1 sha1 = SHA1.Create())
                 engine.ReadConfig(sha1.ComputeHash(File.ReadAllBytes(xml)), packageHash, sharedProperties);
             Assert.Equal(new Version(2, 0), engine.ReadUpdateVersion);

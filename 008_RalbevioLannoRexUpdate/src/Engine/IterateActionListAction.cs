@@ -10,6 +10,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 	/// Runs a secondary action list once for each item of the list held by the shared property
 	/// <see cref="ListToIterate"/>, with the item in the shared property <see cref="ItemSPName"/>.
 	/// </summary>
+	[ActionBuilder(DesignTypes.Prefix + "IterateActionListActionBuilder"), ActionPaletteItem(DesignTypes.Prefix + "IterateActionListActionPaletteItem")]
 	public class IterateActionListAction : UpdateAction
 	{
 		private List<UpdateEngine.ActionListRun> mRuns = new List<UpdateEngine.ActionListRun>();

@@ -6,6 +6,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 	/// Runs a secondary action list of the update, by name, as part of this action: rolling this
 	/// action back rolls back the list's actions, cleaning it up cleans them up.
 	/// </summary>
+	[ActionBuilder(DesignTypes.Prefix + "RunActionListActionBuilder"), ActionPaletteItem(DesignTypes.Prefix + "RunActionListActionPaletteItem")]
 	public class RunActionListAction : UpdateAction
 	{
 		private UpdateEngine.ActionListRun mRun;

@@ -115,7 +115,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 					throw new Win32Exception();
 			}
 			if (!AllowApplicationRestart)
-				ActionUtility.SetProperty(context, ActionHost.SuppressRestartPropertyName, bool.TrueString);
+				UpdateEngine.FromContext(context).SuppressRestart = true;
 		}
 	}
 

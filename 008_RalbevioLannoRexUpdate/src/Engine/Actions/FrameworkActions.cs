@@ -15,8 +15,6 @@ namespace Ralbevio.LannoRex.Update.Engine.Frameworks
 	/// </summary>
 	public abstract class InstallFrameworkAction : UpdateAction
 	{
-		private bool mRestartRequested;
-
 		public InstallerSourceType InstallerSourceType { get; set; }
 
 		public bool PromptToRestart { get; set; }
@@ -80,23 +78,12 @@ namespace Ralbevio.LannoRex.Update.Engine.Frameworks
 			}
 			if (StoreRestartNeededInSharedProperty)
 				ActionUtility.SetProperty(context, RestartNeededSharedPropertyName, restart.ToString());
-			if (restart && PromptToRestart)
-				mRestartRequested = ActionHost.AskYesNo(context.ExpandSharedProperties(RestartPrompt));
+			if (restart && PromptToRestart && ActionUtility.AskYesNo(context, context.ExpandSharedProperties(RestartPrompt)))
+				ActionUtility.RestartWindowsAfterUpdate(context, "/r /t 30");
 		}
 
 		public override void RollbackExecute(UpdateContext context)
 		{
-			mRestartRequested = false;
-		}
-
-		/// <summary>
-		/// Restarts Windows once the update is done, when the user asked for it.
-		/// </summary>
-		public override void Cleanup(UpdateContext context)
-		{
-			if (mRestartRequested)
-				ActionUtility.Run(context, ActionUtility.SystemFile("shutdown.exe"), "/r /t 30");
-			mRestartRequested = false;
 		}
 
 		protected string GetUISwitch(string passive, string quiet)

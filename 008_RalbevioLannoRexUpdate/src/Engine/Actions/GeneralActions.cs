@@ -104,24 +104,22 @@ namespace Ralbevio.LannoRex.Update.Engine
 	{
 		public override void Execute(UpdateContext context)
 		{
-			ActionUtility.SetProperty(context, ActionHost.SuppressRestartPropertyName, bool.TrueString);
+			UpdateEngine.FromContext(context).SuppressRestart = true;
 		}
 
 		public override void RollbackExecute(UpdateContext context)
 		{
-			context.SharedProperties.Remove(ActionHost.SuppressRestartPropertyName);
+			UpdateEngine.FromContext(context).SuppressRestart = false;
 		}
 	}
 
 	/// <summary>
-	/// Restarts Windows shortly after the update (asking the user first when PromptUser is set);
-	/// rollback cancels the restart.
+	/// Has the engine restart Windows once the update has succeeded (asking the user first when
+	/// PromptUser is set); a failed update restarts nothing.
 	/// </summary>
 	[ActionBuilder(DesignTypes.Prefix + "RestartWindowsActionBuilder"), ActionPaletteItem(DesignTypes.Prefix + "RestartWindowsActionPaletteItem")]
 	public class RestartWindowsAction : UpdateAction
 	{
-		private bool mScheduled;
-
 		public bool AbortIfFailed { get; set; }
 
 		public string Message { get; set; }
@@ -131,19 +129,15 @@ namespace Ralbevio.LannoRex.Update.Engine
 		public override void Execute(UpdateContext context)
 		{
 			string message = context.ExpandSharedProperties(Message);
-			if (PromptUser && !ActionHost.AskYesNo(message))
+			if (PromptUser && !ActionUtility.AskYesNo(context, message))
 				return;
-			string arguments = "/r /t 30" + (string.IsNullOrEmpty(message) ? string.Empty : " /c \"" + message.Replace("\"", "'") + "\"");
-			mScheduled = ActionUtility.Run(context, ActionUtility.SystemFile("shutdown.exe"), arguments) == 0;
-			if (!mScheduled && AbortIfFailed)
+			if (AbortIfFailed && !File.Exists(ActionUtility.SystemFile("shutdown.exe")))
 				throw new InvalidOperationException("Windows could not be restarted.");
+			ActionUtility.RestartWindowsAfterUpdate(context, "/r /t 30" + (string.IsNullOrEmpty(message) ? string.Empty : " /c \"" + message.Replace("\"", "'") + "\""));
 		}
 
 		public override void RollbackExecute(UpdateContext context)
 		{
-			if (mScheduled)
-				ActionUtility.Run(context, ActionUtility.SystemFile("shutdown.exe"), "/a");
-			mScheduled = false;
 		}
 	}
 
@@ -384,7 +378,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 	{
 		public override void Execute(UpdateContext context)
 		{
-			ActionUtility.SetProperty(context, ActionHost.ManagerAppDirectoryPropertyName, context.ApplicationDirectory);
+			ActionUtility.SetProperty(context, "LannoRexManagerAppDirectory", context.ApplicationDirectory);
 		}
 
 		public override void RollbackExecute(UpdateContext context)
@@ -409,7 +403,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 				if ((version == null) || (fileVersion > version))
 					version = fileVersion;
 			}
-			ActionUtility.SetProperty(context, ActionHost.ManagerVersionPropertyName, (version == null) ? string.Empty : version.ToString());
+			ActionUtility.SetProperty(context, "LannoRexManagerVersion", (version == null) ? string.Empty : version.ToString());
 		}
 
 		public override void RollbackExecute(UpdateContext context)
