@@ -225,7 +225,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
             // In automatic mode the version comes from the source file, so the text box value is
             // not written back.
-            if(mVersionMode == PublishVersionMode.Manual)
+            if(mVersionMode == PublishVersionMode.Direct)
             {
                mProject.PublishVersion = mUpdateVersion;
             }
@@ -392,7 +392,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             txtVersion.Text = mUpdateVersion.ToString();
          }
 
-         if(mVersionMode == PublishVersionMode.Manual)
+         if(mVersionMode == PublishVersionMode.Direct)
          {
             txtVersion.ReadOnly = false;
             pnlAutoVersion.Visible = false;
@@ -723,7 +723,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
          if(rdoLastVersion.Checked)
          {
-            mTargetMode = UpdateTargetMode.CurrentVersion;
+            mTargetMode = UpdateTargetMode.LatestRelease;
             showVersionsToUpdate();
          }
       }

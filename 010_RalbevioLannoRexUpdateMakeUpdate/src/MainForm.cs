@@ -517,11 +517,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                     // Both action-list update types share one pane. MSI uses its own pane, and
                     // every other type goes to the custom updater pane.
-                    if (mUpdateProject.UpdateType == UpdateType.ActionList || mUpdateProject.UpdateType == UpdateType.ActionListWithLogo)
+                    if (mUpdateProject.UpdateType == UpdateType.KJUpdate || mUpdateProject.UpdateType == UpdateType.LannoRexManager)
                     {
                         return actionListProjectPane;
                     }
-                    else if (mUpdateProject.UpdateType == UpdateType.MicrosoftInstaller)
+                    else if (mUpdateProject.UpdateType == UpdateType.WindowsInstaller)
                     {
                         return msiProjectPane;
                     }

@@ -106,9 +106,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             else
             {
                 retryBuiltUpdate = null;
-                // A version is given up front only in SpecificVersion mode. Otherwise this stays
+                // A version is given up front only in Direct mode. Otherwise this stays
                 // null and SetUpdateVersionTask, added in hookProject, supplies it.
-                setUpdateVersion = (mProject.PublishVersionMode == PublishVersionMode.SpecificVersion)
+                setUpdateVersion = (mProject.PublishVersionMode == PublishVersionMode.Direct)
                     ? mProject.PublishVersion
                     : null;
             }
@@ -179,13 +179,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                     }
                     else
                     {
-                        // Auto is used when no elevation mode has been stored.
-                        ForceElevationMode fem = SharedData.ContainsKey("ForceElevationMode") ? (ForceElevationMode)SharedData["ForceElevationMode"] : ForceElevationMode.Auto;
+                        // Default is used when no elevation mode has been stored.
+                        ForceElevationMode fem = SharedData.ContainsKey("ForceElevationMode") ? (ForceElevationMode)SharedData["ForceElevationMode"] : ForceElevationMode.Default;
 
                         if (!string.IsNullOrEmpty(project.PreBuildScript))
                             mTaskList.Add(new RunPreBuildScriptTask());
 
-                        if (project.PublishVersionMode != PublishVersionMode.SpecificVersion)
+                        if (project.PublishVersionMode != PublishVersionMode.Direct)
                             mTaskList.Add(new SetUpdateVersionTask());
 
                         // Only active locations are passed, so the last published version is
@@ -558,7 +558,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                     // Tasks run in list order, so after the first pending one, every later task is
                     // pending too and has no log yet.
-                    if (task.State == BackgroundTaskState.Pending)
+                    if (task.State == BackgroundTaskState.NotStarted)
                         break;
 
                     builder.AppendLine(task.Name);
@@ -580,11 +580,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                     task.Error.Message));
                     }
 
-                    // A Canceled or Error state with no Error object still gets a line, so the
+                    // A Canceled or Failed state with no Error object still gets a line, so the
                     // stored log shows why the task stopped.
                     if (task.State == BackgroundTaskState.Canceled)
                         builder.AppendLine(Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties.Resources.OperationCanceledByUser);
-                    else if (task.State == BackgroundTaskState.Error && task.Error == null)
+                    else if (task.State == BackgroundTaskState.Failed && task.Error == null)
                         builder.AppendLine(Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties.Resources.Log_Error);
                 }
                 SharedData["Log"] = builder.ToString();

@@ -300,9 +300,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             {
                 mSelectedPublishLocation.ServerACLManager.Mode = serverACLSelector1.VersionAccessMode;
                 mSelectedPublishLocation.ServerACLManager.Lists.Clear();
-                // For any mode other than UseACLs the stored list stays empty. Only lists the user
+                // For any mode other than VersionSetting the stored list stays empty. Only lists the user
                 // ticked are kept.
-                if ((serverACLSelector1.VersionAccessMode == AccessMode.UseACLs) && (serverACLSelector1.ServerLists != null))
+                if ((serverACLSelector1.VersionAccessMode == AccessMode.VersionSetting) && (serverACLSelector1.ServerLists != null))
                 {
                     foreach (ServerAccessList list in serverACLSelector1.ServerLists)
                     {
@@ -453,7 +453,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             // 
             resources.ApplyResources(this.serverACLSelector1, "serverACLSelector1");
             this.serverACLSelector1.Name = "serverACLSelector1";
-            this.serverACLSelector1.VersionAccessMode = AccessMode.AllowAll;
+            this.serverACLSelector1.VersionAccessMode = AccessMode.Unrestricted;
             // 
             // tvPublishLocations
             // 

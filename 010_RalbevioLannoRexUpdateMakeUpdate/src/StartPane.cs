@@ -246,13 +246,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 				// This check is separate from the chain below. An unconfirmed result only shows
 				// this message, and the panels stay as they were.
-				if (result == ServerLoginResult.Unconfirmed)
+				if (result == ServerLoginResult.UnConfirmed)
 				{
 					ErrorInfoDialog.ShowMessage(this.ParentForm, "Unconfirmed Account",
 						"Your email must be confirmed. An email has just been sent. Please check your inbox and click the link provided.",
 						MessageBoxIcon.Information, MessageBoxButtons.OK);
 				}
-				if (result == ServerLoginResult.RequiresVerification)
+				if (result == ServerLoginResult.VerificationRequired)
 				{
 					var sendCodeResult = await ServerLoginManager.BuilderServer.RequestVerificationCode();
 					// The code panel replaces the login panel only when the request returns 1. Any
@@ -277,11 +277,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 						pnlLogin.Visible = false;
 					}
 				}
-                else if (result == ServerLoginResult.InvalidCredientials)
+                else if (result == ServerLoginResult.Unauthorized)
                 {
                     ErrorInfoDialog.ShowMessage(this.ParentForm, "Invalid Credentials", "You username or password does not match.", MessageBoxIcon.Error, MessageBoxButtons.OK);
                 }
-                else if (result == ServerLoginResult.Error)
+                else if (result == ServerLoginResult.UnknownError)
                 {
                     ErrorInfoDialog.ShowMessage(this.ParentForm, "Server Error", "An error occurred while logging in.", MessageBoxIcon.Error, MessageBoxButtons.OK);
                 }
@@ -436,7 +436,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                 project.ResetKeyPair();
                                 project.ApplicationId = selectedItem.ApplicationId;
                                 project.ApplicationName = selectedItem.Name;
-                                project.UpdateType = UpdateType.ActionUpdate;
+                                project.UpdateType = UpdateType.KJUpdate;
 
                                 managerSettings =
                                     await ServerLoginManager.BuilderServer.GetManagerSettings(
@@ -538,8 +538,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                         }
                                         // Only action-list and action-list-suite projects can be
                                         // attached to a cloud application.
-                                        if (project.UpdateType != UpdateType.ActionUpdate && 
-                                            project.UpdateType != UpdateType.ActionUpdateSuite)
+                                        if (project.UpdateType != UpdateType.KJUpdate && 
+                                            project.UpdateType != UpdateType.LannoRexManager)
                                         {
                                             throw new InvalidOperationException("Project not an Action List");
                                         }

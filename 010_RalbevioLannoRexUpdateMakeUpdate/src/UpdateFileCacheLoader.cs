@@ -69,7 +69,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         /// </summary>
         public void Dispose()
         {
-            if (mTask.State == BackgroundTaskState.Finished)
+            if (mTask.State == BackgroundTaskState.Complete)
                 mFinishedCallback(mProperties);
         }
     }

@@ -18,3 +18,5 @@ using Ralbevio.LannoRex.Update.Engine;
 [assembly: CLSCompliant(false)]
 [assembly: ComVisible(false)]
 [assembly: AssemblyVersion(AssemblyInfo.Version)]
+[assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.MakeUpdate.UI")]
+[assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.Tests")]

@@ -1752,8 +1752,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         String serverRemotePath;
 
-        // Root is joined directly with "api/publishing/post", with no separator added here.
-        serverRemotePath = String.Format ("{0}api/publishing/post", server.Root);
+        serverRemotePath = String.Format ("{0}/api/publishing/post", server.Root.TrimEnd ('/'));
 
         Dictionary<String, String> valuesToBeSent = new Dictionary<string, string> ();
         // The same application id is sent both as a form field and as a header.
@@ -1995,9 +1994,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         if (server == null)
           throw new InvalidOperationException ("NoServerPresent");
 
-        // Root is joined directly with "api/publishing/delete". The file is named by header rather
-        // than in the URL.
-        HttpWebRequest request = createRequest (String.Format ("{0}api/publishing/delete", server.Root), null, null, proxy);
+        // The file is named by header rather than in the URL.
+        HttpWebRequest request = createRequest (String.Format ("{0}/api/publishing/delete", server.Root.TrimEnd ('/')), null, null, proxy);
         request.Headers.Add ("ApplicationId", applicationId.ToString ());
         request.Headers.Add ("SubPath", server.SubPath);
         request.Headers.Add ("FileName", source);

@@ -215,7 +215,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     }
 
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(
-                     new Uri(string.Format("{0}api/publishing/RetrieveApplicationAccessLists", lannoRexServer.Root)));
+                     new Uri(string.Format("{0}/api/publishing/RetrieveApplicationAccessLists", lannoRexServer.Root.TrimEnd('/'))));
                     // Application and sub-path travel as request headers rather than in the URL.
                     request.Headers.Add("ApplicationId", fileInfo.ApplicationId.ToString());
                     request.Headers.Add("SubPath", lannoRexServer.SubPath);
@@ -250,8 +250,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			finally
 			{
-				// mIsChecking is never reset in the shown code, so after one fetch every further
-				// BeginDownload throws.
+				lock (this.mStateLock)
+				{
+					this.mIsChecking = false;
+				}
 				if (!canceled)
 				{
 					lock (this.mStateLock)

@@ -31,11 +31,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         }
 
 		/// <summary>
-		/// The path is ignored; every caller gets the single BuilderServer.
+		/// The server detected for this path by IsLannoRexServer, else the BuilderServer when the
+		/// path lies under its root, else null.
 		/// </summary>
 		public static LannoRexServer GetLannoRexServer(string path)
 		{
-            return ServerLoginManager.BuilderServer;
+            string key = path.EndsWith("/") ? path : path + "/";
+            LannoRexServer server;
+            if (Servers.TryGetValue(key, out server))
+                return server;
+            server = ServerLoginManager.BuilderServer;
+            return server != null && key.StartsWith(server.Root, StringComparison.OrdinalIgnoreCase) ? server : null;
         }
 
         public static LannoRexServer BuilderServer

@@ -130,7 +130,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				case SetSharedPropertyValueType.UpdateVersion:
 					// A concrete version is shown only when the project revises it automatically;
 					// in any other mode the version is not fixed until build time.
-					if (mProject != null && mProject.PublishVersionMode == PublishVersionMode.AutomaticallyRevision)
+					if (mProject != null && mProject.PublishVersionMode == PublishVersionMode.Direct)
 						DisplayText = String.Format(
 							CultureInfo.CurrentCulture,
 							Properties.Resources.SetSharedPropertyActionBuilder_UpdateVersionDisplayText,

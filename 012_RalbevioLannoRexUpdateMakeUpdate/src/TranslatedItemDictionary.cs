@@ -219,6 +219,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			throw new NotSupportedException();
 		}
 
+		bool ICollection<KeyValuePair<string, T>>.Contains(KeyValuePair<string, T> item)
+		{
+			T value;
+			return TryGetValue(item.Key, out value) && EqualityComparer<T>.Default.Equals(value, item.Value);
+		}
+
 		public void CopyTo(KeyValuePair<string, T>[] array, int arrayIndex)
 		{
 			int i = arrayIndex;

@@ -324,7 +324,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 }
                 else
                 {
-                    forceMode = ForceElevationMode.ClientSetting;
+                    forceMode = ForceElevationMode.Default;
                 }
 
                 string signature = getAttributeText(node, "signature");
@@ -353,8 +353,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 else
                 {
                     // accessMode is written only when ACL info is included, so files saved without
-                    // it load as Application.
-                    accessMode = AccessMode.Application;
+                    // it load as AppSetting.
+                    accessMode = AccessMode.AppSetting;
                 }
 
                 var targetVersions = new List<TargetVersion>(getTargetsFromNode(node));

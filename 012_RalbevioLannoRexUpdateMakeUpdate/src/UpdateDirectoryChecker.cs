@@ -478,9 +478,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					if (fileState == RemoteFileState.NotFound)
 						state2 = PublishedUpdateState.Missing;
 					else if (fileState == RemoteFileState.Found || mDirectory.Updates[i].FileSize == 0) // empty files can't be validated against their size
-						state2 = PublishedUpdateState.PresentAndLikelyValid;
+						state2 = PublishedUpdateState.Good;
 					else
-						state2 = PublishedUpdateState.PresentAndInvalid;
+						state2 = PublishedUpdateState.Invalid;
 				}
 				catch (Exception ex)
 				{
@@ -501,7 +501,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 						lock (mStateLock)
 						{
 							if (error != null)
-								mUpdateStatesInner[i] = PublishedUpdateState.UnknownWithError;
+								mUpdateStatesInner[i] = PublishedUpdateState.Error;
 							else
 								mUpdateStatesInner[i] = state2;
 							// One event is raised per update, but each is queued separately on the
@@ -515,6 +515,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				
 				if (isCanceled)
 					break;
+			}
+			
+			lock (mStateLock)
+			{
+				mIsChecking = false;
 			}
 		}
 		

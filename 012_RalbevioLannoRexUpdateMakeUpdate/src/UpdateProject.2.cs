@@ -31,7 +31,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       UpdateProject project = (UpdateProject)target;
 
-      if (project.mUpdateType != UpdateType.WindowsApp)
+      if (project.mUpdateType != UpdateType.KJUpdate)
       {
         if (!File.Exists(project.mCustomUpdaterFileName))
         {
@@ -124,7 +124,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       UpdateProject project = (UpdateProject)target;
 
-      if (project.mUpdateType != UpdateType.WindowsApp)
+      if (project.mUpdateType != UpdateType.KJUpdate)
       {
         // The extra file names are validated again here so their broken rules are current, then
         // each one is added as a line of this rule's description.
@@ -230,7 +230,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     /// If no file is set, the owner is asked to save through OnSaveRequested. If the project still
     /// has no file afterwards, this throws.
     /// </summary>
-    private void ensureSaved()
+    internal void EnsureSaved()
     {
       // If the app is still open when the file is closed in the other UI, it can
       // trigger this.
@@ -584,10 +584,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             bool useZipEncryption;
             string[] exceptions;
-            // For WindowsApp and LannoRexManager packages the zip is never encrypted. The listed
+            // For KJUpdate and LannoRexManager packages the zip is never encrypted. The listed
             // engine files and Update.xml are passed to CompressFolder separately as exceptions.
             // Other types are encrypted unless uncompressed files are allowed.
-            if (this.UpdateType == UpdateType.WindowsApp || this.UpdateType == UpdateType.LannoRexManager)
+            if (this.UpdateType == UpdateType.KJUpdate || this.UpdateType == UpdateType.LannoRexManager)
             {
               useZipEncryption = false;
               exceptions = new string[] { "Update.xml",

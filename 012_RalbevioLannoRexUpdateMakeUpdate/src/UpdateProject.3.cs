@@ -894,12 +894,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				File.Copy(assemblyPath, newAssemblyPath, true);
 
 				string basePath = Path.GetDirectoryName(assemblyPath);
+				// Each culture and its parents are copied once, also when languages share a parent.
+				HashSet<CultureInfo> copiedCultures = new HashSet<CultureInfo>();
 				foreach (CultureInfo culture in mExtraLanguages)
 				{
 					CultureInfo cultureToCopy = culture;
-					while (cultureToCopy != CultureInfo.InvariantCulture)
+					while (cultureToCopy != CultureInfo.InvariantCulture && copiedCultures.Add(cultureToCopy))
 					{
-						copyAssemblyResources(assemblyName, culture, basePath, buildPath);
+						copyAssemblyResources(assemblyName, cultureToCopy, basePath, buildPath);
 
 						cultureToCopy = cultureToCopy.Parent;
 					}

@@ -119,8 +119,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         }
                         else
                         {
-                            // Files without TargetMode load as Specify.
-                            project.mTargetMode = UpdateTargetMode.Specify;
+                            // Files without TargetMode load as PreviousPublishVersions.
+                            project.mTargetMode = UpdateTargetMode.PreviousPublishVersions;
                         }
                         bool legacy = false;
                         // A per-user base path stored for this application id takes precedence
@@ -138,9 +138,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         {
                             project.mUpdateType = (UpdateType)Enum.Parse(typeof(UpdateType), publishModeText);
                             // The custom updater settings are read only for update types other
-                            // than DynamicUI. The logo, title and framework settings are read only
-                            // for DynamicUI.
-                            if (project.mUpdateType != UpdateType.DynamicUI)
+                            // than KJUpdate. The logo, title and framework settings are read only
+                            // for KJUpdate.
+                            if (project.mUpdateType != UpdateType.KJUpdate)
                             {
                                 publishModeText = reader.GetAttribute("CustomUpdaterFileName");
                                 string publishModeText2 = reader.GetAttribute("AllowUncompressedFiles");
@@ -160,7 +160,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                                 }
                             }
                         }
-                        if (project.mUpdateType == UpdateType.DynamicUI)
+                        if (project.mUpdateType == UpdateType.KJUpdate)
                         {
                             publishModeText = reader.GetAttribute("UpdateLogoImage");
                             if (!string.IsNullOrEmpty(publishModeText))
@@ -992,6 +992,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                                 }
                                 project.mPublishLocations.Add(publishLocation);
                             }
+                            if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "PublishLocations")
+                                reader.Read();
+                            while ((!reader.IsStartElement() || reader.Depth != propDepth) && reader.Read()) { /*skip*/}
                         }
                         // Saved director files are cleared first, so only entries from this file
                         // remain.

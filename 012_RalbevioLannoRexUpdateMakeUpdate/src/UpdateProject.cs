@@ -245,7 +245,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				mUpdateType = value;
 
 				// CustomUpdaterFileName is reported as well because its getter depends on the
-				// update type and returns empty for Standard.
+				// update type and returns empty for KJUpdate.
 				PropertyHasChanged("UpdateType");
 				PropertyHasChanged("CustomUpdaterFileName");
 
@@ -260,14 +260,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		}
 
 		/// <summary>
-		/// Gets and sets the file name of the custom update program (from the publish location) if <see cref="UpdateType"/> is not set to <see cref="UpdateType.Standard"/>.
+		/// Gets and sets the file name of the custom update program (from the publish location) if <see cref="UpdateType"/> is not set to <see cref="UpdateType.KJUpdate"/>.
 		/// </summary>
 		[ResourceDisplayName("UpdateProject_CustomUpdaterFileName")]
 		public string CustomUpdaterFileName
 		{
 			get
 			{
-				if (mUpdateType == UpdateType.Standard) return string.Empty;
+				if (mUpdateType == UpdateType.KJUpdate) return string.Empty;
 				return mCustomUpdaterFileName;
 			}
 			set
@@ -332,14 +332,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		}
 
 		/// <summary>
-		/// Gets and sets the command-line arguments of the custom update program (from the publish location) if <see cref="UpdateType"/> is not set to <see cref="UpdateType.Standard"/>.
+		/// Gets and sets the command-line arguments of the custom update program (from the publish location) if <see cref="UpdateType"/> is not set to <see cref="UpdateType.KJUpdate"/>.
 		/// </summary>
 		[ResourceDisplayName("UpdateProject_CustomUpdaterFileName")]
 		public string CustomUpdaterArguments
 		{
 			get
 			{
-				if (mUpdateType == UpdateType.Standard) return string.Empty;
+				if (mUpdateType == UpdateType.KJUpdate) return string.Empty;
 				return mCustomUpdaterArguments;
 			}
 			set
@@ -1263,7 +1263,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				// A raised change for PublishVersion makes bound editors refresh the linked
 				// version and its error state.
-				if (mPublishVersionMode != PublishVersionMode.ManualVersion)
+				if (mPublishVersionMode != PublishVersionMode.Direct)
 					OnPropertyChanged("PublishVersion");
 
 				return IsValid;

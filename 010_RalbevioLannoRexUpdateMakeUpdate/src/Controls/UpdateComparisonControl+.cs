@@ -201,21 +201,21 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 			}
 
 			#region Set up labels for elevation settings
-			if (mUpdate.ForceElevationMode == ForceElevationMode.ForceSimple)
+			if (mUpdate.ForceElevationMode == ForceElevationMode.NoElevation)
 			{
 				lblElevationClientSetting.Visible = false;
 				lblElevationSimple.Visible = true;
 				lblElevationUac.Visible = false;
 				lblElevationService.Visible = false;
 			}
-			else if (mUpdate.ForceElevationMode == ForceElevationMode.ForceUac)
+			else if (mUpdate.ForceElevationMode == ForceElevationMode.Uac)
 			{
 				lblElevationClientSetting.Visible = false;
 				lblElevationSimple.Visible = false;
 				lblElevationUac.Visible = true;
 				lblElevationService.Visible = false;
 			}
-			else if (mUpdate.ForceElevationMode == ForceElevationMode.ForceService)
+			else if (mUpdate.ForceElevationMode == ForceElevationMode.Service)
 			{
 				lblElevationClientSetting.Visible = false;
 				lblElevationSimple.Visible = false;

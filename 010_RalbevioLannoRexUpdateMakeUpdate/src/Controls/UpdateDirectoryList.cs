@@ -304,7 +304,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 
 		public bool GetIsUpdateNative(int index)
 		{
-			// note: this is not the same as GetOriginalUpdateStateAt(index) != PublishedUpdateState.Native
+			// note: this is not the same as GetOriginalUpdateStateAt(index) != PublishedUpdateState.Good
 			return !((UpdateInfo)Items[index]).IsForeign;
 		}
 
@@ -1210,7 +1210,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 				}
 				return Resources.UpdateListToolTip_Status_Error;
 			}
-			if (state == PublishedUpdateState.Native)
+			if (state == PublishedUpdateState.Good)
 			{
 				return Resources.UpdateListToolTip_Status_PresentValid;
 			}
@@ -1521,7 +1521,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 		{
 			if (!info.IsNativeOrReplaced)
 			{
-				if (info.State == PublishedUpdateState.Native)
+				if (info.State == PublishedUpdateState.Good)
 				{
 					updateImage = ValidImage;
 					updateImageAlpha = ForeignAlpha;
@@ -1549,7 +1549,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 			}
 			else
 			{
-				if (info.State == PublishedUpdateState.Native)
+				if (info.State == PublishedUpdateState.Good)
 				{
 					updateImage = ValidImage;
 					updateImageAlpha = 0xFF;

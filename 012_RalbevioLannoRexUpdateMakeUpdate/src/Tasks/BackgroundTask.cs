@@ -262,7 +262,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks {
                 }
 
                 if (completed) {
-                    this.setState(BackgroundTaskState.Completed);
+                    this.setState(BackgroundTaskState.Complete);
                 }
                 else {
                     this.setState(BackgroundTaskState.Canceled);
@@ -386,7 +386,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks {
                 }
 
                 if (completed) {
-                    task.setState(BackgroundTaskState.Completed);
+                    task.setState(BackgroundTaskState.Complete);
                 }
                 else {
                     task.setState(BackgroundTaskState.Canceled);

@@ -1,0 +1,45 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Ralbevio.LannoRex.Update.MakeUpdate
+{
+	/// <summary>
+	/// Windows calls used by <see cref="PatchHelper"/>: the Windows SDK's mspatchc.dll, loaded from
+	/// its full path with LoadLibrary before the first call.
+	/// </summary>
+	internal static class NativeMethods
+	{
+		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+		internal struct PATCH_OLD_FILE_INFO
+		{
+			public uint SizeOfThisStruct;
+			public string OldFileName;
+			public uint IgnoreRangeCount;
+			public IntPtr IgnoreRangeArray;
+			public uint RetainRangeCount;
+			public IntPtr RetainRangeArray;
+		}
+
+		[Flags]
+		internal enum PatchOptions : uint
+		{
+			UseLzxA = 0x00010000,
+			UseLzxB = 0x00020000,
+			UseLzxLarge = 0x00040000,
+			FailIfSameFile = 0x01000000,
+			FailIfBigger = 0x02000000,
+		}
+
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		internal delegate bool ProgressCallBack(IntPtr context, uint currentPosition, uint maximumPosition);
+
+		[DllImport("mspatchc.dll", EntryPoint = "CreatePatchFileExW", CharSet = CharSet.Unicode, SetLastError = true)]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		internal static extern bool CreatePatchFileEx(uint oldFileCount, PATCH_OLD_FILE_INFO[] oldFileInfoArray,
+			string newFileName, string patchFileName, PatchOptions optionFlags, IntPtr optionData,
+			ProgressCallBack progressCallback, IntPtr callbackContext);
+
+		[DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+		internal static extern IntPtr LoadLibrary(string fileName);
+	}
+}
