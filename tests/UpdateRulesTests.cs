@@ -29,7 +29,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        [Fact(Skip = "The rules' texts come from 012's Resources, whose .resx is written on another branch.")]
+        [Fact]
         public void RequiredAndMaximumLengthAreReportedOnTheProperty()
         {
             var settings = new Settings();
