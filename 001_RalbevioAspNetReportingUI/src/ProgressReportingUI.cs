@@ -66,6 +66,9 @@ namespace Ralbevio.AspNet.ReportingUI
         /// </summary>
         public void Close()
         {
+            // The engine ends its process once the UI has closed, so the reports still queued
+            // (the finish report above all) are sent first.
+            TaskQueue.WaitUntilIdle(TimeSpan.FromSeconds(10));
             if (Closed != null)
             {
                 Closed(this, EventArgs.Empty);

@@ -76,7 +76,24 @@ namespace Ralbevio.AspNet.ReportingUI
                     td.BeginInvoke(new AsyncCallback(TaskCallback), td);
                 }
                 else
+                {
                     busy = false;
+                    System.Threading.Monitor.PulseAll(lockObject);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Waits until every queued task has run, or the timeout has passed.
+        /// </summary>
+        internal static void WaitUntilIdle(TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+            lock (lockObject)
+            {
+                TimeSpan left;
+                while (busy && (left = end - DateTime.UtcNow) > TimeSpan.Zero)
+                    System.Threading.Monitor.Wait(lockObject, left);
             }
         }
 

@@ -69,6 +69,16 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         private static volatile AutoResetEvent mEmptyUIResetEvent;
         private static object mShutdownLock = new object();
 
+        /// <summary>
+        /// The other process's controllers. Mono runs a method called straight on "new" of a
+        /// client-activated type in this process, so the proxies are made here.
+        /// </summary>
+        private static class Remote
+        {
+            internal static UIController UI { get { return new UIController(); } }
+            internal static ProcessController Process { get { return new ProcessController(); } }
+        }
+
         [STAThread]
         private static int Main(string[] args)
         {
@@ -132,7 +142,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                                 shutdownUICommunications();
                             }
 
-                            new ProcessController().SignalFormClosed();
+                            Remote.Process.SignalFormClosed();
                         }
                         else
                         {
@@ -154,7 +164,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                             
                             removeUIEventHandlers();
                             // Notify.
-                            new ProcessController().SignalFormClosed();
+                            Remote.Process.SignalFormClosed();
                         }
                     }
                     else if (mOperatingState == OperatingState.Uac)
@@ -684,7 +694,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 try
                 {
-                    new UIController().ReportUpdateProgress(e.ProgressValue, e.MaximumValue,
+                    Remote.UI.ReportUpdateProgress(e.ProgressValue, e.MaximumValue,
                         e.ProgressDescription, e.PauseState, e.UpdateState);
                 }
                 catch (System.Runtime.Remoting.RemotingException)
@@ -724,7 +734,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 try
                 {
                     mReceivedYesNoResponse = false;
-                    new UIController().RequestYesNo(new UpdateYesNoRequestEventArgs(
+                    Remote.UI.RequestYesNo(new UpdateYesNoRequestEventArgs(
                         e.Message, e.Response));
                 }
                 catch (System.Runtime.Remoting.RemotingException)
@@ -837,7 +847,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 if (mOperatingState == OperatingState.ProcessOnly)
                 {
-                    new UIController().ReportExtractionStarted();
+                    Remote.UI.ReportExtractionStarted();
                 }
                 else
                 {
@@ -932,7 +942,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                             try
                             {
                                 UpdateContext.InitializeAcknowledgement();
-                                new UIController().ReportExtractionCompleted(true);
+                                Remote.UI.ReportExtractionCompleted(true);
                             }
                             catch (System.Runtime.Remoting.RemotingException)
                             {
@@ -946,7 +956,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                     }
                     else
                     {
-                        new UIController().ReportExtractionCompleted(false);
+                        Remote.UI.ReportExtractionCompleted(false);
                     }
                 }
                 else
@@ -1061,7 +1071,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 if (mOperatingState == OperatingState.ProcessOnly)
                 {
                     enableClose();
-                    UIController uic = new UIController();
+                    UIController uic = Remote.UI;
                     mFormClosed = false;
 
                     // Allow the other process to react.
@@ -2095,7 +2105,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 {
                     try
                     {
-                        new ProcessController().SetUIReady(uiProcessId);
+                        Remote.Process.SetUIReady(uiProcessId);
                         isService = true;
                     }
                     catch (System.Runtime.Remoting.RemotingException)
@@ -2115,7 +2125,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 // hasn't been any indication of failure on any spelled-out channel.
                 try
                 {
-                    new ProcessController().SetUIReady(uiProcessId);
+                    Remote.Process.SetUIReady(uiProcessId);
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -2123,7 +2133,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                     Thread.Sleep(1000);
                     try
                     {
-                        new ProcessController().SetUIReady(uiProcessId);
+                        Remote.Process.SetUIReady(uiProcessId);
                     }
                     catch (System.Runtime.Remoting.RemotingException ex)
                     {
@@ -2154,7 +2164,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 {
                     try
                     {
-                        new UIController().SetProcessReady();
+                        Remote.UI.SetProcessReady();
                         isService = true;
                     }
                     catch (System.Runtime.Remoting.RemotingException)
@@ -2174,7 +2184,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 // hasn't been any indication of failure on any spelled-out channel.
                 try
                 {
-                    new UIController().SetProcessReady();
+                    Remote.UI.SetProcessReady();
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -2182,7 +2192,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                     Thread.Sleep(1000);
                     try
                     {
-                        new UIController().SetProcessReady();
+                        Remote.UI.SetProcessReady();
                     }
                     catch (System.Runtime.Remoting.RemotingException ex)
                     {
@@ -2272,7 +2282,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                             try
                             {
                                 UpdateContext.InitializeAcknowledgement();
-                                new UIController().ReportUpdateCompleted(false, false, ex);
+                                Remote.UI.ReportUpdateCompleted(false, false, ex);
                             }
                             catch (System.Runtime.Remoting.RemotingException)
                             {
@@ -2618,7 +2628,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                         {
                             try
                             {
-                                new ProcessController().SetUIMonitorReady();
+                                Remote.Process.SetUIMonitorReady();
                             }
                             catch (System.Runtime.Remoting.RemotingException)
                             {
@@ -2645,7 +2655,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                         {
                             try
                             {
-                                new UIController().SetProcessMonitorReady();
+                                Remote.UI.SetProcessMonitorReady();
                             }
                             catch (System.Runtime.Remoting.RemotingException)
                             {
@@ -2740,11 +2750,11 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 if (mOperatingState == OperatingState.UIOnly)
                 {
-                    new ProcessController().Ping();
+                    Remote.Process.Ping();
                 }
                 else
                 {
-                    new UIController().Ping();
+                    Remote.UI.Ping();
                 }
             }
 
@@ -2758,11 +2768,11 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 {
                     if (mOperatingState == OperatingState.UIOnly)
                     {
-                        new ProcessController().Pong();
+                        Remote.Process.Pong();
                     }
                     else
                     {
-                        new UIController().Pong();
+                        Remote.UI.Pong();
                     }
                 }
             }
@@ -2874,7 +2884,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             try
             {
                 // Allow the other process to react.
-                new ProcessController().RespondYesNo(e);
+                Remote.Process.RespondYesNo(e);
             }
             catch (System.Runtime.Remoting.RemotingException)
             {
@@ -2889,7 +2899,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             // Allow the other process to react.
             try
             {
-                new ProcessController().Acknowledge();
+                Remote.Process.Acknowledge();
             }
             catch (System.Runtime.Remoting.RemotingException)
             {
@@ -2962,7 +2972,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 // Allow the other process to react.
                 try
                 {
-                    new ProcessController().Acknowledge();
+                    Remote.Process.Acknowledge();
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -3076,7 +3086,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 try
                 {
-                    new ProcessController().Pause();
+                    Remote.Process.Pause();
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -3095,7 +3105,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 try
                 {
-                    new ProcessController().Unpause();
+                    Remote.Process.Unpause();
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -3110,7 +3120,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 try
                 {
-                    new ProcessController().CancelUpdate();
+                    Remote.Process.CancelUpdate();
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
