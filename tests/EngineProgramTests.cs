@@ -29,7 +29,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     }
 
     /// <summary>
-    /// Jobs E1, E2, E4, E5 and E6: the Engine UI (009) and the launcher (002) started as programs under
+    /// Jobs E1 to E6: the Engine UI (009) and the launcher (002) started as programs under
     /// Mono on packages made as the editor makes them.
     /// </summary>
     public class EngineProgramTests
@@ -94,6 +94,21 @@ namespace Ralbevio.LannoRex.Update.Tests
                 File.WriteAllText(properties, string.Format(format, TestPackage.Sha1(package.PackageFile)));
                 Assert.Equal(0, TestPackage.Run(package.EngineExe, arguments));
                 Assert.True(File.Exists(Path.Combine(package.AppFolder, "MyApp-basic.txt")));
+            }
+        }
+
+        [Fact]
+        public void TheWindowAsksTheActionsQuestionAndItsAnswerNoReachesTheAction()
+        {
+            // Yes would schedule shutdown.exe after the update, or (AbortIfFailed, no shutdown.exe here) fail it.
+            var restart = new RestartWindowsAction { PromptUser = true, AbortIfFailed = true, Message = "Restart Windows for the $(Edition) edition?" };
+            using (var package = new TestPackage(new UpdateAction[] { new SetSharedPropertyAction { PropertyName = "Edition", NewValue = "pro" }, restart }, null))
+            {
+                var run = TestPackage.Start(package.EngineExe, Simple(package, "1"));
+                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Restart Windows for the pro edition.$\""));
+                Assert.Equal(0, TestPackage.Run("xdotool", "search --onlyvisible --name \"^No$\" mousemove --window %1 5 5 click 1"));
+                Assert.Equal(0, TestPackage.Wait(run));
+                Assert.Equal("SUCCESS", package.LastUpdateResult());
             }
         }
 
