@@ -1,7 +1,6 @@
-using System;
 using System.Drawing;
-using Ralbevio.LannoRex.Update.Engine.Core;
-using Ralbevio.LannoRex.Update.Engine.Core.Design;
+using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.MakeUpdate;
 using Xunit;
 using Resources = Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources;
 
@@ -25,47 +24,23 @@ namespace Ralbevio.LannoRex.Update.Tests
 		[Fact]
 		public void EmptyRequiredFieldIsReportedAndFixingItClearsTheError()
 		{
-			var builder = new FileNameActionBuilder();
-			builder.Initialize(new FileNameAction(), true);
+			var builder = new CheckFileExistsActionBuilder();
+			builder.Initialize(new CheckFileExistsAction { PropertyName = "Exists" }, true);
 			int validChanges = 0, actionChanges = 0;
 			builder.IsValidChanged += delegate { validChanges++; };
 			builder.ActionChanged += delegate { actionChanges++; };
 
 			builder.ValidateAction();
 			Assert.False(builder.IsValid);
-			Assert.Equal(FileNameActionBuilder.NoFileName, Assert.Single(builder.ValidationErrors).ErrorText);
-			Assert.Equal(1, validChanges);
+			Assert.Equal(Resources.ReadFileVersionActionBuilder_NoFileName, Assert.Single(builder.ValidationErrors).ErrorText);
 
-			((FileNameAction)builder.Action).FileName = "setup.exe";
-			builder.SetActionDirty();
+			builder.Action.FileName = "setup.exe";
+			builder.Invalidate();
 			Assert.True(builder.IsValid);
 			Assert.Empty(builder.ValidationErrors);
 			Assert.Equal(2, validChanges);
 			Assert.Equal(1, actionChanges);
-		}
-
-		public class FileNameAction : UpdateAction
-		{
-			public string FileName { get; set; }
-
-			public override void Execute(UpdateContext context)
-			{
-			}
-
-			public override void RollbackExecute(UpdateContext context)
-			{
-			}
-		}
-
-		private class FileNameActionBuilder : ActionBuilder
-		{
-			public const string NoFileName = "No file name is set.";
-
-			protected override void ValidateActionCore(ValidationErrorCollection errors)
-			{
-				if (string.IsNullOrEmpty(((FileNameAction)Action).FileName))
-					errors.AddError(NoFileName);
-			}
+			Assert.Equal(string.Format(Resources.CheckFileExistsActionBuilder_DefaultDisplayText, "setup.exe", "Exists"), builder.DisplayText);
 		}
 	}
 }

@@ -1729,9 +1729,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 			public object GetService(Type serviceType)
 			{
-				// This manager supplies only the action editor service. Every other service
-				// request gets null.
-				if (serviceType == typeof(Ralbevio.LannoRex.Update.Engine.Core.Design.IWindowsFormsActionEditorService))
+				// This manager supplies the action editor service and the assembly resolver service.
+				// Every other service request gets null.
+				if (serviceType == typeof(Ralbevio.LannoRex.Update.Engine.Core.Design.IWindowsFormsActionEditorService) || serviceType == typeof(IAssemblyResolverService))
 				{
 					return this;
 				}

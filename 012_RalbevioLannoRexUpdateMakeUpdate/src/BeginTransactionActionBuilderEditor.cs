@@ -36,19 +36,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
       // Populate the connection string source combo box
       this.cboConnectionStringSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
-        DataConnectionSource.ConnectionStringSectionInConfigFile, Resources.DataConnectionSource_ConnectionStringConfigSection_CS));
+        DataConnectionSource.ConnectionStringConfigSection, Resources.DataConnectionSource_ConnectionStringConfigSection_CS));
       // The source combo boxes list the config-file options before Direct. Each source has its own
       // resource text, with separate wording for the connection string and the data provider.
       this.cboConnectionStringSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
-        DataConnectionSource.AppSettingsSectionInConfigFile, Resources.DataConnectionSource_AppSettingsConfigSection_CS));
+        DataConnectionSource.AppSettingsConfigSection, Resources.DataConnectionSource_AppSettingsConfigSection_CS));
       this.cboConnectionStringSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
         DataConnectionSource.Direct, Resources.DataConnectionSource_Direct_CS));
 
       // Populate the data provider source combo box
       this.cboDataProviderSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
-        DataConnectionSource.ConnectionStringSectionInConfigFile, Resources.DataConnectionSource_ConnectionStringConfigSection_DP));
+        DataConnectionSource.ConnectionStringConfigSection, Resources.DataConnectionSource_ConnectionStringConfigSection_DP));
       this.cboDataProviderSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
-        DataConnectionSource.AppSettingsSectionInConfigFile, Resources.DataConnectionSource_AppSettingsConfigSection_DP));
+        DataConnectionSource.AppSettingsConfigSection, Resources.DataConnectionSource_AppSettingsConfigSection_DP));
       this.cboDataProviderSource.Items.Add(new SimpleValueTypeListItem<DataConnectionSource>(
         DataConnectionSource.Direct, Resources.DataConnectionSource_Direct_DP));
     }
@@ -335,9 +335,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       // Any source other than the two config-file sections gets the Direct wording, including
       // values added to DataConnectionSource later.
-      if (this.Builder.Action.ConnectionStringSource == DataConnectionSource.ConnectionStringSectionInConfigFile)
+      if (this.Builder.Action.ConnectionStringSource == DataConnectionSource.ConnectionStringConfigSection)
         this.lblConnectionStringValue.Text = Resources.BeginTransactionActionEditor_ConnectionString_SettingKey;
-      else if (this.Builder.Action.ConnectionStringSource == DataConnectionSource.AppSettingsSectionInConfigFile)
+      else if (this.Builder.Action.ConnectionStringSource == DataConnectionSource.AppSettingsConfigSection)
         this.lblConnectionStringValue.Text = Resources.BeginTransactionActionEditor_ConnectionString_AppSettingKey;
       else
         this.lblConnectionStringValue.Text = Resources.BeginTransactionActionEditor_ConnectionString_Direct;
@@ -350,9 +350,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       // As with the connection string label, anything that is not one of the two config-file
       // sections is treated as Direct.
-      if (this.Builder.Action.DataProviderSource == DataConnectionSource.ConnectionStringSectionInConfigFile)
+      if (this.Builder.Action.DataProviderSource == DataConnectionSource.ConnectionStringConfigSection)
         this.lblDataProviderValue.Text = Resources.BeginTransactionActionEditor_DataProvider_SettingKey;
-      else if (this.Builder.Action.DataProviderSource == DataConnectionSource.AppSettingsSectionInConfigFile)
+      else if (this.Builder.Action.DataProviderSource == DataConnectionSource.AppSettingsConfigSection)
         this.lblDataProviderValue.Text = Resources.BeginTransactionActionEditor_DataProvider_AppSettingKey;
       else
         this.lblDataProviderValue.Text = Resources.BeginTransactionActionEditor_DataProvider_Direct;

@@ -312,7 +312,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate{
 		private void resetMargins() {
 
 			// Check if the handle is created
-			if (this.IsHandleCreated) {
+			if (this.IsHandleCreated && Environment.OSVersion.Platform == PlatformID.Win32NT) {
 				int rightMargin;
 				if (this.mButton.Visible)
 					rightMargin = this.mButton.Width;

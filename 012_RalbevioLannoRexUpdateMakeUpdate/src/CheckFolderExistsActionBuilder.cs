@@ -53,7 +53,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
             // Only a folder based on the target directory needs a sub path; other bases name a
             // folder on their own, so an empty sub path is allowed there.
-            if (Action.TargetFolder.Base == FolderBase.TargetDirectory
+            if (Action.TargetFolder.Base == TargetFolderBase.ApplicationFolder
                 && string.IsNullOrEmpty(Action.TargetFolder.SubPath))
             {
                 errors.AddError(Properties.Resources.CheckFolderExists_NoDirectory);

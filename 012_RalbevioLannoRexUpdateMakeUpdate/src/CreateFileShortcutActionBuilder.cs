@@ -111,7 +111,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
       // The application folder with an empty subpath counts as the default and is not logged; any
       // other base, or any subpath, is logged.
-      if ((Action.WorkingDirectory.Base != FileSystemFolder.ApplicationFolder) || !string.IsNullOrEmpty(Action.WorkingDirectory.SubPath))
+      if ((Action.WorkingDirectory.Base != TargetFolderBase.ApplicationFolder) || !string.IsNullOrEmpty(Action.WorkingDirectory.SubPath))
         LogHelper.WriteLine(context, Properties.Resources.CreateFileShortcutActionBuilder_Log_WorkingDirectoryFormat, LogHelper.GetFileDisplayName(Action.WorkingDirectory));
 
       // Only a window state other than Normal is logged; the resource key is built from the enum
@@ -125,7 +125,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
       // The icon source and index are only logged when the source differs from the default, the
       // application folder with no subpath.
-      if ((Action.IconSource.Base != FileSystemFolder.ApplicationFolder) || !string.IsNullOrEmpty(Action.IconSource.SubPath))
+      if ((Action.IconSource.Base != TargetFolderBase.ApplicationFolder) || !string.IsNullOrEmpty(Action.IconSource.SubPath))
       {
         LogHelper.WriteLine(context, Properties.Resources.CreateFileShortcutActionBuilder_Log_IconSourceFormat,
           Action.IconIndex, LogHelper.GetFileDisplayName(Action.IconSource));
@@ -148,12 +148,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
       // A target in the application folder needs a subpath; any other base folder passes even with
       // an empty subpath.
-      if (Action.ShortcutTarget.Base == FileSystemFolder.ApplicationFolder && string.IsNullOrEmpty(Action.ShortcutTarget.SubPath))
+      if (Action.ShortcutTarget.Base == TargetFolderBase.ApplicationFolder && string.IsNullOrEmpty(Action.ShortcutTarget.SubPath))
         errors.AddError(Properties.Resources.CreateFileShortcutActionBuilder_Error_TargetRequired);
 
       // The && binds tighter than ||, so a subpath ending in a separator fails whatever its base;
       // an empty subpath fails only outside the application folder.
-      if ((Action.IconSource.Base != FileSystemFolder.ApplicationFolder) && string.IsNullOrEmpty(Action.IconSource.SubPath) || isDirectory(Action.IconSource.SubPath))
+      if ((Action.IconSource.Base != TargetFolderBase.ApplicationFolder) && string.IsNullOrEmpty(Action.IconSource.SubPath) || isDirectory(Action.IconSource.SubPath))
         errors.AddError(Properties.Resources.CreateFileShortcutActionBuilder_Error_IconSourceMustBeFile);
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate

@@ -15,7 +15,6 @@ using System.IO;
 using System.Security;
 using System.Threading;
 using System.Windows.Forms;
-using Windows_Form_Controls;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate {
     [PreserveVisibleNames()]

@@ -8,7 +8,6 @@ using Csla;
 
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
-using Ralbevio.LannoRex.Update.Engine.Core.Actions;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
@@ -392,12 +391,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				// which action they come from.
 				string[] codeFiles = new string[actionInfos.Length];
 				string fileExtension;
-				if (language == DynamicActionLanguage.CsCode)
+				if (language == DynamicActionLanguage.CSharp)
 				{
 					fileExtension = "cs";
 					codePath = Path.Combine(codePath, "C#");
 				}
-				else if (language == DynamicActionLanguage.VBCode)
+				else if (language == DynamicActionLanguage.VBNet)
 				{
 					fileExtension = "vb";
 					codePath = Path.Combine(codePath, "VB");
@@ -550,17 +549,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			if (TargetFramework.CanSetTargetFramework)
 			{
 				// Try to explicitly set the compiler's target framework version
-				if (language == DynamicActionLanguage.CsCode)
+				if (language == DynamicActionLanguage.CSharp)
 					ret = (System.CodeDom.Compiler.CodeDomProvider)typeof(Microsoft.CSharp.CSharpCodeProvider).GetConstructor(new Type[] { typeof(Dictionary<string, string>) }).Invoke(new object[] { options });
-				else if (language == DynamicActionLanguage.VBCode)
+				else if (language == DynamicActionLanguage.VBNet)
 					ret = (System.CodeDom.Compiler.CodeDomProvider)typeof(Microsoft.VisualBasic.VBCodeProvider).GetConstructor(new Type[] { typeof(Dictionary<string, string>) }).Invoke(new object[] { options });
 			}
 			else
 			{
 				// Cannot set the compiler framework, just use the default code provider
-				if (language == DynamicActionLanguage.CsCode)
+				if (language == DynamicActionLanguage.CSharp)
 					ret = new Microsoft.CSharp.CSharpCodeProvider();
-				else if (language == DynamicActionLanguage.VBCode)
+				else if (language == DynamicActionLanguage.VBNet)
 					ret = new Microsoft.VisualBasic.VBCodeProvider();
 			}
 

@@ -71,18 +71,18 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 	}
 
 	/// <summary>
-	/// A small mark beside a text box that shows whether the box's text uses expansions, and names
+	/// A small image beside a text box that shows whether the box's text uses expansions, and names
 	/// them in its tooltip.
 	/// </summary>
-	internal class ExpansionIndicator : Label
+	internal class ExpansionIndicator : PictureBox
 	{
 		private TextBox mTextBox;
 		private ToolTip mToolTip = new ToolTip();
 
 		public ExpansionIndicator()
 		{
-			AutoSize = true;
-			Text = "$( )";
+			SizeMode = PictureBoxSizeMode.AutoSize;
+			Image = Properties.Resources.ExpansionsPossible;
 		}
 
 		public TextBox TextBox
@@ -107,7 +107,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		private void update()
 		{
 			string toolTip = mTextBox == null ? null : ExpansionText.GetToolTip(mTextBox.Text);
-			Enabled = toolTip != null;
+			Image = (toolTip != null) ? Properties.Resources.ExpansionsUsed : Properties.Resources.ExpansionsPossible;
 			mToolTip.SetToolTip(this, toolTip);
 		}
 

@@ -37,10 +37,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       this.InitializeComponent();
       var types = new[] {
-        new GacReferenceTypeWrapper(this,GacReferenceType.GAC),
-        new GacReferenceTypeWrapper(this,GacReferenceType.AssemblyData),
-        new GacReferenceTypeWrapper(this,GacReferenceType.AssemblyFile),
-        new GacReferenceTypeWrapper(this,GacReferenceType.AssemblyReference)
+        new GacReferenceTypeWrapper(this,GacReferenceType.None),
+        new GacReferenceTypeWrapper(this,GacReferenceType.AssemblyIdentity),
+        new GacReferenceTypeWrapper(this,GacReferenceType.File),
+        new GacReferenceTypeWrapper(this,GacReferenceType.RegistryKey)
         };
 
       this.cboReferenceType.DataSource = types;
@@ -122,11 +122,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
       // The folder editor only applies to AssemblyFile references; every type except GAC shows the
       // identifier and description fields.
-      pnlReferenceIdentityFolder.Visible = ActionReference.Type == GacReferenceType.AssemblyFile;
-      pnlReference.Visible = ActionReference.Type != GacReferenceType.GAC;
+      pnlReferenceIdentityFolder.Visible = ActionReference.Type == GacReferenceType.File;
+      pnlReference.Visible = ActionReference.Type != GacReferenceType.None;
       // An AssemblyFile reference needs a folder object, so one is created on demand when
       // switching to that type with none set.
-      if (ActionReference.Type == GacReferenceType.AssemblyFile && ActionReference.IdentifierFolder == null)
+      if (ActionReference.Type == GacReferenceType.File && ActionReference.IdentifierFolder == null)
       {
         ActionReference.IdentifierFolder = new TargetFolderInfo();
       }

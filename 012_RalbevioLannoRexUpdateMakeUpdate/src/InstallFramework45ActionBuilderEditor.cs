@@ -100,7 +100,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
       // Add installer option
       if (this.Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
         rdoFullInstaller.Checked = true;
-      else if (this.Builder.Action.InstallerSourceType == InstallerSourceType.DownloadInstaller)
+      else if (this.Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
         rdoDownloadInstaller.Checked = true;
       else
         rdoWebInstaller.Checked = true;
@@ -109,9 +109,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
       AddActionBinding(txtInstallerLocation, "Text", "InstallerFileName");
 
       // Add user interface choice
-      if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+      if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
         rdoFullUI.Checked = true;
-      else if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.Passive)
+      else if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
         rdoAutomaticUI.Checked = true;
       else
         rdoIntegratedUI.Checked = true;
@@ -137,7 +137,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         if (rdoFullInstaller.Checked)
           newValue = InstallerSourceType.FullInstaller;
         else if (rdoDownloadInstaller.Checked)
-          newValue = InstallerSourceType.DownloadInstaller;
+          newValue = InstallerSourceType.DownloadedInstaller;
         else
           newValue = InstallerSourceType.WebInstaller;
 
@@ -161,11 +161,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         // Any state where neither of the first two buttons is checked counts as integrated
         // progress, matching the fallback used in BindAction.
         if (rdoFullUI.Checked)
-          newValue = FrameworkInstallerUIMode.Full;
+          newValue = FrameworkInstallerUIMode.FullUI;
         else if (rdoAutomaticUI.Checked)
-          newValue = FrameworkInstallerUIMode.Passive;
+          newValue = FrameworkInstallerUIMode.AutomaticUI;
         else
-          newValue = FrameworkInstallerUIMode.Integrated;
+          newValue = FrameworkInstallerUIMode.IntegratedUI;
 
         if (newValue != this.Builder.Action.UIMode)
         {

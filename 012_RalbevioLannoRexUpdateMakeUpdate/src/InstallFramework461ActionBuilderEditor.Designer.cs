@@ -370,18 +370,18 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             AddControlOnlyBinding(txtInstallerLocation, "Enabled", rdoDownloadInstaller, "Checked");
 
-            if (Builder.Action.InstallerSourceType == InstallerSourceType.Full)
+            if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
                 rdoFullInstaller.Checked = true;
-            else if (Builder.Action.InstallerSourceType == InstallerSourceType.Download)
+            else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
                 rdoDownloadInstaller.Checked = true;
             else
                 rdoWebInstaller.Checked = true;
 
             AddActionBinding(txtInstallerLocation, "Text", "InstallerFileName");
 
-            if (Builder.Action.UIMode == FrameworkInstallerUIMode.Normal)
+            if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
                 rdoFullUI.Checked = true;
-            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Passive)
+            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
                 rdoAutomaticUI.Checked = true;
             else
                 rdoIntegratedUI.Checked = true;
@@ -402,11 +402,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 InstallerSourceType installerSourceType;
 
                 if (rdoFullInstaller.Checked)
-                    installerSourceType = InstallerSourceType.Full;
+                    installerSourceType = InstallerSourceType.FullInstaller;
                 else if (rdoDownloadInstaller.Checked)
-                    installerSourceType = InstallerSourceType.Download;
+                    installerSourceType = InstallerSourceType.DownloadedInstaller;
                 else
-                    installerSourceType = InstallerSourceType.Web;
+                    installerSourceType = InstallerSourceType.WebInstaller;
 
                 if (installerSourceType != Builder.Action.InstallerSourceType)
                 {
@@ -422,11 +422,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 FrameworkInstallerUIMode uiMode;
                 if (rdoFullUI.Checked)
-                    uiMode = FrameworkInstallerUIMode.Normal;
+                    uiMode = FrameworkInstallerUIMode.FullUI;
                 else if (rdoAutomaticUI.Checked)
-                    uiMode = FrameworkInstallerUIMode.Passive;
+                    uiMode = FrameworkInstallerUIMode.AutomaticUI;
                 else
-                    uiMode = FrameworkInstallerUIMode.None;
+                    uiMode = FrameworkInstallerUIMode.IntegratedUI;
 
                 if (uiMode != Builder.Action.UIMode)
                 {

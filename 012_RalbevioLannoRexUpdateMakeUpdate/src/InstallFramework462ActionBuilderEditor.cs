@@ -40,11 +40,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			// Bound before the radios are set, so the location box's enabled state follows the
 			// Download choice from the start.
 			AddControlOnlyBinding(this.txtInstallerLocation, "Enabled", this.rdoDownloadInstaller, "Checked");
-			if (Builder.Action.InstallerSourceType == InstallerSourceType.FullExecutable)
+			if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
 			{
 				this.rdoFullInstaller.Checked = true;
 			}
-			else if (Builder.Action.InstallerSourceType == InstallerSourceType.Download)
+			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
 			{
 				this.rdoDownloadInstaller.Checked = true;
 			}
@@ -56,11 +56,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			AddActionBinding(this.txtInstallerLocation, "Text", "InstallerFileName");
 
-			if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+			if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
 			{
 				this.rdoFullUI.Checked = true;
 			}
-			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Automatic)
+			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
 			{
 				this.rdoAutomaticUI.Checked = true;
 			}
@@ -89,11 +89,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			InstallerSourceType value;
 			if (this.rdoFullInstaller.Checked)
 			{
-				value = InstallerSourceType.FullExecutable;
+				value = InstallerSourceType.FullInstaller;
 			}
 			else if (this.rdoDownloadInstaller.Checked)
 			{
-				value = InstallerSourceType.Download;
+				value = InstallerSourceType.DownloadedInstaller;
 			}
 			else
 			{
@@ -121,15 +121,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			FrameworkInstallerUIMode value;
 			if (this.rdoFullUI.Checked)
 			{
-				value = FrameworkInstallerUIMode.Full;
+				value = FrameworkInstallerUIMode.FullUI;
 			}
 			else if (this.rdoAutomaticUI.Checked)
 			{
-				value = FrameworkInstallerUIMode.Automatic;
+				value = FrameworkInstallerUIMode.AutomaticUI;
 			}
 			else
 			{
-				value = FrameworkInstallerUIMode.Integrated;
+				value = FrameworkInstallerUIMode.IntegratedUI;
 			}
 
 			if (value != Builder.Action.UIMode)

@@ -97,11 +97,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // The radio buttons are not data-bound. They are set by hand from the action here and
             // written back in the CheckedChanged handlers. Any source type other than Full or
             // Download shows as the Web installer.
-            if (this.Builder.Action.InstallerSourceType == InstallerSourceType.Full)
+            if (this.Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
                 {
                 this.rdoFullInstaller.Checked = true;
                 }
-            else if (this.Builder.Action.InstallerSourceType == InstallerSourceType.Download)
+            else if (this.Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
                 {
                 this.rdoDownloadInstaller.Checked = true;
                 }
@@ -115,11 +115,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             // Any UI mode other than Full or Passive, including None, shows as the integrated
             // progress option.
-            if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+            if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
                 {
                 this.rdoFullUI.Checked = true;
                 }
-            else if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.Passive)
+            else if (this.Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
                 {
                 this.rdoAutomaticUI.Checked = true;
                 }
@@ -149,15 +149,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 InstallerSourceType source;
                 if (this.rdoFullInstaller.Checked)
                     {
-                    source = InstallerSourceType.Full;
+                    source = InstallerSourceType.FullInstaller;
                     }
                 else if (this.rdoDownloadInstaller.Checked)
                     {
-                    source = InstallerSourceType.Download;
+                    source = InstallerSourceType.DownloadedInstaller;
                     }
                 else
                     {
-                    source = InstallerSourceType.Web;
+                    source = InstallerSourceType.WebInstaller;
                     }
 
                 // CheckedChanged fires for both the button being checked and the one being
@@ -178,15 +178,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 FrameworkInstallerUIMode mode;
                 if (this.rdoFullUI.Checked)
                     {
-                    mode = FrameworkInstallerUIMode.Full;
+                    mode = FrameworkInstallerUIMode.FullUI;
                     }
                 else if (this.rdoAutomaticUI.Checked)
                     {
-                    mode = FrameworkInstallerUIMode.Passive;
+                    mode = FrameworkInstallerUIMode.AutomaticUI;
                     }
                 else
                     {
-                    mode = FrameworkInstallerUIMode.None;
+                    mode = FrameworkInstallerUIMode.IntegratedUI;
                     }
 
                 // Same guard as the installer handler: invalidate only on a real change, since

@@ -90,12 +90,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				rdoDownloadInstaller, "Checked");
 
 			// Figure out what radio button should be checked based upon the choice they've made
-			if (Builder.Action.InstallerSourceType == InstallerSourceType.CopyToPage)
+			if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
 			{
 				// Check the full installer
 				rdoFullInstaller.Checked = true;
 			}
-			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadFromServer)
+			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
 			{
 				rdoDownloadInstaller.Checked = true;
 			}
@@ -114,7 +114,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			{
 				rdoFullUI.Checked = true;
 			}
-			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Basic)
+			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
 			{
 				rdoAutomaticUI.Checked = true;
 			}
@@ -157,11 +157,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			// Determine our source type first
 			if (rdoFullInstaller.Checked)
 			{
-				sourceType = InstallerSourceType.CopyToPage;
+				sourceType = InstallerSourceType.FullInstaller;
 			}
 			else if (rdoDownloadInstaller.Checked)
 			{
-				sourceType = InstallerSourceType.DownloadFromServer;
+				sourceType = InstallerSourceType.DownloadedInstaller;
 			}
 			else
 			{
@@ -198,13 +198,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			else if (rdoAutomaticUI.Checked)
 			{
-				mode = FrameworkInstallerUIMode.Basic;
+				mode = FrameworkInstallerUIMode.AutomaticUI;
 			}
 			else
 			{
 				// The integrated progress option is the fall-through case, so it maps to Quiet.
 				// Any button that is neither full nor passive ends up here.
-				mode = FrameworkInstallerUIMode.Quiet;
+				mode = FrameworkInstallerUIMode.IntegratedUI;
 			}
 
 			// Set and mark as dirty if the mode has changed

@@ -62,7 +62,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 rdoFullInstaller.Checked = true;
             }
-            else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadFromUrl)
+            else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
             {
                 rdoDownloadInstaller.Checked = true;
             }
@@ -105,7 +105,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 if (rdoFullInstaller.Checked)
                     sourceType = InstallerSourceType.FullInstaller;
                 else if (rdoDownloadInstaller.Checked)
-                    sourceType = InstallerSourceType.DownloadFromUrl;
+                    sourceType = InstallerSourceType.DownloadedInstaller;
                 else
                     sourceType = InstallerSourceType.WebInstaller;
 

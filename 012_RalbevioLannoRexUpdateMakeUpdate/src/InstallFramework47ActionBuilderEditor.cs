@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Frameworks;
-using Ralbevio.LannoRex.Update.Engine.Messages;
-using Ralbevio.LannoRex.Update.Engine.Packages;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
@@ -41,10 +39,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			AddControlOnlyBinding(txtInstallerLocation, "Enabled", rdoDownloadInstaller, "Checked");
 
 			// Three radio buttons map onto one enum value, so they are set by hand rather than
-			// bound. Any value other than Full or DirectDownload shows as the Web installer.
-			if (Builder.Action.InstallerSourceType == InstallerSourceType.Full)
+			// bound. Any value other than FullInstaller or DownloadedInstaller shows as the Web installer.
+			if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
 				rdoFullInstaller.Checked = true;
-			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DirectDownload)
+			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
 				rdoDownloadInstaller.Checked = true;
 			else
 				rdoWebInstaller.Checked = true;
@@ -73,11 +71,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				InstallerSourceType sourceType;
 				// When neither of the other buttons is checked, the Web bootstrapper is assumed.
 				if (rdoFullInstaller.Checked)
-					sourceType = InstallerSourceType.Full;
+					sourceType = InstallerSourceType.FullInstaller;
 				else if (rdoDownloadInstaller.Checked)
-					sourceType = InstallerSourceType.DirectDownload;
+					sourceType = InstallerSourceType.DownloadedInstaller;
 				else
-					sourceType = InstallerSourceType.WebBootstrapper;
+					sourceType = InstallerSourceType.WebInstaller;
 
 				// Setting the radio buttons in BindAction raises this handler too, so the action
 				// is only written and invalidated when the choice really differs.

@@ -34,14 +34,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // writes to the action.
             AddControlOnlyBinding(txtInstallerLocation, "Enabled", rdoDownloadInstaller, "Checked");
 
-            // Any source type other than LocalSource or DownloadLocation is shown as the Web
+            // Any source type other than FullInstaller or DownloadedInstaller is shown as the Web
             // installer. If the user then picks the Web radio, the action is written as
-            // WebLocation.
-            if (Builder.Action.InstallerSourceType == InstallerSourceType.LocalSource)
+            // WebInstaller.
+            if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
             {
                 rdoFullInstaller.Checked = true;
             }
-            else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadLocation)
+            else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
             {
                 rdoDownloadInstaller.Checked = true;
             }
@@ -51,13 +51,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             }
             AddActionBinding(txtInstallerLocation, "Text", "InstallerFileName");
 
-            // The radio names do not match the modes. rdoAutomaticUI stands for Progress, and
-            // rdoIntegratedUI stands for Unattended and for any other value.
-            if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+            if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
             {
                 rdoFullUI.Checked = true;
             }
-            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Progress)
+            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
             {
                 rdoAutomaticUI.Checked = true;
             }
@@ -83,15 +81,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 InstallerSourceType newType;
                 if (rdoFullInstaller.Checked)
                 {
-                    newType = InstallerSourceType.LocalSource;
+                    newType = InstallerSourceType.FullInstaller;
                 }
                 else if (rdoDownloadInstaller.Checked)
                 {
-                    newType = InstallerSourceType.DownloadLocation;
+                    newType = InstallerSourceType.DownloadedInstaller;
                 }
                 else
                 {
-                    newType = InstallerSourceType.WebLocation;
+                    newType = InstallerSourceType.WebInstaller;
                 }
 
                 // Setting the radios in BindAction raises CheckedChanged, and this comparison
@@ -112,7 +110,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 FrameworkInstallerUIMode newMode;
                 if (rdoFullUI.Checked)
                 {
-                    newMode = FrameworkInstallerUIMode.Full;
+                    newMode = FrameworkInstallerUIMode.FullUI;
                 }
                 else
                 {
@@ -120,11 +118,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     // mode will not round-trip.
                     if (rdoAutomaticUI.Checked)
                     {
-                        newMode = FrameworkInstallerUIMode.Progress;
+                        newMode = FrameworkInstallerUIMode.AutomaticUI;
                     }
                     else
                     {
-                        newMode = FrameworkInstallerUIMode.Unattended;
+                        newMode = FrameworkInstallerUIMode.IntegratedUI;
                     }
                 }
 

@@ -131,9 +131,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 			// Any source type other than LocalPackage or DownloadPackage is shown as the web
 			// installer, matching the fallback in rdoInstaller_CheckedChanged.
-			if (Builder.Action.InstallerSourceType == InstallerSourceType.LocalPackage)
+			if (Builder.Action.InstallerSourceType == InstallerSourceType.FullInstaller)
 				this.rdoFullInstaller.Checked = true;
-			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadPackage)
+			else if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
 				this.rdoDownloadInstaller.Checked = true;
 			else 
 				this.rdoWebInstaller.Checked = true;
@@ -145,9 +145,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			//***
 			//*** UI Mode
 
-			if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+			if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
 				this.rdoFullUI.Checked = true;
-			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Automatic)
+			else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
 				this.rdoAutomaticUI.Checked = true;
 			else
 				this.rdoIntegratedUI.Checked = true;
@@ -188,9 +188,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				// the sender; the first call may see no button checked and fall through to
 				// WebInstaller.
 				if (this.rdoFullInstaller.Checked)
-					type = InstallerSourceType.LocalPackage;
+					type = InstallerSourceType.FullInstaller;
 				else if (this.rdoDownloadInstaller.Checked)
-					type = InstallerSourceType.DownloadPackage;
+					type = InstallerSourceType.DownloadedInstaller;
 				else
 					type = InstallerSourceType.WebInstaller;
 
@@ -216,11 +216,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				// Any mode other than Full or Automatic is shown and stored as Integrated, the
 				// same fallback BindAction uses.
 				if (this.rdoFullUI.Checked)
-					mode = FrameworkInstallerUIMode.Full;
+					mode = FrameworkInstallerUIMode.FullUI;
 				else if (this.rdoAutomaticUI.Checked)
-					mode = FrameworkInstallerUIMode.Automatic;
+					mode = FrameworkInstallerUIMode.AutomaticUI;
 				else
-					mode = FrameworkInstallerUIMode.Integrated;
+					mode = FrameworkInstallerUIMode.IntegratedUI;
 
 				if (mode != Builder.Action.UIMode)
 				{

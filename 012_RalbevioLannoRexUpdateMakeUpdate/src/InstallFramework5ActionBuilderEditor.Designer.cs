@@ -71,19 +71,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             AddDescriptionBinding(txtDescription);
 
-            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNet)
+            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNetCore)
                 rdoRuntimeAspNet.Checked = true;
             else
                 rdoRuntimeDesktop.Checked = true;
 
-            if (Builder.Action.InstallerSourceType == InstallerSourceType.EmbeddedResource)
+            if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
                 chkIncludeInstallers.Checked = false;
             else
                 chkIncludeInstallers.Checked = true;
 
-            if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+            if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
                 rdoFullUI.Checked = true;
-            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Automatic)
+            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
                 rdoAutomaticUI.Checked = true;
             else
                 rdoIntegratedUI.Checked = true;
@@ -104,7 +104,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 FrameworkRuntimeMode mode;
                 if (rdoRuntimeAspNet.Checked)
-                    mode = FrameworkRuntimeMode.AspNet;
+                    mode = FrameworkRuntimeMode.AspNetCore;
                 else
                     mode = FrameworkRuntimeMode.Desktop;
 
@@ -122,9 +122,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 InstallerSourceType mode;
                 if (chkIncludeInstallers.Checked)
-                    mode = InstallerSourceType.File;
+                    mode = InstallerSourceType.FullInstaller;
                 else
-                    mode = InstallerSourceType.EmbeddedResource;
+                    mode = InstallerSourceType.DownloadedInstaller;
 
                 if (mode != Builder.Action.InstallerSourceType)
                 {
@@ -140,11 +140,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 FrameworkInstallerUIMode mode;
                 if (rdoFullUI.Checked)
-                    mode = FrameworkInstallerUIMode.Full;
+                    mode = FrameworkInstallerUIMode.FullUI;
                 else if (rdoAutomaticUI.Checked)
-                    mode = FrameworkInstallerUIMode.Automatic;
+                    mode = FrameworkInstallerUIMode.AutomaticUI;
                 else
-                    mode = FrameworkInstallerUIMode.Integrated;
+                    mode = FrameworkInstallerUIMode.IntegratedUI;
 
                 if (mode != Builder.Action.UIMode)
                 {

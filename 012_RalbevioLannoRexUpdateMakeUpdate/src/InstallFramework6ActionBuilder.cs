@@ -195,9 +195,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         private static string getUIModeName(FrameworkInstallerUIMode uiMode)
         {
-            if (uiMode == FrameworkInstallerUIMode.FullUIMode)
+            if (uiMode == FrameworkInstallerUIMode.FullUI)
                 return Resources.FrameworkInstallerUIMode_FullUI;
-            if (uiMode == FrameworkInstallerUIMode.AutomaticUIMode)
+            if (uiMode == FrameworkInstallerUIMode.AutomaticUI)
                 return Resources.FrameworkInstallerUIMode_AutomaticUI;
             return Resources.FrameworkInstallerUIMode_IntegratedUI;
         }

@@ -73,23 +73,23 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             AddDescriptionBinding(txtDescription);
 
-            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNet)
+            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNetCore)
                 rdoRuntimeAspNet.Checked = true;
             else
                 rdoRuntimeDesktop.Checked = true;
 
-            // Only ApplicationRemote leaves the box unchecked, so any other source type shows as
+            // Only DownloadedInstaller leaves the box unchecked, so any other source type shows as
             // included. Toggling the box then writes ApplicationRelative.
-            if (Builder.Action.InstallerSourceType == InstallerSourceType.ApplicationRemote)
+            if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
                 chkIncludeInstallers.Checked = false;
             else
                 chkIncludeInstallers.Checked = true;
 
             // Any UI mode other than Full or Automatic shows as Integrated, and the handler maps
             // that button back to Integrated.
-            if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+            if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
                 rdoFullUI.Checked = true;
-            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Automatic)
+            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
                 rdoAutomaticUI.Checked = true;
             else
                 rdoIntegratedUI.Checked = true;
@@ -116,7 +116,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
             if (Builder == null || Builder.Action == null) return;
 
-            var newInstallerType = rdoRuntimeAspNet.Checked ? FrameworkRuntimeMode.AspNet : FrameworkRuntimeMode.Desktop;
+            var newInstallerType = rdoRuntimeAspNet.Checked ? FrameworkRuntimeMode.AspNetCore : FrameworkRuntimeMode.Desktop;
 
             // The comparison turns the second event of a switch into a no-op, so each change
             // invalidates the builder only once.
@@ -131,7 +131,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
             if (Builder == null || Builder.Action == null) return;
 
-            var newSource = chkIncludeInstallers.Checked ? InstallerSourceType.ApplicationRelative : InstallerSourceType.ApplicationRemote;
+            var newSource = chkIncludeInstallers.Checked ? InstallerSourceType.FullInstaller : InstallerSourceType.DownloadedInstaller;
 
             if (newSource != Builder.Action.InstallerSourceType)
             {
@@ -152,11 +152,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             FrameworkInstallerUIMode newMode;
 
             if (rdoFullUI.Checked)
-                newMode = FrameworkInstallerUIMode.Full;
+                newMode = FrameworkInstallerUIMode.FullUI;
             else if (rdoAutomaticUI.Checked)
-                newMode = FrameworkInstallerUIMode.Automatic;
+                newMode = FrameworkInstallerUIMode.AutomaticUI;
             else
-                newMode = FrameworkInstallerUIMode.Integrated;
+                newMode = FrameworkInstallerUIMode.IntegratedUI;
 
             if (newMode != Builder.Action.UIMode)
             {

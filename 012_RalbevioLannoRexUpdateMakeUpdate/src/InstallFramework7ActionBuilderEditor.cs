@@ -43,7 +43,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             AddDescriptionBinding(txtDescription);
 
-            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNet)
+            if (Builder.Action.RuntimeMode == FrameworkRuntimeMode.AspNetCore)
             {
                 rdoRuntimeAspNet.Checked = true;
             }
@@ -52,9 +52,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 rdoRuntimeDesktop.Checked = true;
             }
 
-            // Any source type other than NotIncluded shows as checked. Unchecking and checking
-            // again stores TemporaryScriptFolder, not the value that was loaded.
-            if (Builder.Action.InstallerSourceType == InstallerSourceType.NotIncluded)
+            // Any source type other than DownloadedInstaller shows as checked. Unchecking and checking
+            // again stores FullInstaller, not the value that was loaded.
+            if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
             {
                 chkIncludeInstallers.Checked = false;
             }
@@ -65,11 +65,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
            
             // Any UI mode other than Full or Passive is shown as the integrated choice. Picking
             // that button stores BasicUI.
-            if (Builder.Action.UIMode == FrameworkInstallerUIMode.Full)
+            if (Builder.Action.UIMode == FrameworkInstallerUIMode.FullUI)
             {
                 rdoFullUI.Checked = true;
             }
-            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.Passive)
+            else if (Builder.Action.UIMode == FrameworkInstallerUIMode.AutomaticUI)
             {
                 rdoAutomaticUI.Checked = true;
             }
@@ -101,7 +101,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 if (rdoRuntimeAspNet.Checked)
                 {
-                    mode = FrameworkRuntimeMode.AspNet;
+                    mode = FrameworkRuntimeMode.AspNetCore;
                 }
                 else
                 {
@@ -127,11 +127,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 if (chkIncludeInstallers.Checked)
                 {
-                    sourceType = InstallerSourceType.TemporaryScriptFolder;
+                    sourceType = InstallerSourceType.FullInstaller;
                 }
                 else
                 {
-                    sourceType = InstallerSourceType.NotIncluded;
+                    sourceType = InstallerSourceType.DownloadedInstaller;
                 }
 
                 if (sourceType != Builder.Action.InstallerSourceType)
@@ -150,15 +150,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 if (rdoFullUI.Checked)
                 {
-                    mode = FrameworkInstallerUIMode.Full;
+                    mode = FrameworkInstallerUIMode.FullUI;
                 }
                 else if (rdoAutomaticUI.Checked)
                 {
-                    mode = FrameworkInstallerUIMode.Passive;
+                    mode = FrameworkInstallerUIMode.AutomaticUI;
                 }
                 else
                 {
-                    mode = FrameworkInstallerUIMode.BasicUI;
+                    mode = FrameworkInstallerUIMode.IntegratedUI;
                 }
 
                 if (mode != Builder.Action.UIMode)

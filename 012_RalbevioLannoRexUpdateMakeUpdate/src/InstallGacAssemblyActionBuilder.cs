@@ -5,7 +5,6 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
-using Windows_Form_Controls;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate {
     /// <summary>

@@ -5,7 +5,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
 	/// <summary>
 	/// Windows calls used by <see cref="PatchHelper"/>: the Windows SDK's mspatchc.dll, loaded from
-	/// its full path with LoadLibrary before the first call.
+	/// its full path with LoadLibrary before the first call; and the user32 calls that set the
+	/// margins of text boxes beside an image or button (TextBoxImageHelper, ButtonTextBoxEditingControl).
 	/// </summary>
 	internal static class NativeMethods
 	{
@@ -41,5 +42,39 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 		[DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
 		internal static extern IntPtr LoadLibrary(string fileName);
+
+		internal const uint EM_SETMARGINS = 0xD3;
+
+		[StructLayout(LayoutKind.Sequential)]
+		internal struct RECT
+		{
+			public int left;
+			public int top;
+			public int right;
+			public int bottom;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		internal struct COMBOBOXINFO
+		{
+			public int cbSize;
+			public RECT rcItem;
+			public RECT rcButton;
+			public int stateButton;
+			public IntPtr hwndCombo;
+			public IntPtr hwndEdit;
+			public IntPtr hwndList;
+		}
+
+		[DllImport("user32.dll")]
+		internal static extern IntPtr SendMessage(HandleRef hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		internal static extern bool GetClientRect(HandleRef hWnd, ref RECT rect);
+
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		internal static extern bool GetComboBoxInfo(HandleRef hWnd, ref COMBOBOXINFO info);
 	}
 }

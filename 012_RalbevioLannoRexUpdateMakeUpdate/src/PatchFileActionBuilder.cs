@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Globalization;
 using System.ComponentModel;
 using System.IO;
-using Windows_Form_Controls;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 using System.Globalization;
 using System.ComponentModel;

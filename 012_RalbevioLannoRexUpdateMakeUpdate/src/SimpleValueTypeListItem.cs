@@ -28,5 +28,20 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		{
 			return mText;
 		}
+
+		/// <summary>
+		/// Equal to an item of the same value and to the value itself, so that a combo box's
+		/// SelectedItem can be set to the value.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			SimpleValueTypeListItem<T> item = obj as SimpleValueTypeListItem<T>;
+			return Equals(mValue, (item != null) ? (object)item.mValue : obj);
+		}
+
+		public override int GetHashCode()
+		{
+			return (mValue == null) ? 0 : mValue.GetHashCode();
+		}
 	}
 }

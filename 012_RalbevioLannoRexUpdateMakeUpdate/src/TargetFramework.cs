@@ -47,6 +47,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		}
 
 		/// <summary>
+		/// The folder of the framework's assemblies.
+		/// </summary>
+		public string Directory
+		{
+			get { return mDirectory; }
+		}
+
+		/// <summary>
 		/// Whether the framework holds the assembly: by full name when matchVersion is set, else by simple name.
 		/// </summary>
 		public bool ContainsAssembly(string assemblyFullName, bool matchVersion)

@@ -212,6 +212,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             }
             else
             {
+                // Under Mono the grid can hold a current cell outside every column (ColumnIndex -1),
+                // and removing its row then throws; the next bind resets the grid anyway.
+                if (gridParameters.CurrentCell != null && gridParameters.CurrentCell.ColumnIndex < 0)
+                    return;
                 //停用增列時不可編輯
                 gridParameters.AllowUserToAddRows = false;
                 gridParameters.RowCount = 0;//Reset

@@ -603,8 +603,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			checkAsyncCanceled();
 			OnAsyncProgressChanged(progressStart + (4 * progressAmount / 100));
 
-			DynamicActionInfo[] csInfo = this.getDynamicActionInfos(DynamicActionLanguage.CsDynamicAction);
-			DynamicActionInfo[] vbInfo = this.getDynamicActionInfos(DynamicActionLanguage.VBDynamicAction);
+			DynamicActionInfo[] csInfo = this.getDynamicActionInfos(DynamicActionLanguage.CSharp);
+			DynamicActionInfo[] vbInfo = this.getDynamicActionInfos(DynamicActionLanguage.VBNet);
 
 			AppDomain compilerAppDomain = null;
 			try
@@ -661,7 +661,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					OnAsyncProgressChanged(progressStart + (6 * progressAmount / 100), Resources.Build_Xml_BuildingDynamicActions_CSharp);
 					logger.Indent();
 
-					DynamicActionCompileResult result = c.CompileDynamicActionAssembly(this.mDynamicActionTargetFramework, DynamicActionLanguage.CsDynamicAction, buildPath, temporarySourceDirectory, references, csInfo, mEnableDynamicActionDebugging, true);
+					DynamicActionCompileResult result = c.CompileDynamicActionAssembly(this.mDynamicActionTargetFramework, DynamicActionLanguage.CSharp, buildPath, temporarySourceDirectory, references, csInfo, mEnableDynamicActionDebugging, true);
 
 					checkAsyncCanceled();
 					OnAsyncProgressChanged(progressStart + (46 * progressAmount / 100));
@@ -700,7 +700,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					logger.WriteLine(Resources.Build_Xml_BuildingDynamicActions_VisualBasic);
 					logger.Indent();
 
-					DynamicActionCompileResult result = c.CompileDynamicActionAssembly(this.mDynamicActionTargetFramework, DynamicActionLanguage.VBDynamicAction, buildPath, temporarySourceDirectory, references, vbInfo, mEnableDynamicActionDebugging, true);
+					DynamicActionCompileResult result = c.CompileDynamicActionAssembly(this.mDynamicActionTargetFramework, DynamicActionLanguage.VBNet, buildPath, temporarySourceDirectory, references, vbInfo, mEnableDynamicActionDebugging, true);
 					OnAsyncProgressChanged(progressStart + (92 * progressAmount / 100));
 
 					if (result.Error != null)

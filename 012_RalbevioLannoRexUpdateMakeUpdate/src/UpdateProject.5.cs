@@ -508,7 +508,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                                                 // sibling has to be searched for.
                                                 reader.ReadStartElement();
                                                 if (reader.NodeType == XmlNodeType.EndElement &&
-                                                    reader.LocalName == "SkippedBuilderIndexes")
+                                                    reader.LocalName == "SkippedIndexes")
                                                 {
                                                     break;
                                                 }

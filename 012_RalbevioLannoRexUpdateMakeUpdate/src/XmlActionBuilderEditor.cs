@@ -32,11 +32,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			gridNamespaceMappings.Editor = this;
 
 			List<MultipleNodeBehaviorInfo> items = new List<MultipleNodeBehaviorInfo>(5);
-			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.Default));
-			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.SelectSingleNode));
-			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.TreatAsError));
-			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.Ignore));
-			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.UseAll));
+			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.ActOnAll));
+			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.ActOnFirst));
+			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.ActOnLast));
+			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.SkipAll));
+			items.Add(new MultipleNodeBehaviorInfo(this, XmlMultipleNodeBehavior.Abort));
 			// DisplayMember and ValueMember name properties of MultipleNodeBehaviorInfo and must
 			// match them. Assigning DataSource can raise SelectedValueChanged before a builder
 			// exists, which the handler's null check covers.
@@ -68,6 +68,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		internal new XmlActionBuilder Builder
 		{
 			get { return (XmlActionBuilder)base.Builder; }
+			set { base.Builder = value; }
 		}
 		#endregion
 

@@ -10,6 +10,7 @@ namespace Ralbevio.LannoRex.Update.Engine
 	/// it failed). It keeps the action's XML, so that the action is written back unchanged and can be
 	/// created again once its assembly is found. It cannot run.
 	/// </summary>
+	[ActionBuilder(DesignTypes.Prefix + "PlaceholderActionBuilder")]
 	public class PlaceholderAction : UpdateAction
 	{
 		private readonly string mOriginalActionContent;

@@ -974,5 +974,183 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a "Patch file" step to the update: a file is updated from a binary patch..
+        /// </summary>
+        internal static string PatchFileAction_UIDescription {
+            get {
+                return ResourceManager.GetString("PatchFileAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Patch file.
+        /// </summary>
+        internal static string PatchFileAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("PatchFileAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a "Patch folder" step to the update: the changed files of a folder are updated from binary patches..
+        /// </summary>
+        internal static string PatchFolderAction_UIDescription {
+            get {
+                return ResourceManager.GetString("PatchFolderAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Patch folder.
+        /// </summary>
+        internal static string PatchFolderAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("PatchFolderAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a step that keeps the application from being restarted after the update..
+        /// </summary>
+        internal static string PreventApplicationRestartAction_UIDescription {
+            get {
+                return ResourceManager.GetString("PreventApplicationRestartAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Prevent application restart.
+        /// </summary>
+        internal static string PreventApplicationRestartAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("PreventApplicationRestartAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a step that reads a registry value into a shared property..
+        /// </summary>
+        internal static string ReadRegistryValueAction_UIDescription {
+            get {
+                return ResourceManager.GetString("ReadRegistryValueAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read registry value.
+        /// </summary>
+        internal static string ReadRegistryValueAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("ReadRegistryValueAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a step that reads the text of an XML node into a shared property..
+        /// </summary>
+        internal static string ReadXmlNodeTextAction_UIDescription {
+            get {
+                return ResourceManager.GetString("ReadXmlNodeTextAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Read XML node text.
+        /// </summary>
+        internal static string ReadXmlNodeTextAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("ReadXmlNodeTextAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adds a step that registers an assembly for COM..
+        /// </summary>
+        internal static string RegisterAssemblyAction_UIDescription {
+            get {
+                return ResourceManager.GetString("RegisterAssemblyAction_UIDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Register assembly.
+        /// </summary>
+        internal static string RegisterAssemblyAction_UIDisplayText {
+            get {
+                return ResourceManager.GetString("RegisterAssemblyAction_UIDisplayText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap MassFileActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("MassFileActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap PatchFileActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("PatchFileActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap PatchFolderActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("PatchFolderActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap PreventApplicationRestartActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("PreventApplicationRestartActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap ReadRegistryValueActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("ReadRegistryValueActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap ReadXmlNodeTextActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("ReadXmlNodeTextActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap RegisterAssemblyActionIcon {
+            get {
+                object obj = ResourceManager.GetObject("RegisterAssemblyActionIcon", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }
