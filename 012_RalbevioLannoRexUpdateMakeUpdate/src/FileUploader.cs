@@ -12,7 +12,6 @@ using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.MakeUpdate.Properties;
 using System.Xml;
 using System.Collections.Generic;
-using Ralbevio.LannoRex.Update.Engine.Logic;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
@@ -1574,7 +1573,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
       }
 
       /// <summary>
-      /// Any server type that is not WebDav goes the FrontPage route, including LannoRex.
+      /// A LannoRex server has no folder to create: it files an upload under its SubPath.
       /// </summary>
       private void createFolder (ServerType serverType, String frontpageUrl, String remoteFolder, String userName, String password, IWebProxy proxy)
       {
@@ -1582,7 +1581,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
           createFolderDav (remoteFolder, userName, password, proxy);
         }
-        else
+        else if (serverType != ServerType.LannoRex)
         {
           createFolderFrontPage (frontpageUrl, remoteFolder, userName, password, proxy);
         }

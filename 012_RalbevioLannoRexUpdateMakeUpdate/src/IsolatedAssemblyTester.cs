@@ -221,7 +221,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 // Created lazily and at most once until disposed. The resolve handler is attached
                 // so the test domain can find dependencies of the tested files.
-                mTestDomain = AppDomain.CreateDomain("AssemblyTests");
+                // The base folder is given, as Mono would otherwise take the default domain's.
+                mTestDomain = AppDomain.CreateDomain("AssemblyTests", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
                 mTestDomain.AssemblyResolve += mResolveHandler;
             }
             if (mTester == null)

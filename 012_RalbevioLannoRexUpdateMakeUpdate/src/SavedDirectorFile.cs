@@ -36,14 +36,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		{
 			using (MemoryStream stream = new MemoryStream())
 			{
-				directory.Save(stream, true);
+				directory.Save(stream, UploadDirectory == ServerLoginManager.PUBLISHLOCATION);
 				mData = stream.ToArray();
 			}
 			CreatedTimeUtc = DateTime.UtcNow;
 		}
 
 		/// <summary>
-		/// The saved Director.Xml, for <see cref="UpdateDirectory.Load(Stream)"/>.
+		/// The saved Director.Xml (as it is published: with access lists on the LannoRex server only), for <see cref="UpdateDirectory.Load(Stream)"/>.
 		/// </summary>
 		public Stream GetDataStream()
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using Ralbevio.LannoRex.Update.MakeUpdate.Properties;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
@@ -38,6 +39,43 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					return Resources.TargetVersion_All;
 				return Version + (IncludeAllGreater ? Resources.TargetVersion_Greater : Resources.TargetVersion_Normal);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The target versions of a project, which tell whether they changed since the last save.
+	/// </summary>
+	internal class TargetVersionCollection : Collection<TargetVersion>
+	{
+		public bool IsDirty { get; private set; }
+
+		public void MarkClean()
+		{
+			IsDirty = false;
+		}
+
+		protected override void InsertItem(int index, TargetVersion item)
+		{
+			base.InsertItem(index, item);
+			IsDirty = true;
+		}
+
+		protected override void SetItem(int index, TargetVersion item)
+		{
+			base.SetItem(index, item);
+			IsDirty = true;
+		}
+
+		protected override void RemoveItem(int index)
+		{
+			base.RemoveItem(index);
+			IsDirty = true;
+		}
+
+		protected override void ClearItems()
+		{
+			base.ClearItems();
+			IsDirty = true;
 		}
 	}
 }

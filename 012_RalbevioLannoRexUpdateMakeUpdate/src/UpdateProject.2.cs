@@ -479,7 +479,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // ignored so they never hide the validation result.
             tempUIFileName = Path.GetTempFileName();
             File.WriteAllBytes(tempUIFileName, mCustomUIData);
-            this.validateCustomUpdateUI(tempUIFileName, resolveHandler);
+            validateCustomUpdateUI(tempUIFileName, resolveHandler);
           }
           finally
           {
@@ -593,7 +593,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
               exceptions = new string[] { "Update.xml",
                 "Ralbevio.LannoRex.Update.Engine.UI.exe", "Ralbevio.LannoRex.Update.Engine.UI.exe.config",
                 "Ralbevio.LannoRex.Update.Engine.dll", "Ralbevio.LannoRex.Update.Engine.Core.dll", "Ralbevio.LannoRex.Update.Engine.resources.dll",
-                "Ralbevio.LannoRex.Update.Engine.UI.resources.dll", UacLauncherFileName };
+                "Ralbevio.LannoRex.Update.Engine.UI.resources.dll", UacLauncherFileName,
+                "System.Resources.Extensions.dll", "System.Memory.dll", "System.Runtime.CompilerServices.Unsafe.dll" };
             }
             else
             {

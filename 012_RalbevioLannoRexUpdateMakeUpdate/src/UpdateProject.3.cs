@@ -777,6 +777,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			File.Copy(Path.Combine(assemblyPath, "Ralbevio.LannoRex.Update.Engine.UI.exe.config"), Path.Combine(buildPath, "Ralbevio.LannoRex.Update.Engine.UI.exe.config"));
 			File.Copy(Path.Combine(assemblyPath, "Ralbevio.LannoRex.Update.Engine.dll"), Path.Combine(buildPath, "Ralbevio.LannoRex.Update.Engine.dll"));
 			File.Copy(Path.Combine(assemblyPath, "Ralbevio.LannoRex.Update.Engine.Core.dll"), Path.Combine(buildPath, "Ralbevio.LannoRex.Update.Engine.Core.dll"));
+			File.Copy(Path.Combine(assemblyPath, "System.Resources.Extensions.dll"), Path.Combine(buildPath, "System.Resources.Extensions.dll"));
+			File.Copy(Path.Combine(assemblyPath, "System.Memory.dll"), Path.Combine(buildPath, "System.Memory.dll"));
+			File.Copy(Path.Combine(assemblyPath, "System.Runtime.CompilerServices.Unsafe.dll"), Path.Combine(buildPath, "System.Runtime.CompilerServices.Unsafe.dll"));
 		}
 
 		/// <summary>

@@ -9,7 +9,6 @@ using Csla;
 using Ralbevio.LannoRex.Update.MakeUpdate.Properties;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
-using Ralbevio.LannoRex.Update.Engine.Core.Web;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {

@@ -334,7 +334,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		/// <summary>
 		/// Gets and sets the command-line arguments of the custom update program (from the publish location) if <see cref="UpdateType"/> is not set to <see cref="UpdateType.KJUpdate"/>.
 		/// </summary>
-		[ResourceDisplayName("UpdateProject_CustomUpdaterFileName")]
+		[ResourceDisplayName("UpdateProject_CustomUpdaterArguments")]
 		public string CustomUpdaterArguments
 		{
 			get

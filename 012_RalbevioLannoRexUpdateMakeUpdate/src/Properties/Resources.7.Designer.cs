@@ -1152,5 +1152,96 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Log In to Publish Location.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_Title {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The publish location {0} did not accept the user name and password. Enter them again..
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_MessageFormat {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_MessageFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User name:.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_UserName {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_UserName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Password:.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_Password {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_Password", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remember the user name and password.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_StoreCredentials {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_StoreCredentials", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_OK {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_OK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        internal static string PublishErrorCredentialsForm_Cancel {
+            get {
+                return ResourceManager.GetString("PublishErrorCredentialsForm_Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save the project.
+        /// </summary>
+        internal static string PublishAupTask_Name {
+            get {
+                return ResourceManager.GetString("PublishAupTask_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Saving the project to the LannoRex server....
+        /// </summary>
+        internal static string PublishAupTask_Log_Pushing {
+            get {
+                return ResourceManager.GetString("PublishAupTask_Log_Pushing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Saving the project....
+        /// </summary>
+        internal static string PublishAupTask_Log_Saving {
+            get {
+                return ResourceManager.GetString("PublishAupTask_Log_Saving", resourceCulture);
+            }
+        }
+        
     }
 }

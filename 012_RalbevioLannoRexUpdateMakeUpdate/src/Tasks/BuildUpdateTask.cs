@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Ralbevio.LannoRex.Update.Engine.Schema;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Ralbevio.LannoRex.Update.Engine.Core;
-using Ralbevio.LannoRex.Update.Engine.Schema;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.MakeUpdate.Properties;
 using System.Linq;
@@ -22,6 +21,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks
         private readonly Guid mAppId;
         private readonly Guid mCLIToken;
         private readonly string mUsername;
+        private readonly List<string> mAccessLists;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CLIPublishTask"/> class.
@@ -35,6 +35,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks
             this.mAppId = appId;
             this.mCLIToken = cliToken;
             this.mUsername = username;
+            this.mAccessLists = accessLists;
         }
 
         /// <summary>
@@ -56,8 +57,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks
             var buildInfo = properties["BuiltUpdateInfo"] as BuiltUpdateInfo;
 
             // for uploading to the server, we need access list
-            List<string> accessLists = null;
-            // Access lists are taken only from the shared properties.
+            List<string> accessLists = this.mAccessLists;
+            // Access lists in the shared properties take precedence over the ones given to the task.
             if (properties.ContainsKey("AccessLists")) accessLists = (List<string>)properties["AccessLists"];
 
             // Cancellation is not checked during the upload.
