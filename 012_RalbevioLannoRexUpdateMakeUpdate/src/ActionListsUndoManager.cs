@@ -655,7 +655,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 		private void handleActionRemoved(ActionBuilderCollection builders, ActionInfo actionInfo, int index)
 		{
-			this.AddUndoAction(new ActionRemovedAction(this, builders, actionInfo.Builder, index));
+			this.AddUndoAction(new ActionRemovedAction(this, actionInfo, builders, index));
 		}
 
 		private void handleActionMoved(ActionBuilderCollection builders, int oldIndex, int newIndex)
@@ -1022,10 +1022,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			UndoActionInfo mActionInfo;
 			int mIndex;
 			
-			public ActionRemovedAction(ActionListsUndoManager manager, ActionBuilderCollection collection, ActionBuilder builder, int index)
+			/// <summary>
+			/// The flags come from the snapshot: the collection has already dropped them for the
+			/// removed builder.
+			/// </summary>
+			public ActionRemovedAction(ActionListsUndoManager manager, ActionInfo actionInfo, ActionBuilderCollection collection, int index)
 			{
 				this.mCollection = collection;
-				this.mActionInfo = new UndoActionInfo(manager, collection, builder);
+				this.mActionInfo = new UndoActionInfo(manager, actionInfo);
 				this.mIndex = index;
 			}
 			
@@ -1360,6 +1364,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				this.mUseCondition = collection.UseCondition(builder);
 				this.mCondition = collection.Condition(builder);
 				this.mDescription = builder.Description;
+			}
+
+			public UndoActionInfo(ActionListsUndoManager manager, ActionInfo actionInfo)
+			{
+				this.mBuilderId = manager.GetBuilderId(actionInfo.Builder);
+				this.mIsSkipped = actionInfo.IsSkipped;
+				this.mUseCondition = actionInfo.UseCondition;
+				this.mCondition = actionInfo.Condition;
+				this.mDescription = actionInfo.Description;
 			}
 
 			public bool IsSkipped
