@@ -1,11 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
-using System.Windows.Forms;
+using Microsoft.CSharp;
 using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 using Ralbevio.LannoRex.Update.MakeUpdate;
 using Xunit;
@@ -13,9 +15,10 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// Jobs M5, M6 and M7 on the model side, through the library calls that ActionListProjectPane
+	/// Jobs M5 to M8 on the model side, through the library calls that ActionListProjectPane
 	/// and its ActionList control make: each edit is undone back to the exact state before it and
-	/// redone to the exact state after it.
+	/// redone to the exact state after it; an action of a custom assembly not yet found stays a
+	/// placeholder until the assembly is added.
 	/// </summary>
 	public class ActionListEditingTests
 	{
@@ -77,15 +80,16 @@ namespace Ralbevio.LannoRex.Update.Tests
 				change();
 		}
 
-		/// <summary>Copied as the pane puts actions on the clipboard (which serializes them) and read back.</summary>
+		/// <summary>
+		/// Copied as the pane puts actions on the clipboard, which keeps them serialized (the
+		/// clipboard itself is left out: WinForms on this thread would stop another test's UI thread).
+		/// </summary>
 		private static ActionCopyInfo copy(ActionBuilderCollection builders, params ActionBuilder[] copied)
 		{
-			var data = new DataObject();
-			data.SetData(typeof(ActionCopyInfo), new ActionCopyInfo(copied, builders, Guid.NewGuid()));
 			var formatter = new BinaryFormatter();
 			using (var stream = new MemoryStream())
 			{
-				formatter.Serialize(stream, data.GetData(typeof(ActionCopyInfo)));
+				formatter.Serialize(stream, new ActionCopyInfo(copied, builders, Guid.NewGuid()));
 				stream.Position = 0;
 				return (ActionCopyInfo)formatter.Deserialize(stream);
 			}
@@ -96,13 +100,13 @@ namespace Ralbevio.LannoRex.Update.Tests
 		{
 			UpdateProject project = UpdateProject.NewUpdateProject(null);
 			ActionBuilderCollection main = project.ActionLists[0].ActionBuilders;
-			ActionBuilder folder = null, comment = null;
+			ActionBuilder folder = null;
 			try
 			{
 				checkUndoRedo(project,
 					// Palette clicks (addActionToProject): one appended, one inserted at the top.
 					() => main.Add(folder = new UpdateActionInfo(typeof(CreateFolderAction)).CreateBuilder(project)),
-					() => main.Insert(0, comment = new UpdateActionInfo(typeof(CommentAction)).CreateBuilder(project)),
+					() => main.Insert(0, new UpdateActionInfo(typeof(CommentAction)).CreateBuilder(project)),
 					// The action's editor, between StartEditing's PrepareAction and RemoveEditor's FinishPreparedAction.
 					() =>
 					{
@@ -173,6 +177,67 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				project.Dispose();
 				source.Dispose();
+			}
+		}
+
+		[Fact]
+		public void ActionOfACustomAssemblyIsAPlaceholderUntilTheAssemblyIsAddedToTheProject()
+		{
+			string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ActionListEditingTests." + Guid.NewGuid().ToString("N"))).FullName;
+			UpdateProject project = UpdateProject.NewUpdateProject(null), loaded = null;
+			try
+			{
+				// The editor's start: global action assemblies (none here) and the resolver for the project's ones.
+				ActionAssemblyManager.LoadGlobalReferences(Directory.CreateDirectory(Path.Combine(root, "global")).FullName, null);
+				string assembly = compileCustomActions(Path.Combine(root, "CustomActions.dll"));
+				bool useCondition;
+				string condition;
+				ActionBuilder placeholder = UpdateProject.ReadActionOrPlaceholder("<Action type=\"CustomActions.HelloAction\" assembly=\"CustomActions, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null\" description=\"Greets\"><Greeting>Hi</Greeting></Action>",
+					project, out useCondition, out condition);
+				project.ActionLists[0].ActionBuilders.Add(placeholder);
+				Assert.Equal(PlaceholderReason.Assembly, Assert.IsType<PlaceholderActionBuilder>(placeholder).Action.Reason);
+
+				// "Locate assembly" on the placeholder (btnLocateAssembly_Click).
+				LoadedAssemblyReference reference = ActionAssemblyManager.AddTemporaryReferenceFromFile(assembly);
+				ActionLoadErrorInfo errors;
+				Assert.True(ActionAssemblyManager.FixProjectItems(project, reference.Assembly, out errors));
+				project.AssemblyReferences.Add(new AssemblyReference(reference.Assembly));
+				ActionBuilder builder = project.ActionLists[0].ActionBuilders[0];
+				Assert.Equal("CustomActions.HelloAction", builder.Action.GetType().FullName);
+				Assert.Equal("Hi", builder.Action.GetType().GetProperty("Greeting").GetValue(builder.Action));
+				Assert.Equal("Greets", builder.Description);
+
+				string fileName = Path.Combine(root, "project.aup");
+				project.SaveUpdateProject(fileName);
+				Type actionType = builder.Action.GetType();
+				project.Dispose();
+				project = null;
+				loaded = UpdateProject.LoadUpdateProject(fileName, null);
+				Assert.Contains("CustomActions", loaded.AssemblyReferences.Select(r => r.AssemblyName.Name));
+				Assert.Same(actionType, loaded.ActionLists[0].ActionBuilders[0].Action.GetType());
+			}
+			finally
+			{
+				ActionAssemblyManager.ClearTemporaryReferences();
+				if (project != null)
+					project.Dispose();
+				if (loaded != null)
+					loaded.Dispose();
+				Directory.Delete(root, true);
+			}
+		}
+
+		private static string compileCustomActions(string fileName)
+		{
+			using (var provider = new CSharpCodeProvider())
+			{
+				var parameters = new CompilerParameters(new[] { "System.dll", typeof(UpdateAction).Assembly.Location }, fileName);
+				CompilerResults results = provider.CompileAssemblyFromSource(parameters,
+					"[assembly: System.Reflection.AssemblyVersion(\"1.0.0.0\")] namespace CustomActions { public class HelloAction : Ralbevio.LannoRex.Update.Engine.Core.UpdateAction { " +
+					"public string Greeting { get; set; } public override void Execute(Ralbevio.LannoRex.Update.Engine.Core.UpdateContext context) { } " +
+					"public override void RollbackExecute(Ralbevio.LannoRex.Update.Engine.Core.UpdateContext context) { } } }");
+				Assert.False(results.Errors.HasErrors, string.Join(Environment.NewLine, results.Errors.Cast<CompilerError>()));
+				return fileName;
 			}
 		}
 	}
