@@ -99,7 +99,8 @@ namespace Ralbevio.LannoRex.Update.Tests
 		[MemberData(nameof(BuiltInActionTypes))]
 		public void EachEditorOpensWithItsBuildersValues(string actionTypeName)
 		{
-			Assert.Null(editorHost.Value.Open(actionTypeName));
+			string failure = editorHost.Value.Open(actionTypeName);
+			Assert.True(failure == null, failure);
 		}
 
 		/// <summary>
