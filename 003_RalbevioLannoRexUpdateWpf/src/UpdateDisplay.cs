@@ -444,7 +444,7 @@ namespace Ralbevio.LannoRex.Update.Wpf
                     "ElevationType",
                     typeof(UpdateElevationType),
                     typeof(UpdateDisplay),
-                    new UIPropertyMetadata(UpdateElevationType.AlwaysIfNeeded, OnElevationTypePropertyChanged));
+                    new UIPropertyMetadata(UpdateElevationType.UAC, OnElevationTypePropertyChanged));
 
         public UpdateElevationType ElevationType
         {
