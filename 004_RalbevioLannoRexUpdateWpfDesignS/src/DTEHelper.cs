@@ -125,7 +125,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     saveFileDialog.InitialDirectory = defaultDir;
                     // makeUnique is seeded with 0 so repeated runs suggest a file name that is not
                     // yet taken in the folder.
-                    saveFileDialog.FileName = Path.GetFileName(updateProject.makeUnique(Path.Combine(defaultDir, "Project.aup"), 0));
+                    saveFileDialog.FileName = Path.GetFileName(UpdateProject.MakeUnique(Path.Combine(defaultDir, "Project.aup"), 0));
 
                     // ShowDialog returns a nullable bool, and a null result is treated as a
                     // cancel.
@@ -174,7 +174,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     aupPath = updateProject.Save(Path.Combine(Path.GetDirectoryName(aup), string.Format(CultureInfo.InvariantCulture, "{0}.aup", Path.GetFileNameWithoutExtension(aup))));
 
                     // Register application if needed.
-                    if(controller.ElevationType == UpdateElevationType.AssemblyDotMfest && (bool)settings["RegisterApplication"]) {
+                    if(controller.ElevationType == UpdateElevationType.LannoRexUpdateService && (bool)settings["RegisterApplication"]) {
                         string regUtility = Path.Combine(getMakeUpdateDirectory(), "ServiceRegistrationUtility.exe");
                         if(File.Exists(regUtility)) {
                             // Build the registration arguments.
@@ -263,17 +263,17 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         }
 
         /// <summary>
-        /// Maps the wizard's numeric choice to an elevation type: 1 is FullTrust, 2 is
-        /// AssemblyDotMfest, and any other value is None.
+        /// Maps the wizard's numeric choice to an elevation type: 1 is UAC, 2 is
+        /// LannoRexUpdateService, and any other value is None.
         /// </summary>
         private static UpdateElevationType getUpdateElevationType(int elevationNum) {
             UpdateElevationType elevationType = UpdateElevationType.None;
             switch(elevationNum) {
                 case 1:
-                    elevationType = UpdateElevationType.FullTrust;
+                    elevationType = UpdateElevationType.UAC;
                     break;
                 case 2:
-                    elevationType = UpdateElevationType.AssemblyDotMfest;
+                    elevationType = UpdateElevationType.LannoRexUpdateService;
                     break;
                 default:
                     break;

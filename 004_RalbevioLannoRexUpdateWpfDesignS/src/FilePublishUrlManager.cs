@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Security.Principal;
 using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
+using Ralbevio.LannoRex.Update.Controller.Design;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 

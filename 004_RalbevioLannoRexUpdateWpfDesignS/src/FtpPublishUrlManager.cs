@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 using System.Net;
 using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
+using Ralbevio.LannoRex.Update.Controller.Design;
 
 using Ralbevio.LannoRex.Update.Wpf.Design.Shared.Properties;
 

@@ -4,6 +4,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
     using System.Globalization;
     using System.Net;
     using System.Web;
+    using Ralbevio.LannoRex.Update.Controller.Design;
 
     /// <summary>
     /// HTTP specific URL manager.

@@ -5,6 +5,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
     using System.Net.Cache;
     using System.Threading;
     using Ralbevio.LannoRex.Update.Wpf.Design.Shared.Properties;
+    using Ralbevio.LannoRex.Update.Controller.Design;
     using System.Globalization;
 
     /// <summary>

@@ -124,7 +124,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
             string path;
             if (makeNameUnique)
             {
-                path = makeUnique(preferredPath, 0);
+                path = MakeUnique(preferredPath, 0);
             }
             else
             {
@@ -311,7 +311,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
         /// <summary>
         /// Appends an increasing number until the name is free: Up.aup, then Up1.aup, then Up2.aup.
         /// </summary>
-        internal string makeUnique(string preferredPath, int uniqueVar)
+        internal static string MakeUnique(string preferredPath, int uniqueVar)
         {
             if (File.Exists(preferredPath))
             {
@@ -327,7 +327,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
                 string folder = Path.GetDirectoryName(preferredPath);
                 directory = Path.Combine(folder, String.Format(CultureInfo.InvariantCulture, "{0}{1}", directory, Path.GetExtension(preferredPath)));
                 // Recursion continues until a name is free, and each call rechecks the disk.
-                return makeUnique(directory, uniqueVar);
+                return MakeUnique(directory, uniqueVar);
             }
             else
             {

@@ -141,7 +141,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.VisualStudio.Design.Four
             // These members are kept out of the property grid.
             AddMemberAttributes(updateType, "ToolTipText", new BrowsableAttribute(false));
             AddMemberAttributes(updateType, "UpdateState", new BrowsableAttribute(false));
-            AddMemberAttributes(updateType, "ShowDetails", new BrowsableAttribute(false));
+            AddMemberAttributes(updateType, "IsDetailsOpen", new BrowsableAttribute(false));
             AddMemberAttributes(updateType, "PercentDownloaded", new BrowsableAttribute(false));
             AddMemberAttributes(updateType, "Error", new BrowsableAttribute(false));
             AddMemberAttributes(updateType, "CurrentUpdate", new BrowsableAttribute(false));

@@ -22,6 +22,7 @@ namespace Ralbevio.LannoRex.Update.Controller
     /// the application's folder.
     /// </summary>
     [DefaultEvent("CheckForUpdateCompleted")]
+    [Designer("Ralbevio.LannoRex.Update.Controller.Design.UpdateControllerDesigner, Ralbevio.LannoRex.Update.Controller.Design")]
     public class UpdateController : Component, INotifyPropertyChanged
     {
         internal const string DirectorNamespace = "http://www.schemas.example/LannoRexUpdate/DirectorSchema";
@@ -132,6 +133,7 @@ namespace Ralbevio.LannoRex.Update.Controller
         }
 
         /// <summary>The version of the application that is installed now.</summary>
+        [Editor("Ralbevio.LannoRex.Update.Controller.Design.VersionUITypeEditor, Ralbevio.LannoRex.Update.Controller.Design", typeof(System.Drawing.Design.UITypeEditor))]
         public Version Version
         {
             get

@@ -7,6 +7,8 @@ using System.ComponentModel.Design;
 using System.IO;
 using VSLangProj;
 using EnvDTE;
+using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
+using Process = System.Diagnostics.Process;
 
 namespace Ralbevio.LannoRex.Update.Controller.Design
 {
@@ -441,7 +443,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                     propertyTable.Add("UpdateLocation", newProject.UpdateLocation);
                     // PublicKey is read after Save, which may have generated it.
                     propertyTable.Add("PublicKeyToken", newProject.PublicKey);
-                    propertyTable.Add("ElevationType", getUpdateElevationType(dialog.ElevationType));
+                    propertyTable.Add("ElevationType", getUpdateElevationType((int)dialog.ElevationType));
                     propertyTable.Add("UpdateLocationUserName", dialog.UpdateLocationUsername);
                     propertyTable.Add("UpdateLocationPassword", dialog.UpdateLocationPassword);
                     propertyTable.Add("UpdateLocationDomain", dialog.UpdateLocationDomain);
@@ -505,17 +507,17 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         static string getUpdateElevationType(int elevationNum)
         {
-            // Dialog value 1 maps to None and 2 to Required. Any other value keeps the enum's
+            // Dialog value 1 maps to UAC and 2 to the service. Any other value keeps the enum's
             // default, whose name is returned as a string. Enum.GetName returns null if the
             // default has no named member.
             UpdateElevationType elevationType = default(UpdateElevationType);
             switch (elevationNum)
             {
                 case 1:
-                    elevationType = UpdateElevationType.None;
+                    elevationType = UpdateElevationType.UAC;
                     break;
                 case 2:
-                    elevationType = UpdateElevationType.Required;
+                    elevationType = UpdateElevationType.LannoRexUpdateService;
                     break;
                 default:
                     break;
@@ -581,9 +583,9 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
             // Save exceptions are not caught here, unlike the no-DTE path, so they propagate to
             // the wizard caller.
             newProjectPath = newProject.Save(newProjectPath, false);
-            // Registration happens only for elevation type 2 (Required), when the user opted in
+            // Registration happens only for elevation type 2 (the service), when the user opted in
             // and the output path is known.
-            if (setupDialog.ElevationType == 2 && setupDialog.RegisterApplication)
+            if (setupDialog.ElevationType == LannoRexElevationType.ServiceHostApp && setupDialog.RegisterApplication)
             {
                 //Automatic elevation is set, so register this application with the service
                 if (actualOutputFilePath != null)

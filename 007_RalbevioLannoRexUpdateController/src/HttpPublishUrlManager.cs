@@ -10,6 +10,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
     using System.Text;
     using System.Web;
     using System.Xml;
+    using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
 
     /// <summary>
     /// Summary description for PublishUrlManager

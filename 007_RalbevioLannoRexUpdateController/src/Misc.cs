@@ -2,6 +2,7 @@ using System.Windows.Forms.Design;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Drawing.Design;
+using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
 
 namespace Ralbevio.LannoRex.Update.Controller.Design
 {

@@ -55,8 +55,8 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
 
         private void chkCredentialsRequired_CheckedChanged(object sender, EventArgs e)
         {
-            // Disabling these boxes keeps their text, so the credential getters below return it
-            // even when the box is unchecked.
+            // Disabling these boxes keeps their text; the credential getters below return it only
+            // when the box is checked.
             this.txtPublicUpdateLocationDomain.Enabled =
             this.txtPublicUpdateLocationPassword.Enabled =
             this.txtPublicUpdateLocationUsername.Enabled = this.chkCredentialsRequired.Checked;
@@ -117,7 +117,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
         {
             get
             {
-                return this.txtPublicUpdateLocationUsername.Text;
+                return this.chkCredentialsRequired.Checked ? this.txtPublicUpdateLocationUsername.Text : string.Empty;
             }
         }
 
@@ -125,7 +125,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
         {
             get
             {
-                return this.txtPublicUpdateLocationPassword.Text;
+                return this.chkCredentialsRequired.Checked ? this.txtPublicUpdateLocationPassword.Text : string.Empty;
             }
         }
 
@@ -133,7 +133,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
         {
             get
             {
-                return this.txtPublicUpdateLocationDomain.Text;
+                return this.chkCredentialsRequired.Checked ? this.txtPublicUpdateLocationDomain.Text : string.Empty;
             }
         }
 

@@ -14,6 +14,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using Ralbevio.LannoRex.Update.Controller.Design.Properties;
+using Ralbevio.LannoRex.Update.Wpf.Design.Shared;
 
 namespace Ralbevio.LannoRex.Update.Controller.Design
 {
@@ -232,7 +233,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
             // by a losing call is not used.
             if (Interlocked.CompareExchange(ref mActiveAsyncOperation, AsyncOperationManager.CreateOperation(null), null) != null)
             {
-                throw new InvalidOperationException("Resources.InvalidOperationException_AsyncInProgress");
+                throw new InvalidOperationException(Resources.InvalidOperationException_AsyncInProgress);
             }
 
             // The completion and callback delegates must exist before BeginInvoke runs, because
