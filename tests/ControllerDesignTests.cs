@@ -8,6 +8,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Microsoft.Win32;
@@ -26,22 +28,66 @@ namespace Ralbevio.LannoRex.Update.Tests
     public class ControllerDesignTests : IDisposable
     {
         private readonly string mRoot = Path.Combine(Path.GetTempPath(), "ControllerDesignTests." + Guid.NewGuid().ToString("N"));
-        private readonly DesignSurface mSurface = new DesignSurface();
-        private readonly UpdateController mController;
+        private DesignSurface mSurface;
+        private UpdateController mController;
         private readonly List<string> mMessages = new List<string>();
 
         public ControllerDesignTests()
         {
             Directory.CreateDirectory(mRoot);
-            mSurface.BeginLoad(typeof(Form));
-            ((IServiceContainer)mSurface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), new DesignerUI(mMessages));
-            mController = (UpdateController)((IDesignerHost)mSurface.GetService(typeof(IDesignerHost))).CreateComponent(typeof(UpdateController));
         }
 
         public void Dispose()
         {
-            mSurface.Dispose();
             Directory.Delete(mRoot, true);
+        }
+
+        /// <summary>
+        /// Under Mono, once a thread has made WinForms controls, another thread's message loop no
+        /// longer ends (see ActionBuilderProjectTests): the designer runs in a domain of its own.
+        /// </summary>
+        private static readonly Lazy<DomainHost> host = new Lazy<DomainHost>(() => (DomainHost)AppDomain.CreateDomain("Designer", null, AppDomain.CurrentDomain.SetupInformation)
+            .CreateInstanceAndUnwrap(typeof(DomainHost).Assembly.FullName, typeof(DomainHost).FullName));
+
+        public class DomainHost : MarshalByRefObject
+        {
+            public string Run(string test)
+            {
+                using (ControllerDesignTests tests = new ControllerDesignTests())
+                {
+                    try
+                    {
+                        typeof(ControllerDesignTests).GetMethod(test).Invoke(tests, null);
+                        return null;
+                    }
+                    catch (TargetInvocationException ex)
+                    {
+                        return ex.InnerException.ToString();
+                    }
+                }
+            }
+
+            public override object InitializeLifetimeService() { return null; }
+        }
+
+        /// <summary>
+        /// Runs the test, in the designer's domain, with an UpdateController on a design surface.
+        /// </summary>
+        private void designing(Action test, [CallerMemberName] string name = null)
+        {
+            if (AppDomain.CurrentDomain.FriendlyName != "Designer")
+            {
+                string failure = host.Value.Run(name);
+                Assert.True(failure == null, failure);
+                return;
+            }
+            using (mSurface = new DesignSurface())
+            {
+                mSurface.BeginLoad(typeof(Form));
+                ((IServiceContainer)mSurface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), new DesignerUI(mMessages));
+                mController = (UpdateController)((IDesignerHost)mSurface.GetService(typeof(IDesignerHost))).CreateComponent(typeof(UpdateController));
+                test();
+            }
         }
 
         /// <summary>
@@ -60,7 +106,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         private void run(string name, Action<Form> drive)
         {
             HashSet<Form> done = new HashSet<Form>();
-            using (Timer timer = new Timer { Interval = 200 })
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
             {
                 timer.Tick += delegate
                 {
@@ -79,7 +125,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
             {
                 Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
+                Thread.Sleep(20);
             }
         }
 
@@ -96,57 +142,60 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void NewSetupVerifiesTheFolderSavesTheProjectAndSetsUpTheController()
         {
-            Assert.NotNull(action("Paste Project Settings"));
-            string publish = Path.Combine(mRoot, "updates"), verified = null;
-            string projects = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "LannoRex Update Projects");
-            string[] before = Directory.Exists(projects) ? Directory.GetFiles(projects) : new string[0];
-            bool filled = false, verifying = false;
-            run("New Setup...", form =>
+            designing(() =>
             {
-                if (form is NewSetupDialog && !filled)
+                Assert.NotNull(action("Paste Project Settings"));
+                string publish = Path.Combine(mRoot, "updates"), verified = null;
+                string projects = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "LannoRex Update Projects");
+                string[] before = Directory.Exists(projects) ? Directory.GetFiles(projects) : new string[0];
+                bool filled = false, verifying = false;
+                run("New Setup...", form =>
                 {
-                    filled = true;
-                    find(form, "txtPublicUpdateLocation").Text = publish + "/";
-                    find(form, "txtPublishUpdateLocation").Text = publish;
-                    find(form, "txtApplicationName").Text = "Demo";
-                    ((RadioButton)find(form, "rdoUAC")).Checked = true;
-                    click(form, (Button)find(form, "btnVerifyPublishLocation"));
-                }
-                else if (form is CreateVerifyPublishLocation verify)
-                {
-                    verifying = true;
-                    Button create = verify.Controls.OfType<Button>().First();
-                    if (verify.Finished)
+                    if (form is NewSetupDialog && !filled)
                     {
-                        verified = verify.Controls.OfType<Label>().Single().Text;
-                        verify.Close();
+                        filled = true;
+                        find(form, "txtPublicUpdateLocation").Text = publish + "/";
+                        find(form, "txtPublishUpdateLocation").Text = publish;
+                        find(form, "txtApplicationName").Text = "Demo";
+                        ((RadioButton)find(form, "rdoUAC")).Checked = true;
+                        click(form, (Button)find(form, "btnVerifyPublishLocation"));
                     }
-                    else if (create.Visible)
-                        click(verify, create);
+                    else if (form is CreateVerifyPublishLocation verify)
+                    {
+                        verifying = true;
+                        Button create = verify.Controls.OfType<Button>().First();
+                        if (verify.Finished)
+                        {
+                            verified = verify.Controls.OfType<Label>().Single().Text;
+                            verify.Close();
+                        }
+                        else if (create.Visible)
+                            click(verify, create);
+                    }
+                    else if (form is NewSetupDialog && verifying && verified != null)
+                        click(form, (Button)find(form, "btnSetup"));
+                    else if (form.AcceptButton != null && !(form is NewSetupDialog))
+                        click(form, (Button)form.AcceptButton);
+                });
+                Assert.Equal(DesignResources.TestPublicUrl_Verified, verified);
+                // Created with an empty index of this application; the test file is gone.
+                Assert.Equal(new[] { "Director.Xml" }, Directory.GetFiles(publish).Select(Path.GetFileName));
+                Assert.Contains("AppId=\"" + mController.ApplicationId.ToString("D") + "\"", File.ReadAllText(Path.Combine(publish, "Director.Xml")));
+                string saved = Directory.GetFiles(projects).Except(before).Single();
+                try
+                {
+                    Assert.Equal(publish + "/", mController.UpdateLocation);
+                    Assert.Equal(UpdateElevationType.UAC, mController.ElevationType);
+                    Assert.Equal(string.Empty, mController.UpdateLocationUserName);
+                    Assert.True(mController.UseHostAssemblyVersion);
+                    Assert.Contains("<RSAKeyValue>", mController.PublicKeyToken);
+                    Assert.Contains(mController.ApplicationId.ToString(), File.ReadAllText(saved));
                 }
-                else if (form is NewSetupDialog && verifying && verified != null)
-                    click(form, (Button)find(form, "btnSetup"));
-                else if (form.AcceptButton != null && !(form is NewSetupDialog))
-                    click(form, (Button)form.AcceptButton);
+                finally
+                {
+                    File.Delete(saved);
+                }
             });
-            Assert.Equal(DesignResources.TestPublicUrl_Verified, verified);
-            // Created with an empty index of this application; the test file is gone.
-            Assert.Equal(new[] { "Director.Xml" }, Directory.GetFiles(publish).Select(Path.GetFileName));
-            Assert.Contains("AppId=\"" + mController.ApplicationId.ToString("D") + "\"", File.ReadAllText(Path.Combine(publish, "Director.Xml")));
-            string saved = Directory.GetFiles(projects).Except(before).Single();
-            try
-            {
-                Assert.Equal(publish + "/", mController.UpdateLocation);
-                Assert.Equal(UpdateElevationType.UAC, mController.ElevationType);
-                Assert.Equal(string.Empty, mController.UpdateLocationUserName);
-                Assert.True(mController.UseHostAssemblyVersion);
-                Assert.Contains("<RSAKeyValue>", mController.PublicKeyToken);
-                Assert.Contains(mController.ApplicationId.ToString(), File.ReadAllText(saved));
-            }
-            finally
-            {
-                File.Delete(saved);
-            }
         }
 
         private static void copySettings(Dictionary<string, string> settings)
@@ -160,37 +209,43 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void PastedProjectSettingsSetTheControllerInOneUndoStep()
         {
-            Guid appId = Guid.NewGuid();
-            copySettings(new Dictionary<string, string>
+            designing(() =>
             {
-                { "Ralbevio.LannoRex.Update.UpdateController settings", string.Empty }, { "AppId", appId.ToString() },
-                { "UpdateLocation", "http://127.0.0.1/updates/" }, { "PublicKeyToken", "<RSAKeyValue />" },
-                { "ElevationType", "LannoRexUpdateService" }, { "UseHostAssemblyVersion", "False" },
-                { "UpdateLocationUserName", "user" }, { "UpdateLocationPassword", "secret" }, { "UpdateLocationDomain", "" },
+                Guid appId = Guid.NewGuid();
+                copySettings(new Dictionary<string, string>
+                {
+                    { "Ralbevio.LannoRex.Update.UpdateController settings", string.Empty }, { "AppId", appId.ToString() },
+                    { "UpdateLocation", "http://127.0.0.1/updates/" }, { "PublicKeyToken", "<RSAKeyValue />" },
+                    { "ElevationType", "LannoRexUpdateService" }, { "UseHostAssemblyVersion", "False" },
+                    { "UpdateLocationUserName", "user" }, { "UpdateLocationPassword", "secret" }, { "UpdateLocationDomain", "" },
+                });
+                run("Paste Project Settings", form => { });
+                Assert.Equal(new[] { DesignResources.PasteProjectSettings_Success }, mMessages);
+                Assert.Equal(appId, mController.ApplicationId);
+                Assert.Equal("http://127.0.0.1/updates/", mController.UpdateLocation);
+                Assert.Equal(UpdateElevationType.LannoRexUpdateService, mController.ElevationType);
+                Assert.False(mController.UseHostAssemblyVersion);
+                Assert.Equal("secret", mController.UpdateLocationPassword);
             });
-            run("Paste Project Settings", form => { });
-            Assert.Equal(new[] { DesignResources.PasteProjectSettings_Success }, mMessages);
-            Assert.Equal(appId, mController.ApplicationId);
-            Assert.Equal("http://127.0.0.1/updates/", mController.UpdateLocation);
-            Assert.Equal(UpdateElevationType.LannoRexUpdateService, mController.ElevationType);
-            Assert.False(mController.UseHostAssemblyVersion);
-            Assert.Equal("secret", mController.UpdateLocationPassword);
         }
 
         [Fact]
         public void VersionEditorEditsTheControllersVersion()
         {
-            mController.Version = new Version(1, 2, 3, 4);
-            PropertyDescriptor version = TypeDescriptor.GetProperties(mController)["Version"];
-            UITypeEditorHost editorService = new UITypeEditorHost(editor =>
+            designing(() =>
             {
-                Assert.Equal("1", find(editor, "txtMajor").Text);
-                find(editor, "txtMinor").Text = "5";
-                find(editor, "txtRevision").Text = "";
+                mController.Version = new Version(1, 2, 3, 4);
+                PropertyDescriptor version = TypeDescriptor.GetProperties(mController)["Version"];
+                UITypeEditorHost editorService = new UITypeEditorHost(editor =>
+                {
+                    Assert.Equal("1", find(editor, "txtMajor").Text);
+                    find(editor, "txtMinor").Text = "5";
+                    find(editor, "txtRevision").Text = "";
+                });
+                object edited = ((System.Drawing.Design.UITypeEditor)version.GetEditor(typeof(System.Drawing.Design.UITypeEditor)))
+                    .EditValue(null, editorService, mController.Version);
+                Assert.Equal(new Version(1, 5, 3), edited);
             });
-            object edited = ((System.Drawing.Design.UITypeEditor)version.GetEditor(typeof(System.Drawing.Design.UITypeEditor)))
-                .EditValue(null, editorService, mController.Version);
-            Assert.Equal(new Version(1, 5, 3), edited);
         }
 
         private class UITypeEditorHost : IServiceProvider, IWindowsFormsEditorService
@@ -211,30 +266,33 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void LogViewerStartsFromTheInstallFolderWithTheApplicationId()
         {
-            const string key = @"Software\Microsoft\.NETFramework\v2.0.50727\AssemblyFoldersEx\Ralbevio.LannoRex.Update";
-            Directory.CreateDirectory(Path.Combine(mRoot, "MakeUpdate"));
-            Directory.CreateDirectory(Path.Combine(mRoot, "PublicAssemblies"));
-            // A stand-in viewer that writes down its arguments.
-            CompilerResults built = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(mRoot, "MakeUpdate", "UpdateLogViewer.exe") },
-                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + \"args.txt\", string.Join(\" \", a)); } }");
-            Assert.Empty(built.Errors);
-            Assert.Null(action("Update Execution Log Viewer"));
-            using (RegistryKey install = Registry.LocalMachine.CreateSubKey(key))
-                install.SetValue(null, Path.Combine(mRoot, "PublicAssemblies"));
-            try
+            designing(() =>
             {
-                mController.ApplicationId = Guid.NewGuid();
-                run("Update Execution Log Viewer", form => { });
-                string args = Path.Combine(mRoot, "MakeUpdate", "args.txt");
-                waitFor(() => File.Exists(args));
-                Assert.Equal(mController.ApplicationId.ToString("N"), File.ReadAllText(args));
-                Assert.Empty(mMessages);
-            }
-            finally
-            {
-                Registry.LocalMachine.DeleteSubKeyTree(key);
-            }
+                const string key = @"Software\Microsoft\.NETFramework\v2.0.50727\AssemblyFoldersEx\Ralbevio.LannoRex.Update";
+                Directory.CreateDirectory(Path.Combine(mRoot, "MakeUpdate"));
+                Directory.CreateDirectory(Path.Combine(mRoot, "PublicAssemblies"));
+                // A stand-in viewer that writes down its arguments.
+                CompilerResults built = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(
+                    new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(mRoot, "MakeUpdate", "UpdateLogViewer.exe") },
+                    "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + \"args.txt\", string.Join(\" \", a)); } }");
+                Assert.Empty(built.Errors);
+                Assert.Null(action("Update Execution Log Viewer"));
+                using (RegistryKey install = Registry.LocalMachine.CreateSubKey(key))
+                    install.SetValue(null, Path.Combine(mRoot, "PublicAssemblies"));
+                try
+                {
+                    mController.ApplicationId = Guid.NewGuid();
+                    run("Update Execution Log Viewer", form => { });
+                    string args = Path.Combine(mRoot, "MakeUpdate", "args.txt");
+                    waitFor(() => File.Exists(args));
+                    Assert.Equal(mController.ApplicationId.ToString("N"), File.ReadAllText(args));
+                    Assert.Empty(mMessages);
+                }
+                finally
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(key);
+                }
+            });
         }
 
         [Fact]
@@ -251,10 +309,13 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void SettingsWithoutTheMarkerKeyAreNotPasted()
         {
-            copySettings(new Dictionary<string, string> { { "AppId", Guid.NewGuid().ToString() } });
-            run("Paste Project Settings", form => { });
-            Assert.Equal(new[] { DesignResources.PasteProjectSettings_Error_NoSettingsOnClipboard }, mMessages);
-            Assert.Equal(Guid.Empty, mController.ApplicationId);
+            designing(() =>
+            {
+                copySettings(new Dictionary<string, string> { { "AppId", Guid.NewGuid().ToString() } });
+                run("Paste Project Settings", form => { });
+                Assert.Equal(new[] { DesignResources.PasteProjectSettings_Error_NoSettingsOnClipboard }, mMessages);
+                Assert.Equal(Guid.Empty, mController.ApplicationId);
+            });
         }
 
         [Fact]
@@ -270,18 +331,21 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void AFolderThatCannotBeCreatedShowsTheError()
         {
-            File.WriteAllText(Path.Combine(mRoot, "file"), "");
-            string publish = Path.Combine(mRoot, "file", "updates");
-            using (CreateVerifyPublishLocation verify = new CreateVerifyPublishLocation(Guid.NewGuid()) { PublishLocation = publish, PublicLocation = publish + "/" })
+            designing(() =>
             {
-                verify.Show();
-                Button create = verify.Controls.OfType<Button>().First();
-                waitFor(() => create.Visible);
-                create.PerformClick();
-                waitFor(() => verify.Finished);
-                Assert.StartsWith(string.Format(DesignResources.CreateDirectory_Cant, publish, ""), verify.Controls.OfType<Label>().Single().Text);
-                Assert.False(File.Exists(Path.Combine(publish, "Director.Xml")));
-            }
+                File.WriteAllText(Path.Combine(mRoot, "file"), "");
+                string publish = Path.Combine(mRoot, "file", "updates");
+                using (CreateVerifyPublishLocation verify = new CreateVerifyPublishLocation(Guid.NewGuid()) { PublishLocation = publish, PublicLocation = publish + "/" })
+                {
+                    verify.Show();
+                    Button create = verify.Controls.OfType<Button>().First();
+                    waitFor(() => create.Visible);
+                    create.PerformClick();
+                    waitFor(() => verify.Finished);
+                    Assert.StartsWith(string.Format(DesignResources.CreateDirectory_Cant, publish, ""), verify.Controls.OfType<Label>().Single().Text);
+                    Assert.False(File.Exists(Path.Combine(publish, "Director.Xml")));
+                }
+            });
         }
 
         /// <summary>
