@@ -231,7 +231,8 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
 
         private static void enableElevationIcon_BCM_SETSHIELD(Button btnUpdate, int showShield)
         {
-            if (btnUpdate == null)
+            // The shield is a Windows button message; other systems (Mono) draw no shield.
+            if (btnUpdate == null || Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
                 return;
             }
@@ -245,6 +246,8 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
 
         private static bool osIsAtLeastVista()
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return false;
             NativeMethods.OSVERSIONINFOEX osvi = new NativeMethods.OSVERSIONINFOEX();
 
             // Initialize the OSVERSIONINFOEX structure.
