@@ -40,7 +40,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// A project whose main list creates "logs" and runs the list "Second", which creates "data"
         /// (and holds a skipped comment).
         /// </summary>
-        private static UpdateProject newProject()
+        internal static UpdateProject newProject()
         {
             UpdateProject project = UpdateProject.NewUpdateProject(null);
             project.ResetKeyPair();
@@ -282,7 +282,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// <summary>
         /// The publish run of the build wizard for one folder: build, prepare, publish, save.
         /// </summary>
-        private static BuiltUpdateInfo publish(UpdateProject project, Version version)
+        internal static BuiltUpdateInfo publish(UpdateProject project, Version version)
         {
             var properties = new Dictionary<object, object> { { "UpdateVersion", version } };
             var tasks = new List<BackgroundTask> { new BuildUpdateTask(null, ForceElevationMode.Default) };

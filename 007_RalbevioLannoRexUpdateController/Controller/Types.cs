@@ -5,7 +5,9 @@ using System.Runtime.Serialization;
 namespace Ralbevio.LannoRex.Update.Controller
 {
     /// <summary>
-    /// How the launcher is to gain the rights an update needs.
+    /// How the launcher is to gain the rights an update needs. Callers that named these otherwise:
+    /// UAC is 003's AlwaysIfNeeded, 004's FullTrust and 007's UAC choice; LannoRexUpdateService is
+    /// 004's AssemblyDotMfest and 007's Required.
     /// </summary>
     public enum UpdateElevationType
     {
