@@ -708,19 +708,27 @@ namespace Ralbevio.LannoRex.Update.Controller
             }
 
             setCurrentAction(ControllerAction.Updating);
+            AsyncOperation operation = AsyncOperationManager.CreateOperation(null);
             // A foreground thread, so the chain runs to its end after the application has closed.
             Thread runner = new Thread(delegate ()
             {
-                foreach (ProcessStartInfo startInfo in runs)
+                try
                 {
-                    using (Process process = Process.Start(startInfo))
+                    foreach (ProcessStartInfo startInfo in runs)
                     {
-                        process.WaitForExit();
-                        if ((process.ExitCode & 1) != 0)
+                        using (Process process = Process.Start(startInfo))
                         {
-                            break;
+                            process.WaitForExit();
+                            if ((process.ExitCode & 1) != 0)
+                            {
+                                break;
+                            }
                         }
                     }
+                }
+                finally
+                {
+                    operation.PostOperationCompleted(delegate { setCurrentAction(ControllerAction.None); }, null);
                 }
             });
             runner.Start();
