@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.Controller;
 using Ralbevio.LannoRex.Update.Controller.Internal;
+using Ralbevio.LannoRex.Update.Controller.Properties;
 using Ralbevio.LannoRex.Update.MakeUpdate;
 using Xunit;
 
@@ -170,6 +171,46 @@ namespace Ralbevio.LannoRex.Update.Tests
                 controller.CheckForUpdateAsync();
                 Assert.True(done.WaitOne(30000));
                 Assert.IsAssignableFrom<IOException>(checkResult.Error);
+            }
+            finally
+            {
+                project.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TheWpfDisplaysCoreChecksThenDownloadsAndIsReadyToApply()
+        {
+            // As 003's UpdateDisplay drives it (job C3); its states map by number onto the WPF UpdateState.
+            SynchronizationContext.SetSynchronizationContext(null);
+            UpdateProject project = publishVersions(Path.Combine(mRoot, "published"), new Version(1, 1));
+            try
+            {
+                ControllerUICore core = new ControllerUICore();
+                core.UpdateController = new UpdateController { ApplicationId = project.ApplicationId, PublicKeyToken = project.PublicKey,
+                    UpdateLocation = Path.Combine(mRoot, "missing") };
+                List<ControllerUIState> states = new List<ControllerUIState>();
+                AutoResetEvent changed = new AutoResetEvent(false);
+                core.PropertyChanged += (s, e) => { lock (states) if (e.PropertyName == "State") states.Add(core.State); changed.Set(); };
+
+                core.StartCheck();
+                while (core.LastError == null)
+                {
+                    Assert.True(changed.WaitOne(30000));
+                }
+                Assert.Equal(ControllerUIState.Checking, core.State);
+                Assert.Equal(Resources.ControllerDisplay_LongText_ErrorWithUI, ControllerDisplay.GetLongText(core, true, null, null));
+
+                core.UpdateController.UpdateLocation = Path.Combine(mRoot, "published");
+                core.StartCheck();
+                while (core.State != ControllerUIState.ReadyToApply && core.LastError == null)
+                {
+                    Assert.True(changed.WaitOne(30000));
+                }
+                Assert.Null(core.LastError);
+                lock (states) Assert.Equal(new[] { 1, 3, 4 }, states.Select(state => (int)state));
+                Assert.Equal(new Version(1, 1), core.CurrentUpdate.Version);
+                Assert.Equal(core.TotalBytes, core.BytesDownloaded);
             }
             finally
             {
