@@ -543,7 +543,8 @@ namespace Ralbevio.LannoRex.Update.Controller
                         {
                             lastPercent = percent;
                             DownloadUpdateProgressChangedEventArgs e = new DownloadUpdateProgressChangedEventArgs(percent, done, total, null);
-                            operation.Post(delegate { OnDownloadUpdateProgressChanged(e); }, null);
+                            // Sent, not posted: reports keep their order even where the context is the thread pool.
+                            operation.SynchronizationContext.Send(delegate { OnDownloadUpdateProgressChanged(e); }, null);
                         }
                     }
                 }
