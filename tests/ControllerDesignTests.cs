@@ -88,6 +88,8 @@ namespace Ralbevio.LannoRex.Update.Tests
                 mController = (UpdateController)((IDesignerHost)mSurface.GetService(typeof(IDesignerHost))).CreateComponent(typeof(UpdateController));
                 test();
             }
+            // Sends the closing of this test's windows to the X server.
+            Application.DoEvents();
         }
 
         /// <summary>
