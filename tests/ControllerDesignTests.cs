@@ -221,7 +221,12 @@ namespace Ralbevio.LannoRex.Update.Tests
                     { "ElevationType", "LannoRexUpdateService" }, { "UseHostAssemblyVersion", "False" },
                     { "UpdateLocationUserName", "user" }, { "UpdateLocationPassword", "secret" }, { "UpdateLocationDomain", "" },
                 });
+                IDesignerHost host = (IDesignerHost)mSurface.GetService(typeof(IDesignerHost));
+                List<string> transactions = new List<string>();
+                host.TransactionOpened += delegate { transactions.Add(host.TransactionDescription); };
                 run("Paste Project Settings", form => { });
+                Assert.Equal(new[] { DesignResources.PasteProjectSettings_TransactionDescription }, transactions);
+                Assert.False(host.InTransaction);
                 Assert.Equal(new[] { DesignResources.PasteProjectSettings_Success }, mMessages);
                 Assert.Equal(appId, mController.ApplicationId);
                 Assert.Equal("http://127.0.0.1/updates/", mController.UpdateLocation);
