@@ -123,7 +123,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     // incrementer in case we've already gone through this and have
                     // projects in our folder.
                     saveFileDialog.InitialDirectory = defaultDir;
-                    // makeUnique is seeded with 0 so repeated runs suggest a file name that is not
+                    // MakeUnique is seeded with 0 so repeated runs suggest a file name that is not
                     // yet taken in the folder.
                     saveFileDialog.FileName = Path.GetFileName(UpdateProject.MakeUnique(Path.Combine(defaultDir, "Project.aup"), 0));
 
