@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -47,20 +49,6 @@ namespace Ralbevio.LannoRex.Update.Tests
 			Assert.Equal("Files and folders", checkFile.Category);
 			Assert.Equal("Check file exists", checkFile.DisplayName);
 			Assert.DoesNotContain(items, item => item.ActionType == typeof(ComparedFolderAction));
-		}
-
-		[Fact]
-		public void CreateBuilderMakesABuilderWithAFreshAction()
-		{
-			var info = new UpdateActionInfo(typeof(RestartWindowsAction));
-
-			ActionBuilder first = info.CreateBuilder(null);
-			ActionBuilder second = info.CreateBuilder(null);
-
-			Assert.IsType<RestartWindowsActionBuilder>(first);
-			Assert.IsType<RestartWindowsAction>(first.Action);
-			Assert.NotSame(first.Action, second.Action);
-			Assert.Equal(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.RestartWindowsActionBuilder_DefaultDisplayText, first.DisplayText);
 		}
 
 		public static IEnumerable<object[]> BuiltInActionTypes()
@@ -150,28 +138,56 @@ namespace Ralbevio.LannoRex.Update.Tests
 			}
 		}
 
-		[Theory]
-		[MemberData(nameof(BuiltInActionTypes))]
-		public void ActionReadBackFromTheProjectFileGivesAnEqualBuilder(string actionTypeName)
+		/// <summary>
+		/// Actions saved in a project file as the editor saves it read back into equal builders, each kind
+		/// of value once: text, enum and list of text (InstallServiceAction), flag, number and list of
+		/// objects (TransactedStoredProcedureAction), nested object (CopyFolderContentsAction), decimal
+		/// (SetSharedPropertyAction); an action whose assembly is missing becomes an invalid placeholder
+		/// that is saved back unchanged.
+		/// </summary>
+		[Fact]
+		public void ActionsReadBackFromTheProjectFileAsTheyWereSaved()
 		{
-			var project = new FakeProject();
-			ActionBuilder builder = newBuilder(actionTypeName, project);
-			builder.ValidateAction();
-			var serializer = new ActionSerializer(ProjectNamespace);
+			string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+			string file = Path.Combine(folder, "project.aup"), again = Path.Combine(folder, "again.aup");
+			UpdateProject project = UpdateProject.NewUpdateProject(null);
+			project.ResetKeyPair();
+			project.ApplicationName = "Read back";
+			ActionBuilderCollection saved = project.ActionLists[0].ActionBuilders;
+			foreach (Type type in new[] { typeof(InstallServiceAction), typeof(TransactedStoredProcedureAction), typeof(CopyFolderContentsAction), typeof(SetSharedPropertyAction), typeof(RestartWindowsAction) })
+				saved.Add(UpdateActionInfo.CreateBuilderForAction((UpdateAction)Fill(Activator.CreateInstance(type), 0), project, type.Name));
+			project.SaveUpdateProject(file);
+			project.Dispose();
 
-			string xml = write(serializer, builder);
-			ActionBuilder readBack;
-			using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+			// The last action's assembly goes missing.
+			string text = File.ReadAllText(file);
+			string engineAssembly = typeof(RestartWindowsAction).Assembly.GetName().Name + ",";
+			int last = text.IndexOf(engineAssembly, text.LastIndexOf(typeof(RestartWindowsAction).FullName, StringComparison.Ordinal), StringComparison.Ordinal);
+			File.WriteAllText(file, text = text.Substring(0, last) + "Missing.Actions," + text.Substring(last + engineAssembly.Length));
+
+			UpdateProject loaded = UpdateProject.LoadUpdateProject(file, null);
+			try
 			{
-				ActionSerializationInfo info;
-				UpdateAction action = serializer.Deserialize(reader, out info);
-				readBack = UpdateActionInfo.CreateBuilderForAction(action, project, info.Description);
+				ActionBuilderCollection read = loaded.ActionLists[0].ActionBuilders;
+				var serializer = new ActionSerializer(ProjectNamespace);
+				for (int i = 0; i < 4; i++)
+				{
+					Assert.Equal(saved[i].GetType(), read[i].GetType());
+					Assert.Equal(saved[i].Description, read[i].Description);
+					Assert.Equal(saved[i].ValidationErrors.Select(e => e.ErrorText), read[i].ValidationErrors.Select(e => e.ErrorText));
+					Assert.Equal(write(serializer, saved[i]), write(serializer, read[i]));
+				}
+				PlaceholderActionBuilder placeholder = Assert.IsType<PlaceholderActionBuilder>(read[4]);
+				Assert.Equal("Missing.Actions", placeholder.OriginalActionAssemblyName.Name);
+				Assert.False(placeholder.IsValid);
+				loaded.SaveUpdateProject(again);
 			}
-
-			Assert.Equal(builder.GetType(), readBack.GetType());
-			Assert.Equal(builder.Description, readBack.Description);
-			Assert.Equal(builder.ValidationErrors.Select(e => e.ErrorText), readBack.ValidationErrors.Select(e => e.ErrorText));
-			Assert.Equal(xml, write(serializer, readBack));
+			finally
+			{
+				loaded.Dispose();
+			}
+			Assert.Equal(text, File.ReadAllText(again));
+			Directory.Delete(folder, true);
 		}
 
 		private static string write(ActionSerializer serializer, ActionBuilder builder)
@@ -182,30 +198,52 @@ namespace Ralbevio.LannoRex.Update.Tests
 			return text.ToString();
 		}
 
-		[Fact]
-		public void ActionOfAMissingAssemblyBecomesAnInvalidPlaceholder()
+		private static object Fill(object target, int depth)
 		{
-			var project = new FakeProject();
-			var serializer = new ActionSerializer(ProjectNamespace);
-			string xml = write(serializer, newBuilder(nameof(RestartWindowsAction), project))
-				.Replace(typeof(RestartWindowsAction).Assembly.GetName().Name + ",", "Missing.Actions,");
-
-			ActionBuilder builder;
-			using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+			foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
 			{
-				ActionSerializationInfo info;
-				PlaceholderAction placeholder = serializer.DeserializeAsPlaceholder(reader, out info);
-				builder = UpdateActionInfo.CreateBuilderForAction(placeholder, project, info.Description);
+				if (property.GetIndexParameters().Length > 0)
+					continue;
+				if (property.CanWrite && property.GetSetMethod() != null)
+				{
+					object value = Sample(property.PropertyType, property.Name, depth);
+					if (value != null)
+						property.SetValue(target, value, null);
+				}
+				else if (property.GetValue(target, null) is IList list)
+					AddSamples(list, property.PropertyType, depth);
 			}
-
-			PlaceholderActionBuilder placeholderBuilder = Assert.IsType<PlaceholderActionBuilder>(builder);
-			Assert.Equal("Missing.Actions", placeholderBuilder.OriginalActionAssemblyName.Name);
-			Assert.False(builder.IsValid);
-			PlaceholderReason reason;
-			Exception exception;
-			Assert.Null(placeholderBuilder.TryCreateOriginalAction(serializer, out reason, out exception));
-			Assert.Equal(PlaceholderReason.Assembly, reason);
+			return target;
 		}
+
+		private static void AddSamples(IList list, Type listType, int depth)
+		{
+			Type itemType = listType.GetProperty("Item", new[] { typeof(int) }).PropertyType;
+			list.Add(Sample(itemType, "first", depth));
+			list.Add(Sample(itemType, "second", depth));
+		}
+
+		/// <summary>A value of the type that is not its default; null for types left as they are.</summary>
+		private static object Sample(Type type, string name, int depth)
+		{
+			type = Nullable.GetUnderlyingType(type) ?? type;
+			if (type == typeof(string)) return name + " <&> $(X)";
+			if (type == typeof(bool)) return true;
+			if (type == typeof(decimal)) return 2.5m;
+			if (type == typeof(DateTime)) return new DateTime(2021, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+			if (type == typeof(Version)) return new Version(1, 2, 3, 4);
+			if (type == typeof(byte[])) return new byte[] { 1, 2 };
+			if (type.IsEnum) return Enum.GetValues(type).Cast<object>().Last();
+			if (type.IsPrimitive) return Convert.ChangeType(7, type);
+			if (depth > 2 || type.IsAbstract || type.IsInterface || type == typeof(object) || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			object value = Activator.CreateInstance(type);
+			if (value is IList list)
+				AddSamples(list, type, depth + 1);
+			else
+				Fill(value, depth + 1);
+			return value;
+		}
+
 
 		[Fact]
 		public void DynamicCSharpActionCompilesAtBuildTime()

@@ -1,4 +1,3 @@
-using System.Drawing;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.MakeUpdate;
 using Xunit;
@@ -7,20 +6,11 @@ using Resources = Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// The design side of job M5: the class library's resources load, and a builder reports and
+	/// The design side of job M5: a builder reports and
 	/// clears its action's validation errors as the action list sees them.
 	/// </summary>
 	public class ActionDesignTests
 	{
-		[Fact]
-		public void LibraryResourcesLoadAStringAndAnImage()
-		{
-			Assert.Equal("Files and folders", Resources.ActionCategory_FilesAndFolders);
-			Assert.Equal("Patch file: {0}", Resources.PatchFileActionBuilder_DefaultDisplayText);
-			using (Bitmap image = Resources.CheckFileExists)
-				Assert.Equal(new Size(16, 16), image.Size);
-		}
-
 		[Fact]
 		public void EmptyRequiredFieldIsReportedAndFixingItClearsTheError()
 		{

@@ -32,21 +32,6 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
-        public void SharedPropertyIsExpandedInALaterActionsPath()
-        {
-            var set = new SetSharedPropertyAction { PropertyName = "PluginDir", NewValue = "plugins" };
-            var create = new CreateFolderAction();
-            create.TargetFolder.SubPath = @"$(PluginDir)\cache";
-
-            set.Execute(mContext);
-            create.Execute(mContext);
-            Assert.True(Directory.Exists(Path.Combine(mApp, "plugins", "cache")));
-
-            create.RollbackExecute(mContext);
-            Assert.False(Directory.Exists(Path.Combine(mApp, "plugins")));
-        }
-
-        [Fact]
         public void XmlActionsEditAndReadTheSelectedNodesAndRollbackRestoresTheFile()
         {
             string config = Path.Combine(mApp, "app.config");

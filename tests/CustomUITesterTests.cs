@@ -2,32 +2,104 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Activation;
 using System.Threading.Tasks;
-using Ralbevio.AspNet.ReportingUI;
+using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester;
 using Xunit;
 
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
+    /// The custom update UI the tests hand the tester (the first public IUpdateUI of this assembly):
+    /// writes each call it gets to the file the environment names.
+    /// </summary>
+    public class RecordingUpdateUI : IUpdateUI
+    {
+        public const string RecordVariable = "LANNOREX_TEST_UI_RECORD";
+
+        public event EventHandler Closed;
+        public event EventHandler RequestCancel;
+        public event EventHandler RequestPause;
+        public event EventHandler RequestResume;
+
+        private static void record(string line)
+        {
+            File.AppendAllText(Environment.GetEnvironmentVariable(RecordVariable), line + Environment.NewLine);
+        }
+
+        public void Open(UpdateUIContext context)
+        {
+            record("Open " + context.ChainedUpdateIndex + " of " + context.ChainedUpdateCount);
+        }
+
+        public void Update(UpdateUIState uiState, UpdateState updateState, string description, int progressValue, int progressMaximum)
+        {
+            record("Update " + uiState + " " + progressValue + "/" + progressMaximum + (updateState == UpdateState.None ? "" : " " + updateState));
+        }
+
+        public void Finish(UpdateResult result, string description, Exception updateError)
+        {
+            record("Finish " + result + " " + (updateError == null ? "no error" : updateError.Message));
+        }
+
+        public YesNoResponse ShowYesNoPrompt(string message)
+        {
+            return YesNoResponse.No;
+        }
+
+        public void Close()
+        {
+            record("Close");
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
     /// Job E9: the custom-UI tester, started and driven over IPC as 010's CustomUpdateUIDialog drives
-    /// it (one tester process per test run), plays the simulated update through 001's
-    /// ProgressReportingUI wrapped in the engine's ThreadSafeUI.
+    /// it (one tester process per test run), plays the simulated update through a custom
+    /// IUpdateUI wrapped in the engine's ThreadSafeUI.
     /// </summary>
     public class CustomUITesterTests
     {
         [Fact]
         public void PlaysTheSimulatedUpdateThroughTheCustomUIOverIpc()
         {
-            byte[] ui = File.ReadAllBytes(typeof(ProgressReportingUI).Assembly.Location);
-            // A plain run, closed at the end because autoClose is set.
-            Assert.Null(RunAsTheEditorDoes(ui, true, false));
-            // A simulated failure is rolled back and handed to the UI's Finish, not returned; the
-            // failed run closes the window without autoClose.
-            Assert.Null(RunAsTheEditorDoes(ui, false, true));
+            byte[] ui = File.ReadAllBytes(typeof(RecordingUpdateUI).Assembly.Location);
+            string record = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable(RecordingUpdateUI.RecordVariable, record);
+            try
+            {
+                // A plain run, closed at the end because autoClose is set: the preparation, execution
+                // and cleanup steps on the scale of 10000, then the success.
+                Assert.Null(RunAsTheEditorDoes(ui, true, false));
+                string[] calls = File.ReadAllLines(record);
+                Assert.Equal("Open 0 of 1", calls[0]);
+                Assert.Contains("Update Running 1080/10000", calls);
+                Assert.Contains("Update Running 8400/10000 ExecutingCritical", calls);
+                Assert.Contains("Update Running 9920/10000 ExecutingNonCritical", calls);
+                Assert.Equal(new[] { "Finish Success no error", "Close" }, calls.Skip(calls.Length - 2));
+
+                // A simulated failure is rolled back and handed to the UI's Finish, not returned; the
+                // failed run closes the window without autoClose.
+                File.Delete(record);
+                Assert.Null(RunAsTheEditorDoes(ui, false, true));
+                calls = File.ReadAllLines(record);
+                // Step eight fails before step nine: steps seven down to one are rolled back, then the preparation.
+                Assert.DoesNotContain("Update Running 7600/10000 ExecutingCritical", calls);
+                Assert.Contains("Update Busy 6000/10000 ExecutingRollback", calls);
+                Assert.Contains("Update Busy 0/10000 PreparingRollback", calls);
+                Assert.Equal("Finish Failed Test error.", calls[calls.Length - 2]);
+                Assert.Equal("Close", calls[calls.Length - 1]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(RecordingUpdateUI.RecordVariable, null);
+                File.Delete(record);
+            }
         }
 
         private static Exception RunAsTheEditorDoes(byte[] assemblyBytes, bool autoClose, bool generateError)

@@ -70,7 +70,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             UpdateProject project = newProject();
             ProjectActionList main = project.ActionLists[0];
             main.ActionBuilders.SetUseCondition(main.ActionBuilders[1], true);
-            main.ActionBuilders.SetCondition(main.ActionBuilders[1], "[edition] = \"pro\"");
+            main.ActionBuilders.SetCondition(main.ActionBuilders[1], "$(edition) = \"pro\"");
             project.Targets.Add(new TargetVersion(new Version(1, 0), true));
             project.Targets.Add(new TargetVersion(new Version(0, 9), false));
             project.SaveUpdateProject(first);
@@ -84,7 +84,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 ActionBuilderCollection loadedMain = loaded.ActionLists[0].ActionBuilders, loadedSecond = loaded.ActionLists[1].ActionBuilders;
                 Assert.Equal("logs", ((CreateFolderAction)loadedMain[0].Action).TargetFolder.SubPath);
                 Assert.Equal("Logs folder", loadedMain[0].Description);
-                Assert.Equal("[edition] = \"pro\"", loadedMain.Condition(loadedMain[1]));
+                Assert.Equal("$(edition) = \"pro\"", loadedMain.Condition(loadedMain[1]));
                 Assert.True(loadedMain.UseCondition(loadedMain[1]));
                 Assert.Equal(new[] { false, true }, loadedSecond.Select(b => loadedSecond.IsBuilderSkipped(b)));
                 Assert.Equal(new[] { "1.0", "0.9" }, loaded.Targets.Select(t => t.Version.ToString()));
@@ -174,6 +174,8 @@ namespace Ralbevio.LannoRex.Update.Tests
             finally
             {
                 project.Dispose();
+                // The engine recorded its result for this application.
+                TestPackage.DeleteLastUpdate(project.ApplicationId);
             }
         }
 

@@ -138,11 +138,17 @@ namespace Ralbevio.LannoRex.Update.Tests
         public void Dispose()
         {
             Directory.Delete(Root, true);
+            DeleteLastUpdate(ApplicationId);
+        }
+
+        /// <summary>Removes the result the engine recorded for an application.</summary>
+        internal static void DeleteLastUpdate(Guid applicationId)
+        {
             foreach (RegistryKey hive in new[] { Registry.LocalMachine, Registry.CurrentUser })
             {
                 try
                 {
-                    hive.DeleteSubKeyTree(LastUpdateKey, false);
+                    hive.DeleteSubKeyTree(string.Format(@"Software\TalviNor\LannoRexUpdate\LastUpdate\{0:B}", applicationId), false);
                 }
                 catch (UnauthorizedAccessException)
                 {

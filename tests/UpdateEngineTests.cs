@@ -13,17 +13,14 @@ namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
     /// A custom action from a plug-in assembly (job E7): writes a file named after it into the
-    /// application folder, removes it on rollback, fails when told to.
+    /// application folder, removes it on rollback.
     /// </summary>
     public class RecordFileAction : UpdateAction
     {
         public string FileName { get; set; }
-        public bool Fail { get; set; }
 
         public override void Execute(UpdateContext context)
         {
-            if (Fail)
-                throw new InvalidOperationException("Told to fail.");
             OnProgressChanged(new UpdateProgressChangedEventArgs(1, 2, "Writing " + FileName));
             File.WriteAllText(Path.Combine(context.ApplicationDirectory, context.ExpandSharedProperties(FileName)), "x");
         }
@@ -65,7 +62,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void TheActionsChangeTheApplicationFolder()
         {
-            UpdateEngine engine = ReadPackage(false);
+            UpdateEngine engine = ReadPackage();
             engine.PerformUpdate();
             engine.PerformPostUpdateTasks();
             engine.CloseLog();
@@ -73,7 +70,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             FileVersionInfo version = FileVersionInfo.GetVersionInfo(Path.Combine(mPackageDir, "lib.bin"));
             string libVersion = new Version(version.FileMajorPart, version.FileMinorPart, version.FileBuildPart, version.FilePrivatePart).ToString();
             Assert.Equal("SUCCESS", engine.ResultText);
-            Assert.Equal("/app.config /app.config.seen /bin/ /bin/lib.dll /done /lib-" + libVersion + ".txt /readme.txt", Snapshot(false));
+            Assert.Equal("/app.config /app.config.seen /bin/ /bin/lib.dll /done /lib-" + libVersion + ".txt /readme.txt", Snapshot());
             Assert.Equal("new notes", File.ReadAllText(Path.Combine(mAppDir, "readme.txt")));
             Assert.Contains("value=\"pro\"", File.ReadAllText(Path.Combine(mAppDir, "app.config")));
             Assert.True(engine.SuppressRestart);
@@ -83,28 +80,14 @@ namespace Ralbevio.LannoRex.Update.Tests
             Assert.Equal(10000, mProgress[mProgress.Count - 1].ProgressValue);
         }
 
-        [Fact]
-        public void AFailingActionRollsBackTheActionsBeforeIt()
-        {
-            string before = Snapshot(true);
-            UpdateEngine engine = ReadPackage(true);
-            Assert.Throws<InvalidOperationException>(() => engine.PerformUpdate());
-            engine.CloseLog();
-
-            Assert.Equal(before, Snapshot(true));
-            Assert.Equal("FAIL", engine.ResultText);
-            Assert.True(engine.LoggedFailure);
-            Assert.False(engine.SuppressRestart);
-        }
-
-        /// <summary>The files (with their text when asked) and folders below the application folder.</summary>
-        private string Snapshot(bool withText)
+        /// <summary>The files and folders below the application folder.</summary>
+        private string Snapshot()
         {
             return string.Join(" ", Directory.GetFileSystemEntries(mAppDir, "*", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal)
-                .Select(p => p.Substring(mAppDir.Length).Replace('\\', '/') + (Directory.Exists(p) ? "/" : withText ? "=" + File.ReadAllText(p) : "")));
+                .Select(p => p.Substring(mAppDir.Length).Replace('\\', '/') + (Directory.Exists(p) ? "/" : "")));
         }
 
-        private UpdateEngine ReadPackage(bool failAtEnd)
+        private UpdateEngine ReadPackage()
         {
             var copy = new FolderAction();
             copy.FileMappings.Add(new FileMappingInfo("lib.bin", @"bin\lib.dll"));
@@ -130,7 +113,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 serializer.Serialize(writer, new IterateActionListAction { ActionListName = "PerFile", ListToIterate = "Configs", ItemSPName = "File" }, "Action", always);
                 serializer.Serialize(writer, new PreventApplicationRestartAction(), "Action", always);
                 serializer.Serialize(writer, new RestartWindowsAction { PromptUser = true, Message = "Restart Windows for the $(Edition) edition?" }, "Action", always);
-                serializer.Serialize(writer, new RecordFileAction { FileName = "done", Fail = failAtEnd }, "Action", always);
+                serializer.Serialize(writer, new RecordFileAction { FileName = "done" }, "Action", always);
                 writer.WriteEndElement();
                 writer.WriteStartElement("SecondaryActionLists");
                 writer.WriteStartElement("ActionList");

@@ -128,8 +128,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 						Action.PropertyName);
 					break;
 				case SetSharedPropertyValueType.UpdateVersion:
-					// A concrete version is shown only when the project revises it automatically;
-					// in any other mode the version is not fixed until build time.
+					// A concrete version is shown only when the project gives it directly (Direct);
+					// in the other modes it is read from a file at build time.
 					if (mProject != null && mProject.PublishVersionMode == PublishVersionMode.Direct)
 						DisplayText = String.Format(
 							CultureInfo.CurrentCulture,
