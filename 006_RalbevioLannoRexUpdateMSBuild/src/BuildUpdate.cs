@@ -474,7 +474,7 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
                     string[] pathList;
                     // An empty PATH entry combines to a bare file name, which File.Exists resolves
                     // against the current directory.
-                    pathList = Environment.GetEnvironmentVariable("PATH").Split(new char[] { ';' });
+                    pathList = Environment.GetEnvironmentVariable("PATH").Split(new char[] { Path.PathSeparator });
                     bool found = false;
                     foreach (string path in pathList) {
 

@@ -20,3 +20,4 @@ using Ralbevio.LannoRex.Update.Engine;
 [assembly: AssemblyVersion(AssemblyInfo.Version)]
 [assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.MakeUpdate.UI")]
 [assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.Tests")]
+[assembly: InternalsVisibleTo("LannoRexUpdateCmd")]
