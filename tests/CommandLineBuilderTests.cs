@@ -117,5 +117,170 @@ namespace Ralbevio.LannoRex.Update.Tests
                 Assert.True(output.Contains("error : LannoRexUpdateCmd.exe failed with exit code 1.") && output.Contains(message), output);
             }
         }
-    }
+    
+        /// <summary>
+        /// Collects what a task logs: errors as "error: ...", the rest as they come.
+        /// </summary>
+        private sealed class BuildEngine : IBuildEngine
+        {
+            public readonly List<string> Lines = new List<string>();
+            public bool ContinueOnError { get { return false; } }
+            public int LineNumberOfTaskNode { get { return 0; } }
+            public int ColumnNumberOfTaskNode { get { return 0; } }
+            public string ProjectFileOfTaskNode { get { return "test.proj"; } }
+            public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs) { return false; }
+            public void LogCustomEvent(CustomBuildEventArgs e) { Lines.Add(e.Message); }
+            public void LogErrorEvent(BuildErrorEventArgs e) { Lines.Add("error: " + e.Message); }
+            public void LogMessageEvent(BuildMessageEventArgs e) { Lines.Add(e.Message); }
+            public void LogWarningEvent(BuildWarningEventArgs e) { Lines.Add("warning: " + e.Message); }
+        }
+
+        /// <summary>
+        /// A stand-in LannoRexUpdateCmd.exe in the folder (a shell script): it prints "arg:" and each
+        /// argument it gets, one a line.
+        /// </summary>
+        private static string fakeTool(string folder)
+        {
+            string tool = Path.Combine(Directory.CreateDirectory(folder).FullName, "LannoRexUpdateCmd.exe");
+            File.WriteAllText(tool, "#!/bin/sh\nfor a in \"$@\"; do echo \"arg:$a\"; done\n");
+            string output;
+            run("chmod", "+x \"" + tool + "\"", out output);
+            return tool;
+        }
+
+        private static BuildUpdate newTask(BuildEngine engine, string location)
+        {
+            return new BuildUpdate { BuildEngine = engine, ProjectFile = "/projects/my app.aup", LannoRexUpdateCmdLocation = location };
+        }
+
+        /// <summary>
+        /// The arguments the tool got.
+        /// </summary>
+        private static string[] toolArguments(BuildEngine engine)
+        {
+            return engine.Lines.Where(l => l.StartsWith("arg:")).Select(l => l.Substring(4)).ToArray();
+        }
+
+        private static TaskItem location(string path, string userName, string password)
+        {
+            var item = new TaskItem(path);
+            if (userName != null) item.SetMetadata("UserName", userName);
+            if (password != null) item.SetMetadata("Password", password);
+            return item;
+        }
+
+        [Fact]
+        public void TheProgramReadsEveryOptionAsTheTaskWritesIt()
+        {
+            var engine = new BuildEngine();
+            BuildUpdate task = newTask(engine, fakeTool(mRoot));
+            task.UpdateVersionSource = "1.2";
+            task.PublishLocations = new ITaskItem[] { location("/published/a b", "ann", "s3 \"cr3t\\"), location("ftp://127.0.0.1/b", null, null) };
+            task.Silent = true;
+            task.TargetType = "custom";
+            task.CustomTargets = "1.0;1.1";
+            task.OverrideElevationType = "Uac";
+            task.SummaryFile = "/texts/summary.txt";
+            task.CustomDataFile = "/texts/data.txt";
+            task.TestOnly = true;
+            task.ActionBaseDirectory = "/base dir/";
+            Assert.True(task.Execute(), string.Join(Environment.NewLine, engine.Lines));
+            Assert.DoesNotContain(engine.Lines, l => l.Contains("cr3t") && !l.StartsWith("arg:"));
+
+            CommandLineOptions options = CommandLineOptions.Parse(toolArguments(engine));
+            Assert.Equal("/projects/my app.aup", options.ProjectFile);
+            Assert.Equal(new Version(1, 2), options.Version);
+            Assert.Equal(new[] { "/published/a b", "ftp://127.0.0.1/b" }, options.Locations.Select(l => l.RawUploadDirectory));
+            Assert.Equal(new[] { "ann", null }, options.Locations.Select(l => l.GetUserName(null)));
+            Assert.Equal(new[] { "s3 \"cr3t\\", null }, options.Locations.Select(l => l.GetPassword(null)));
+            Assert.True(options.Silent);
+            Assert.Equal(TargetType.Custom, options.TargetType);
+            Assert.Equal(new[] { new Version(1, 0), new Version(1, 1) }, options.CustomTargets);
+            Assert.Equal(ForceElevationMode.Uac, options.Elevation);
+            Assert.Equal("/texts/summary.txt", options.SummaryFile);
+            Assert.Equal("/texts/data.txt", options.CustomDataFile);
+            Assert.True(options.IsTest);
+            Assert.Equal("/base dir/", options.ActionBaseDirectory);
+
+            // The other spellings of the target, the elevation and the availability.
+            engine = new BuildEngine();
+            task = newTask(engine, mRoot);
+            task.TargetType = "Last";
+            task.OverrideElevationType = "Service";
+            Assert.True(task.Execute());
+            options = CommandLineOptions.Parse(toolArguments(engine));
+            Assert.Equal(new object[] { TargetType.Last, ForceElevationMode.Service, false, null }, new object[] { options.TargetType, options.Elevation, options.IsTest, options.Version });
+            task.BuildEngine = engine = new BuildEngine();
+            task.TargetType = "All";
+            task.OverrideElevationType = "None";
+            Assert.True(task.Execute());
+            options = CommandLineOptions.Parse(toolArguments(engine));
+            Assert.Equal(new object[] { TargetType.All, ForceElevationMode.NoElevation }, new object[] { options.TargetType, options.Elevation });
+
+            // A wrong command line: a user name before any location, a third argument, an empty custom list, no version.
+            Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "/username:ann" }));
+            Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "1.0", "b.aup" }));
+            Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "/targets:" }));
+            Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "one" }));
+            Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new string[0]));
+        }
+
+        [Fact]
+        public void TheVersionComesFromAnAssemblyFileOrAVersionString()
+        {
+            var engine = new BuildEngine();
+            BuildUpdate task = newTask(engine, fakeTool(mRoot));
+            string assembly = typeof(UpdateProject).Assembly.Location;
+            task.UpdateVersionSource = assembly;
+            Assert.True(task.Execute());
+            Assert.Equal(AssemblyName.GetAssemblyName(assembly).Version.ToString(), toolArguments(engine)[1]);
+
+            task.BuildEngine = engine = new BuildEngine();
+            task.UpdateVersionSource = "3.1";
+            Assert.True(task.Execute());
+            Assert.Equal("3.1", toolArguments(engine)[1]);
+
+            // A file that is no assembly and a text that is no version are refused; the source stays.
+            Assert.IsType<BadImageFormatException>(Assert.Throws<ArgumentException>(() => task.UpdateVersionSource = Path.Combine(mRoot, "LannoRexUpdateCmd.exe")).InnerException);
+            Assert.Throws<ArgumentException>(() => task.UpdateVersionSource = "three");
+            Assert.Equal("3.1", task.UpdateVersionSource);
+        }
+
+        [Fact]
+        public void TheProgramIsLookedForAtItsLocationThenBesideTheEditorThenInTheCurrentFolderThenOnThePath()
+        {
+            string given = fakeTool(Path.Combine(mRoot, "given")), editor = fakeTool(Path.Combine(mRoot, "install", "MakeUpdate"));
+            string current = fakeTool(Path.Combine(mRoot, "current")), onPath = fakeTool(Path.Combine(mRoot, "path"));
+            string oldCurrent = Environment.CurrentDirectory, oldPath = Environment.GetEnvironmentVariable("PATH");
+            Environment.CurrentDirectory = Path.GetDirectoryName(current);
+            Environment.SetEnvironmentVariable("PATH", "/nowhere" + Path.PathSeparator + Path.GetDirectoryName(onPath));
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryKey))
+                key.SetValue(null, Directory.CreateDirectory(Path.Combine(mRoot, "install", "Library")).FullName);
+            try
+            {
+                Func<string, string> found = location =>
+                {
+                    var engine = new BuildEngine();
+                    bool done = newTask(engine, location).Execute();
+                    string line = engine.Lines.FirstOrDefault(l => l.Contains("LannoRexUpdateCmd.exe \""));
+                    return done ? line.Substring(0, line.IndexOf(" \"")) : engine.Lines.Single();
+                };
+                Assert.Equal(given, found(given));
+                Assert.Equal(given, found(Path.GetDirectoryName(given)));
+                Assert.Equal(Path.Combine(mRoot, "install", "Library", "..", "MakeUpdate", "LannoRexUpdateCmd.exe"), found(null));
+                File.Delete(editor);
+                Assert.Equal(current, found(null));
+                File.Delete(current);
+                Assert.Equal(onPath, found(null));
+                File.Delete(onPath);
+                Assert.StartsWith("error: ", found(null));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(RegistryKey);
+                Environment.CurrentDirectory = oldCurrent;
+                Environment.SetEnvironmentVariable("PATH", oldPath);
+            }
+        }
+}
 }

@@ -511,7 +511,7 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
                         // If the value exists and its string version is not null, ...
                         if (dir != null) {
                             // Return the combined path to the directory of the tool.
-                            return Path.Combine(dir, "..\\MakeUpdate");
+                            return Path.Combine(dir, "..", "MakeUpdate");
                         }
                     }
                 }
