@@ -54,7 +54,8 @@ namespace Ralbevio.LannoRex.Update.Engine
 					return file.Exists ? file.Length : (long?)null;
 				}
 			}
-			WebRequest request = createRequest(path, userName, password, proxy, useKeepAlive, WebRequestMethods.Http.Head, WebRequestMethods.Ftp.GetFileSize);
+			// Mono sends SIZE before "TYPE I", which servers refuse in ASCII mode: there the file is opened instead, its size not told.
+			WebRequest request = createRequest(path, userName, password, proxy, useKeepAlive, WebRequestMethods.Http.Head, Type.GetType("Mono.Runtime") != null ? WebRequestMethods.Ftp.DownloadFile : WebRequestMethods.Ftp.GetFileSize);
 			try
 			{
 				using (WebResponse response = request.GetResponse())

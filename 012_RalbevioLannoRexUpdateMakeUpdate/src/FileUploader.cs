@@ -1081,10 +1081,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
           using (WebResponse response = getResponseWithCancelation (request))
           {
-            // Only the header name is checked. Any DAV value marks the server as WebDav.
+            // Only the header name (in any case, as HTTP allows) is checked. Any DAV value marks the server as WebDav.
             foreach (String currentHeader in response.Headers)
             {
-              if (currentHeader == "DAV")
+              if (String.Equals (currentHeader, "DAV", StringComparison.OrdinalIgnoreCase))
               {
                 // WebDav never uses the FrontPage URL, so it is cleared.
                 frontpageUrl = null;
@@ -1722,9 +1722,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         //Get the response
         try
         {
-          // The response is awaited so the PUT completes. A protocol violation at this stage is
+          // The response is awaited so the PUT completes, and closed to free the connection. A protocol violation at this stage is
           // tolerated, because the data has already been written.
-          getResponseWithCancelation (request);
+          getResponseWithCancelation (request).Close ();
         }
         catch (WebException exception)
         {

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.Core;
+using Ralbevio.LannoRex.Update.MakeUpdate;
+using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
+using Xunit;
+
+namespace Ralbevio.LannoRex.Update.Tests
+{
+    /// <summary>
+    /// Publishing to FTP and WebDAV locations (job M12) on local servers that each test starts on
+    /// 127.0.0.1 (pyftpdlib; rclone's WebDAV server), and the transport rules that rests on.
+    /// </summary>
+    public class TransportTests : IDisposable
+    {
+        private const string User = "publisher", Password = "s3cret";
+        private readonly string mRoot = Path.Combine(Path.GetTempPath(), "TransportTests." + Guid.NewGuid().ToString("N"));
+        private readonly List<Process> mServers = new List<Process>();
+
+        public TransportTests()
+        {
+            Directory.CreateDirectory(Path.Combine(mRoot, "served"));
+        }
+
+        public void Dispose()
+        {
+            foreach (Process server in mServers)
+            {
+                if (!server.HasExited)
+                    server.Kill();
+                server.WaitForExit(10000);
+            }
+            Directory.Delete(mRoot, true);
+        }
+
+        [Fact]
+        public void PublishedToAnFtpLocationTheCheckerReadsItBack()
+        {
+            publishAndReadBack("ftp://127.0.0.1:" + startFtpServer() + "/updates/app");
+        }
+
+        [Fact]
+        public void PublishedToAWebDavLocationTheCheckerReadsItBack()
+        {
+            publishAndReadBack("http://127.0.0.1:" + startWebDavServer() + "/updates/app");
+        }
+
+        /// <summary>
+        /// The location's folders are made on the server, the package and a Director.Xml listing
+        /// it land there, and the checker reads both back through the same transport.
+        /// </summary>
+        private void publishAndReadBack(string url)
+        {
+            UpdateProject project = UpdateProject.NewUpdateProject(null);
+            try
+            {
+                project.ResetKeyPair();
+                project.ApplicationName = "Transport test";
+                project.CurrentPlainSummary = "Nothing to do.";
+                PublishLocation location = new PublishLocation { RawUploadDirectory = url, IsActive = true };
+                location.SetUserName(User, null);
+                location.SetPassword(Password, null);
+                project.PublishLocations.Add(location);
+                project.SaveUpdateProject(Path.Combine(mRoot, "project.aup"));
+                BuiltUpdateInfo built = publish(project, new Version(1, 1));
+
+                string served = Path.Combine(mRoot, "served", "updates", "app");
+                Assert.Equal(new[] { "1.1.zip", "Director.Xml" }, Directory.GetFiles(served).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(File.ReadAllBytes(built.UpdateFilePath), File.ReadAllBytes(Path.Combine(served, "1.1.zip")));
+                using (UpdateDirectoryChecker checker = new UpdateDirectoryChecker())
+                {
+                    checker.DownloadDirector(url, project.ApplicationId, User, Password, null, true);
+                    Assert.Equal(new[] { new Version(1, 1) }, checker.Directory.UpdateVersions);
+                    ManualResetEvent checkedUpdates = new ManualResetEvent(false);
+                    checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Set(); };
+                    checker.BeginCheckUpdates(url, project.ApplicationId, User, Password, null, true);
+                    Assert.True(checkedUpdates.WaitOne(30000));
+                    Assert.Equal(new[] { PublishedUpdateState.Good }, checker.UpdateStates.ToArray());
+                }
+            }
+            finally
+            {
+                project.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The build wizard's publish run for the project's locations.
+        /// </summary>
+        private static BuiltUpdateInfo publish(UpdateProject project, Version version)
+        {
+            var properties = new Dictionary<object, object> { { "UpdateVersion", version } };
+            var tasks = new List<BackgroundTask> { new BuildUpdateTask(null, ForceElevationMode.Default) };
+            foreach (PublishLocation location in project.PublishLocations)
+            {
+                tasks.Add(new PreparePublishLocationTask(location));
+                tasks.Add(new PublishUpdateTask(location));
+            }
+            var log = new BackgroundTaskLogger(null);
+            foreach (BackgroundTask task in tasks)
+            {
+                task.PerformNonInteractive(new BackgroundThreadManager(), project, properties, log);
+                Assert.True(task.Error == null && task.State == BackgroundTaskState.Complete, task.Name + ": " + task.Error + Environment.NewLine + log.GetText());
+            }
+            return (BuiltUpdateInfo)properties["BuiltUpdateInfo"];
+        }
+
+        private int startFtpServer()
+        {
+            return startServer(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
+                "-m pyftpdlib -i 127.0.0.1 -p {0} -w -d \"" + Path.Combine(mRoot, "served") + "\" -u " + User + " -P " + Password, "pyftpdlib (Debian's python3-pyftpdlib)");
+        }
+
+        private int startWebDavServer()
+        {
+            return startServer("rclone", "serve webdav \"" + Path.Combine(mRoot, "served") + "\" --addr 127.0.0.1:{0} --user " + User + " --pass " + Password, "rclone (Debian's rclone)");
+        }
+
+        /// <summary>
+        /// Starts a server on a free port of 127.0.0.1 and waits until it takes connections; fails
+        /// with its output when it cannot start.
+        /// </summary>
+        private int startServer(string fileName, string argumentsFormat, string package)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            StringBuilder output = new StringBuilder();
+            Process server = new Process { StartInfo = new ProcessStartInfo(fileName, string.Format(argumentsFormat, port)) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            server.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+            server.ErrorDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+            try
+            {
+                server.Start();
+            }
+            catch (Win32Exception ex)
+            {
+                throw new InvalidOperationException(package + " is not installed (run-tests.sh installs it): " + ex.Message);
+            }
+            mServers.Add(server);
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            for (int tries = 0; tries < 100 && !server.HasExited; tries++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                        return port;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            lock (output)
+                throw new InvalidOperationException(package + " did not start on port " + port + " (run-tests.sh installs it): " + output);
+        }
+    }
+}
