@@ -1,11 +1,16 @@
 #!/usr/bin/env bash
-# Installs what is missing (Mono, its xbuild, Xvfb, xdotool to click in a window), builds the solution and runs the tests under Mono.
+# Installs what is missing (Mono, its xbuild, Xvfb, xdotool to click in a window, the test FTP/WebDAV servers), builds the solution and runs the tests under Mono.
 # The last line it prints is "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
 if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xdotool >/dev/null || ! command -v xbuild >/dev/null; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update -qq && apt-get install -y -qq mono-devel mono-xbuild xvfb xauth xdotool >/dev/null || { echo "installing Mono, xbuild, Xvfb and xdotool failed"; exit 1; }
+fi
+# The local FTP and WebDAV servers the transport tests start (pyftpdlib for Debian's python3; rclone serves WebDAV).
+if ! /usr/bin/python3 -c "import pyftpdlib" 2>/dev/null || ! command -v rclone >/dev/null; then
+  export DEBIAN_FRONTEND=noninteractive
+  apt-get update -qq && apt-get install -y -qq python3-pyftpdlib rclone >/dev/null || echo "installing pyftpdlib and rclone failed: the transport tests will fail"
 fi
 dotnet build LannoRexUpdate.slnx -nologo -v:q -clp:NoSummary || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)

@@ -54,6 +54,67 @@ namespace Ralbevio.LannoRex.Update.Tests
             publishAndReadBack("http://127.0.0.1:" + startWebDavServer() + "/updates/app");
         }
 
+        [Fact]
+        public void AWrongPasswordCancelsThePublishAndAnUnreachableLocationFailsIt()
+        {
+            UpdateProject project = UpdateProject.NewUpdateProject(null);
+            try
+            {
+                PublishLocation wrongPassword = new PublishLocation { RawUploadDirectory = "http://127.0.0.1:" + startWebDavServer() + "/updates" };
+                wrongPassword.SetUserName(User, null);
+                wrongPassword.SetPassword("wrong", null);
+                PublishLocation unreachable = new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + freePort() + "/updates" };
+                var log = new BackgroundTaskLogger(null);
+                var tasks = new[] { new PreparePublishLocationTask(wrongPassword), new PreparePublishLocationTask(unreachable) };
+                foreach (BackgroundTask task in tasks)
+                    task.PerformNonInteractive(new BackgroundThreadManager(), project, new Dictionary<object, object>(), log);
+
+                // Without a window to ask for other credentials the login counts as canceled.
+                Assert.Equal(BackgroundTaskState.Canceled, tasks[0].State);
+                Assert.Contains(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.BackgroundTask_LoginCanceled, tasks[0].Log);
+                Assert.Equal(BackgroundTaskState.Failed, tasks[1].State);
+                Assert.Equal(WebExceptionStatus.ConnectFailure, Assert.IsType<WebException>(tasks[1].Error).Status);
+            }
+            finally
+            {
+                project.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The replies that the publish tasks ask for other credentials on, and those that mean
+        /// "not there" (a missing Director.Xml is a new location).
+        /// </summary>
+        [Fact]
+        public void FtpAndHttpRepliesAreToldApartAsCredentialsOrNotFoundErrors()
+        {
+            string ftp = "ftp://127.0.0.1:" + startFtpServer() + "/", http = "http://127.0.0.1:" + startWebDavServer() + "/";
+            File.WriteAllText(Path.Combine(mRoot, "served", "Director.Xml"), "<x/>");
+            foreach (string url in new[] { ftp, http })
+            {
+                Exception wrongPassword = Record.Exception(() => FileDownloader.GetDownloadStream(url + "Director.Xml", User, "wrong", null, false).Close());
+                Assert.True(FileTransferHelper.IsCredentialsError(wrongPassword), url + ": " + wrongPassword);
+                Assert.False(FileTransferHelper.IsNotFoundError(wrongPassword));
+                Exception missing = Record.Exception(() => FileDownloader.GetDownloadStream(url + "missing.zip", User, Password, null, false).Close());
+                Assert.True(FileTransferHelper.IsNotFoundError(missing), url + ": " + missing);
+                Assert.False(FileTransferHelper.IsCredentialsError(missing));
+                Assert.False(FileDownloader.CheckFile(url + "missing.zip", User, Password, null, false));
+                Assert.True(FileDownloader.CheckFile(url + "Director.Xml", User, Password, null, false));
+            }
+        }
+
+        [Fact]
+        public void AnUnknownSchemeOrAPlainHttpServerIsNoUploadLocation()
+        {
+            ArgumentException unknown = Assert.Throws<ArgumentException>(() => new FileUploader().CheckFolderExists("sftp://127.0.0.1/updates", null, null, null, null, Guid.Empty));
+            Assert.Contains("sftp", unknown.Message);
+
+            // Neither WebDAV nor FrontPage nor a LannoRex server: a plain file server.
+            string plain = "http://127.0.0.1:" + startServer("rclone", "serve http \"" + Path.Combine(mRoot, "served") + "\" --addr 127.0.0.1:{0}", "rclone (Debian's rclone)") + "/updates";
+            InvalidOperationException refused = Assert.Throws<InvalidOperationException>(() => new FileUploader().EnsureFolderExists(plain, null, null, null, null));
+            Assert.Equal(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.UploadFile_Error_UnsupportedHttpLocation, refused.Message);
+        }
+
         /// <summary>
         /// The location's folders are made on the server, the package and a Director.Xml listing
         /// it land there, and the checker reads both back through the same transport.
@@ -125,16 +186,22 @@ namespace Ralbevio.LannoRex.Update.Tests
             return startServer("rclone", "serve webdav \"" + Path.Combine(mRoot, "served") + "\" --addr 127.0.0.1:{0} --user " + User + " --pass " + Password, "rclone (Debian's rclone)");
         }
 
+        private static int freePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
         /// <summary>
         /// Starts a server on a free port of 127.0.0.1 and waits until it takes connections; fails
         /// with its output when it cannot start.
         /// </summary>
         private int startServer(string fileName, string argumentsFormat, string package)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = freePort();
             StringBuilder output = new StringBuilder();
             Process server = new Process { StartInfo = new ProcessStartInfo(fileName, string.Format(argumentsFormat, port)) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
             server.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
