@@ -54,26 +54,25 @@ namespace Ralbevio.LannoRex.Update.Tests
             publishAndReadBack("http://127.0.0.1:" + startWebDavServer() + "/updates/app");
         }
 
+        /// <summary>
+        /// A wrong password is a credentials error, on which the publish tasks ask for other
+        /// credentials (a dialog, not made here: it upsets Mono's WinForms threads for later tests);
+        /// an unreachable location fails the task with the connection error.
+        /// </summary>
         [Fact]
-        public void AWrongPasswordCancelsThePublishAndAnUnreachableLocationFailsIt()
+        public void AWrongPasswordIsACredentialsErrorAndAnUnreachableLocationFailsThePublish()
         {
+            string webDav = "http://127.0.0.1:" + startWebDavServer() + "/updates";
+            Exception wrongPassword = Record.Exception(() => new FileUploader().CheckFolderExists(webDav, User, "wrong", null, null, Guid.Empty));
+            Assert.True(FileTransferHelper.IsCredentialsError(wrongPassword), "" + wrongPassword);
+
             UpdateProject project = UpdateProject.NewUpdateProject(null);
             try
             {
-                PublishLocation wrongPassword = new PublishLocation { RawUploadDirectory = "http://127.0.0.1:" + startWebDavServer() + "/updates" };
-                wrongPassword.SetUserName(User, null);
-                wrongPassword.SetPassword("wrong", null);
-                PublishLocation unreachable = new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + freePort() + "/updates" };
-                var log = new BackgroundTaskLogger(null);
-                var tasks = new[] { new PreparePublishLocationTask(wrongPassword), new PreparePublishLocationTask(unreachable) };
-                foreach (BackgroundTask task in tasks)
-                    task.PerformNonInteractive(new BackgroundThreadManager(), project, new Dictionary<object, object>(), log);
-
-                // Without a window to ask for other credentials the login counts as canceled.
-                Assert.Equal(BackgroundTaskState.Canceled, tasks[0].State);
-                Assert.Contains(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.BackgroundTask_LoginCanceled, tasks[0].Log);
-                Assert.Equal(BackgroundTaskState.Failed, tasks[1].State);
-                Assert.Equal(WebExceptionStatus.ConnectFailure, Assert.IsType<WebException>(tasks[1].Error).Status);
+                var task = new PreparePublishLocationTask(new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + freePort() + "/updates" });
+                task.PerformNonInteractive(new BackgroundThreadManager(), project, new Dictionary<object, object>(), new BackgroundTaskLogger(null));
+                Assert.Equal(BackgroundTaskState.Failed, task.State);
+                Assert.Equal(WebExceptionStatus.ConnectFailure, Assert.IsType<WebException>(task.Error).Status);
             }
             finally
             {
