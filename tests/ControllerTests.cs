@@ -52,6 +52,20 @@ namespace Ralbevio.LannoRex.Update.Tests
             return project;
         }
 
+        private static string xdotool(string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                bool ended = process.WaitForExit(60000);
+                if (!ended)
+                {
+                    process.Kill();
+                }
+                Assert.True(ended, "xdotool " + arguments);
+                return process.StandardOutput.ReadToEnd();
+            }
+        }
+
         /// <summary>Runs the example host; the user closes the engine's summary of each update applied.</summary>
         private static string runExample(string appDir, int updates, params string[] args)
         {
@@ -64,8 +78,14 @@ namespace Ralbevio.LannoRex.Update.Tests
                 process.BeginOutputReadLine();
                 for (int i = 0; i < updates; i++)
                 {
-                    Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Update complete$\""));
-                    Assert.Equal(0, TestPackage.Run("xdotool", "search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1"));
+                    string summary = xdotool("search --sync --onlyvisible --name \"^Update complete$\"").Split('\n')[0];
+                    xdotool("search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1");
+                    // The next update's summary comes only once this one is gone.
+                    for (int wait = 0; xdotool("search --onlyvisible --name \"^Update complete$\"").Contains(summary); wait++)
+                    {
+                        Assert.True(wait < 300);
+                        Thread.Sleep(100);
+                    }
                 }
                 Assert.True(process.WaitForExit(60000));
                 process.WaitForExit();
