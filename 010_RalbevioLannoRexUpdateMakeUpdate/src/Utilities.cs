@@ -2,7 +2,6 @@ using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties;
-using Ralbevio.LannoRex.Update.MakeUpdateClassLibrary;
 using System;
 using System.Globalization;
 using System.Text;
@@ -65,7 +64,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			}
 		}
 
-		internal static MessageBoxOptions MsgBoxOptions(IWin32Window owner, MessageBoxOptions options)
+		internal static MessageBoxOptions MsgBoxOptions(IWin32Window owner, MessageBoxOptions options = 0)
 		{
 			if (IsRightToLeft(owner))
 			{
