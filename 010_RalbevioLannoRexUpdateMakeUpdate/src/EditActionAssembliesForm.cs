@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Ralbevio.LannoRex.Update.Engine.UpdateActions;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Utilities;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {
@@ -29,7 +28,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
     /// </summary>
     public static void ShowIfNotHidden(IWin32Window owner)
     {
-      if (!UserPreferences.IsDialogHidden("EditDirectorHelp"))
+      if (!Utilities.UserPreferences.IsDialogHidden("EditDirectorHelp"))
       {
         // ShowDialog does not dispose the form, so using releases it afterward.
         using (EditDirectorHelpDialog dialog = new EditDirectorHelpDialog())
@@ -47,7 +46,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
       
       // Saved on every close, whether by button, Esc or title bar, so unchecking the box shows the
       // dialog again.
-      UserPreferences.HiddenDialogs["EditDirectorHelp"] = chkHide.Checked;
+      Utilities.UserPreferences.HiddenDialogs["EditDirectorHelp"] = chkHide.Checked;
     }
 
     private void btnClose_Click(object sender, System.EventArgs e)

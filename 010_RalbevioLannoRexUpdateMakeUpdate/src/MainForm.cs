@@ -7,13 +7,11 @@ using System.Windows.Forms;
 using System.IO;
 using Ralbevio.LannoRex.Update.Controller;
 using System.ComponentModel;
-using Ralbevio.LannoRex.Update.Packaging;
 using Ralbevio.LannoRex.Update.Engine;
 using System.Diagnostics;
 using System.Drawing;
 
 using Ralbevio.LannoRex.Update.MakeUpdate;
-using Ralbevio.LannoRex.Update.MakeUpdate.Actions;
 using System.Xml;
 using System.Xml.Schema;
 using System.Globalization;

@@ -56,15 +56,23 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 		static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
 		{
+			showError(e.Exception);
 		}
 
 		public static void UnhandledExceptionEventHandler(object sender, UnhandledExceptionEventArgs e)
 		{
+			showError(e.ExceptionObject as Exception);
 		}
 
+		private static void showError(Exception ex)
+		{
+			ErrorInfoDialog.ShowMessage(Form.ActiveForm, Properties.Resources.Error, ex == null ? string.Empty : ex.ToString(), MessageBoxIcon.Error, MessageBoxButtons.OK);
+		}
+
+		// Another version of an assembly the program references loads by its simple name.
 		internal static Assembly AppDomain_AssemblyResolve(object sender, ResolveEventArgs e)
 		{
-			return null;
+			return loadAssemblyByName(new AssemblyName(new AssemblyName(e.Name).Name));
 		}
 
 		private static Assembly loadAssemblyByName(AssemblyName name)

@@ -38,7 +38,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			InitializeComponent();
 
 			setPositionFromPreferences();
-			checkForUpdates();
+			if (Utilities.UserPreferences.SkipCheckForUpdates)
+				timer.Enabled = true;
+			else
+				checkForUpdates();
 
 			mApplicationContext = context;
 		}

@@ -5,18 +5,14 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls;
-using Ralbevio.LannoRex.Update.MakeUpdateMgr;
 using Ralbevio.LannoRex.Update.MakeUpdate.ServerApi;
 using System.Net;
 using System.Security.Cryptography;
 using System.IO;
-using Ralbevio.LannoRex.Cryptography;
 using System.Xml.Serialization;
 using Csla;
 using System.Threading.Tasks;
 using Ralbevio.LannoRex.Update.Controller;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Admin.SystemOptions.ServerOptions;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Util;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {

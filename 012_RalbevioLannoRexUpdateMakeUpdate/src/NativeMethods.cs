@@ -76,5 +76,30 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		[DllImport("user32.dll")]
 		[return: MarshalAs(UnmanagedType.Bool)]
 		internal static extern bool GetComboBoxInfo(HandleRef hWnd, ref COMBOBOXINFO info);
+
+		// The editor's action list (010): its list box's caret, button-up and empty-list painting.
+		internal const int WM_PAINT = 0x000F;
+		internal const int WM_LBUTTONUP = 0x0202;
+		internal const uint LB_SETCARETINDEX = 0x019E;
+		internal const uint LB_GETCARETINDEX = 0x019F;
+
+		[StructLayout(LayoutKind.Sequential)]
+		internal struct PAINTSTRUCT
+		{
+			public IntPtr hdc;
+			public bool fErase;
+			public RECT rcPaint;
+			public bool fRestore;
+			public bool fIncUpdate;
+			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+			public byte[] rgbReserved;
+		}
+
+		[DllImport("user32.dll")]
+		internal static extern IntPtr BeginPaint(IntPtr hWnd, out PAINTSTRUCT paint);
+
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		internal static extern bool EndPaint(IntPtr hWnd, ref PAINTSTRUCT paint);
 	}
 }

@@ -111,7 +111,7 @@ namespace Csla.Core
 		/// <summary>
 		/// The description of the first broken rule of the property, or an empty string.
 		/// </summary>
-		string IDataErrorInfo.this[string columnName]
+		public string this[string columnName]
 		{
 			get
 			{
