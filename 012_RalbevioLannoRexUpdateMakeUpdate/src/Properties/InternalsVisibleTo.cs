@@ -4,3 +4,5 @@ using System.Runtime.CompilerServices;
 // packages with its internal package writer.
 [assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.MakeUpdate.UI")]
 [assembly: InternalsVisibleTo("Ralbevio.LannoRex.Update.Tests")]
+// The server stand-in (stubs/LannoRexServer) writes Director.Xml with the library's code.
+[assembly: InternalsVisibleTo("LannoRexServer")]
