@@ -2779,7 +2779,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
             protected override void WndProc(ref Message m)
             {
-                if (m.Msg == NativeMethods.WM_PAINT)
+                // BeginPaint/EndPaint are Windows calls; Mono paints the list itself.
+                if (m.Msg == NativeMethods.WM_PAINT && Type.GetType("Mono.Runtime") == null)
                 {
                     if (this.Items.Count == 0 && this.mEmptyFont != null)
                     {

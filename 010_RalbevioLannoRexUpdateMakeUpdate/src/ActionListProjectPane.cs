@@ -2030,6 +2030,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			{
 				return;
 			}
+			// Mono returns null for an empty clipboard.
+			if (pasteObject == null)
+				pasteObject = new DataObject();
 
 			if (pasteObject.GetDataPresent(typeof(ActionCopyInfo)))
 			{
