@@ -217,14 +217,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         {
             get
             {
-                // Get selection directly from the list - more trustable...
-                int selectionMark = (int)NativeMethods.SendMessage(
+                // Get selection directly from the list - more trustable... (Mono has no list caret
+                // message: its first selected row stands in.)
+                int selectionMark = Type.GetType("Mono.Runtime") != null ? this.lstActions.SelectedIndex : (int)NativeMethods.SendMessage(
                     new HandleRef(this.lstActions, this.lstActions.Handle), NativeMethods.LB_GETCARETINDEX,
                     IntPtr.Zero, IntPtr.Zero);
                 // The caret index only counts as the active builder while that row is also
                 // selected. If the caret sits on a row that is not selected, there is no active
                 // builder. LB_ERR is -1 and fails the bounds check, so it yields null.
-                if (selectionMark >= -1 && selectionMark < this.lstActions.Items.Count
+                if (selectionMark >= 0 && selectionMark < this.lstActions.Items.Count
                     && this.lstActions.GetSelected(selectionMark))
                 {
                     return (ActionBuilder)this.lstActions.Items[selectionMark];
