@@ -816,6 +816,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 // delete the project file and its sibling with the same name and an .aupl
                 // extension, for example x.aup and x.aupl.
                 string path = mUpdateProject.SaveLocation;
+                // Only the working copy in the temp folder is deleted, not a file the user opened.
+                bool isWorkingCopy = path == Path.Combine(Path.GetTempPath(), string.Format("{0}.aup", mUpdateProject.ApplicationId));
                 mUpdateProject.CloseFile();
                 mUpdateProject.Dispose();
                 mUpdateProject = null;
@@ -842,8 +844,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                     // Any failure here is swallowed, including a null SaveLocation, so closing a
                     // project never fails because of this cleanup.
-                    File.Delete(path);
-                    File.Delete(Path.Combine(Path.GetDirectoryName(path), string.Format("{0}.aupl", Path.GetFileNameWithoutExtension(path))));
+                    if (isWorkingCopy)
+                    {
+                        File.Delete(path);
+                        File.Delete(Path.Combine(Path.GetDirectoryName(path), string.Format("{0}.aupl", Path.GetFileNameWithoutExtension(path))));
+                    }
                 }
                 catch (Exception)
                 {
