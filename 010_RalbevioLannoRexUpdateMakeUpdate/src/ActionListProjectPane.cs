@@ -527,6 +527,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			if (index != -1)
 			{
 				tsActionLists.Items.RemoveAt(index);
+				// A removed box left undisposed still gets paint messages (Mono fails on them).
+				textBox.Dispose();
 
 				// However, if there is currently a button in place for it because the user
 				// used undo, we can't put it back in.

@@ -228,8 +228,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             base.OnClosed (e);
             
             // Closing without OK rolls back every bound edit made since the dialog opened,
-            // including proxy fields changed as the user typed.
-            if (!mEditComplete)
+            // including proxy fields changed as the user typed. (Mono closes a dialog when OK sets
+            // its result, before btnOK_Click runs.)
+            if (!mEditComplete && DialogResult != DialogResult.OK)
             {
                 mOptionsBindingSource.CancelEdit();
             }
