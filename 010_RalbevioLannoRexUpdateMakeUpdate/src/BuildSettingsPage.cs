@@ -589,17 +589,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
          SpellCheckDictionary dictionary = null;
          if(!string.IsNullOrEmpty(mCurrentLanguage))
          {
-            dictionary = SpellCheckHelper.FindCultureDictionary(mCurrentLanguage);
+            dictionary = SpellCheckHelper.FindCultureDictionary(mCurrentLanguage, false);
          }
          else if(mProject.ExtraLanguages.Count > 0)
          {
             // The default-language summary is spell-checked with the first extra language's
             // dictionary when there are extra languages, and with "en-US" when there are none.
-            dictionary = SpellCheckHelper.FindCultureDictionary(mProject.ExtraLanguages[0].Name);
+            dictionary = SpellCheckHelper.FindCultureDictionary(mProject.ExtraLanguages[0].Name, false);
          }
          else
          {
-            dictionary = SpellCheckHelper.FindCultureDictionary("en-US");
+            dictionary = SpellCheckHelper.FindCultureDictionary("en-US", false);
          }
 
          if(dictionary != null)

@@ -33,7 +33,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 // was published.
                 BuiltUpdateInfo updateInfo = GetSharedDataOrDefault<BuiltUpdateInfo>("BuiltUpdateInfo");
                 DeleteBuiltUpdateInfo(updateInfo);
-                ProjectLogEntryId? logId = GetSharedDataOrDefault<ProjectLogEntryId>("LogId");
+                ProjectLogEntryId? logId = GetSharedDataOrDefault<ProjectLogEntryId?>("LogId");
                 string logMessage = GetSharedDataOrDefault<string>("Log");
                 byte[] projectCopy = GetSharedDataOrDefault<byte[]>("ProjectCopyData");
                 // A log entry is written only when both an id and a message were stored; a missing

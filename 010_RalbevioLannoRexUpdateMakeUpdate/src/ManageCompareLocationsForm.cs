@@ -8,19 +8,14 @@ using System.Security.Principal;
 using System.Security.Cryptography;
 using System.Net;
 using System.Net.Security;
-using Utilities;
 using System.Globalization;
 using System.Threading;
-using Ralbevio.ClickOnceUtility;
 using Ralbevio.LannoRex.Update;
 using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
-using Ralbevio.LannoRex.Update.MakeUpdate.Dialogs;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Dialogs;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties;
-using WindowsClientUtilities;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {
@@ -1013,7 +1008,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 				FileUploader mainUploader = new FileUploader();
 				// Now Director.xml is downloaded, upload updates first
 				string tempDirectorPath = FileTransferHelper.AppendPath(Location.GetUploadDirectory(project), "Director.Xml");
-				bool writeProgress = mainUploader.SupportsProgressForPath(tempDirectorPath, Location.GetUserName(null), Location.GetPassword(null), UserPreferences.WebProxy);
+				bool writeProgress = mainUploader.SupportsProgressForPath(tempDirectorPath, Location.GetUserName(null), Location.GetPassword(null), Utilities.UserPreferences.WebProxy);
 
 				#endregion
 
@@ -1084,7 +1079,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 												tempDirectorPath,
 												Location.GetUserName(null),
 												Location.GetPassword(null),
-												UserPreferences.WebProxy,
+												Utilities.UserPreferences.WebProxy,
 												null, project.ApplicationId);
 							log.WriteLine(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.PublishUpdateTask_Log_Complete);
 						}
@@ -1195,7 +1190,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 					uploader = new FileUploader(mSessionId);
 				}
 
-				bool writeProgress = uploader.SupportsProgressForPath(uploadPath, Location.GetUserName(null), Location.GetPassword(null), UserPreferences.WebProxy);
+				bool writeProgress = uploader.SupportsProgressForPath(uploadPath, Location.GetUserName(null), Location.GetPassword(null), Utilities.UserPreferences.WebProxy);
 				try
 				{
 					if (writeProgress)
@@ -1218,7 +1213,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 										uploadPath,
 										Location.GetUserName(null),
 										Location.GetPassword(null),
-										UserPreferences.WebProxy,
+										Utilities.UserPreferences.WebProxy,
 										new System.Threading.ThreadStart(CheckCancel), project.ApplicationId);
 
 					// The cancellation check runs again after the transfer, so a cancel requested
@@ -1269,7 +1264,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 					uploadPath,
 					Location.GetUserName(null),
 					Location.GetPassword(null),
-					UserPreferences.WebProxy,
+					Utilities.UserPreferences.WebProxy,
 					new System.Threading.ThreadStart(CheckCancel), project.ApplicationId);
 
 				log.WriteLine(Resources.DeleteUpdateFileTask_Log_Finished);

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.Engine.Core;
 using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Tasks;
-using Utilities;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {
@@ -1042,7 +1040,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                     uploader.SupportsProgressForPath(uploadDirectory,
                     Location.GetUserName(null),
                     Location.GetPassword(null),
-                    UserPreferences.WebProxy);
+                    Utilities.UserPreferences.WebProxy);
                 try
                 {
                     if (sessionStatusAvailable)
@@ -1080,7 +1078,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                             uploader.UploadFile(stream, uploadDirectory,
                                 Location.GetUserName(null),
                                 Location.GetPassword(null),
-                                UserPreferences.WebProxy,
+                                Utilities.UserPreferences.WebProxy,
                                 (ThreadStart)null, project.ApplicationId);
 
                             log.WriteLine(MakeUpdate.Properties.Resources.PublishUpdateTask_Log_Complete);
@@ -1189,7 +1187,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 // runs.
                 uploader.DeleteFile(filename, Location.GetUserName(null),
                     Location.GetPassword(null),
-                    UserPreferences.WebProxy,
+                    Utilities.UserPreferences.WebProxy,
                     new ThreadStart(CheckCancel), project.ApplicationId);
 
                 log.WriteLine(Properties.Resources.DeleteUpdateFileTask_Log_Finished);

@@ -10,10 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls;
 using Ralbevio.LannoRex.Update.MakeUpdate.UI.Properties;
-using Ralbevio.LannoRex.Update.Engine.Compatibility;
-using Ralbevio.LannoRex.Update.MakeUpdate.Publish;
 using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
-using Ralbevio.LannoRex.Update.MakeUpdate.UI.Utilities;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 {
@@ -78,7 +75,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             CanCancel = false;
             CanFinish = false;
 
-            if (UserPreferences.ShowUpdateCreationDetails)
+            if (Utilities.UserPreferences.ShowUpdateCreationDetails)
                 showDetails();
             else
                 hideDetails();
@@ -98,7 +95,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
             // A retry needs both the failure record and a retry list. It reuses the update built
             // by the earlier run and that update's version, so nothing is built again.
-            if (failureInfo != null && SharedData.ContainsKey("RetryLocations"))
+            if (failureInfo != null && GetSharedDataOrDefault<List<PublishLocation>>("RetryLocations") != null)
             {
                 retryBuiltUpdate = failureInfo.BuiltUpdate;
                 setUpdateVersion = failureInfo.BuiltUpdate.Update.Version;
@@ -224,7 +221,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
                         mTaskList.Add(new PublishAupTask());
 
-                        if(mTaskList.Count == 1)
+                        if(!mTaskList.Exists(task => task is PublishUpdateTask))
                         {
                             mTaskList.Add(new NotifyNoUpdatePublishedTask());
                         }
@@ -274,7 +271,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             expDetails.Expanded = true;
             pnlDetails.Visible = true;
 
-            UserPreferences.ShowUpdateCreationDetails = true;
+            Utilities.UserPreferences.ShowUpdateCreationDetails = true;
         }
 
         private void hideDetails()
@@ -282,7 +279,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             expDetails.Expanded = false;
             pnlDetails.Visible = false;
 
-            UserPreferences.ShowUpdateCreationDetails = false;
+            Utilities.UserPreferences.ShowUpdateCreationDetails = false;
         }
 
         /// <summary>
@@ -536,7 +533,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 ProjectLogEntryId entryId =
                     new ProjectLogEntryId(newInfo.Update.Version, newInfo.Update.PostedDateUtc, newInfo.Update.Signature);
 
-                ProjectLogEntryId? oldEntryId = GetSharedDataOrDefault<ProjectLogEntryId>("LogId");
+                ProjectLogEntryId? oldEntryId = GetSharedDataOrDefault<ProjectLogEntryId?>("LogId");
                 string oldLog = GetSharedDataOrDefault<string>("Log");
 
                 // When the entry id changes, the earlier update's log is written out under its own
@@ -805,7 +802,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         }
 
         /// <summary>
-        /// Added only when PublishAupTask is the sole task in the list. It only writes a log line
+        /// Added only when no location is published to. It only writes a log line
         /// saying no update was published.
         /// </summary>
         private class NotifyNoUpdatePublishedTask : BackgroundTask

@@ -40,8 +40,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			}
 		}
 
-		private static MainForm mMainForm;
-		internal static MainForm MainForm
+		private static Form mMainForm;
+		internal static Form MainForm
 		{
 			get
 			{

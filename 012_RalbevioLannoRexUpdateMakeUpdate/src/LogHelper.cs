@@ -14,6 +14,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			context.Log.WriteLine(args == null || args.Length == 0 ? format : string.Format(CultureInfo.CurrentCulture, format, args));
 		}
 
+		public static void WriteLine(Ralbevio.LannoRex.Update.Engine.Core.IUpdateLog log, string format, params object[] args)
+		{
+			log.WriteLine(args == null || args.Length == 0 ? format : string.Format(CultureInfo.CurrentCulture, format, args));
+		}
+
 		/// <summary>
 		/// Writes a heading and indents the lines after it until the returned section is disposed.
 		/// </summary>

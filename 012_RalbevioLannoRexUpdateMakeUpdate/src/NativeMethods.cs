@@ -10,6 +10,16 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 	/// </summary>
 	internal static class NativeMethods
 	{
+		// gdi32 calls of RichEditHelper (010): a font's Panose family
+		[DllImport("gdi32.dll")]
+		internal static extern IntPtr SelectObject(IntPtr hdc, IntPtr hgdiobj);
+
+		[DllImport("gdi32.dll")]
+		internal static extern bool DeleteObject(IntPtr hObject);
+
+		[DllImport("gdi32.dll")]
+		internal static extern int GetOutlineTextMetrics(IntPtr hdc, int cbData, IntPtr lpOTM);
+
 		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 		internal struct PATCH_OLD_FILE_INFO
 		{

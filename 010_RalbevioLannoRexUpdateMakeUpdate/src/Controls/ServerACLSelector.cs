@@ -1,7 +1,4 @@
-using Ralbevio.LannoRex.Update.Controller;
 using Ralbevio.LannoRex.Update.Engine.Core;
-using Ralbevio.LannoRex.Update.MakeUpdateClassLibrary;
-using Ralbevio.LannoRex.Update.MakeUpdateClassLibrary.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

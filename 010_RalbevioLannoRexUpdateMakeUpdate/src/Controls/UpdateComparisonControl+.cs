@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Csla.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;

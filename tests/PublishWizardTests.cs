@@ -1,0 +1,171 @@
+extern alias editor;
+
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.UI.Zip;
+using Ralbevio.LannoRex.Update.MakeUpdate;
+using editor::Ralbevio.LannoRex.Update.MakeUpdate.UI;
+using Xunit;
+
+namespace Ralbevio.LannoRex.Update.Tests
+{
+	/// <summary>
+	/// Jobs M11, M12, M17 through the editor's build wizard: settings, publish to folder
+	/// locations, the progress page, the build-errors page and retry.
+	/// </summary>
+	public class PublishWizardTests : IDisposable
+	{
+		private readonly string mRoot = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"))).FullName;
+
+		public void Dispose()
+		{
+			foreach (string dir in Directory.GetDirectories(mRoot))
+				new DirectoryInfo(dir).Attributes = FileAttributes.Normal;
+			Directory.Delete(mRoot, true);
+		}
+
+		[Fact]
+		public void WizardBuildsAndPublishesToTwoFolders()
+		{
+			UpdateProject project = newProject(2);
+			using (var wizard = new BuildWizardForm(project))
+			run(wizard, () =>
+			{
+				var settings = Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
+				field<TextBox>(settings, "txtVersion").Text = "1.2.0.0";
+				Timer targets = onDialog<BuildTargetsForm>(dialog =>
+				{
+					field<ComboBox>(dialog, "cboVersion").Text = "1.0";
+					click(dialog, "btnAdd");
+					click(dialog, "btnOK");
+				});
+				click(settings, "btnEditVersionsToUpdate");
+				targets.Dispose();
+				var summary = field<editor::MSDN.Html.Editor.HtmlEditorControl>(settings, "richSummary");
+				field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 0;
+				type(summary, "Fixes the report.");
+				field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 1;
+				type(summary, "Behebt den Bericht.");
+				field<TextBox>(settings, "txtCustomData").Text = "channel=beta";
+				click(wizard, "btnNext");
+				Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
+				click(wizard, "btnNext");
+				Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled, 120);
+				Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(wizard.CurrentPage, "txtLog").Text);
+				click(wizard, "btnFinish");
+			});
+			foreach (PublishLocation location in project.PublishLocations)
+			{
+				string director = File.ReadAllText(Path.Combine(location.RawUploadDirectory, "Director.Xml"));
+				Assert.Contains("1.2.0.0", director);
+				Assert.Contains("Fixes the report.", director);
+				Assert.Contains("Behebt den Bericht.", director);
+				Assert.Contains("channel=beta", director);
+				using (var package = new ZReader(File.OpenRead(Path.Combine(location.RawUploadDirectory, "1.2.0.0.zip"))))
+					Assert.Contains(package.Entries, entry => entry.Name == "update.xml");
+			}
+			Assert.Equal(new Version(1, 0), Assert.Single(project.Targets).Version);
+			project.Dispose();
+		}
+
+		private UpdateProject newProject(int locations)
+		{
+			// as the main window makes it; nothing listens on this port
+			ServerLoginManager.BuilderServer = new LannoRexServer("http://127.0.0.1:9/", null);
+			UpdateProject project = UpdateProject.NewUpdateProject(null);
+			project.ResetKeyPair();
+			project.ApplicationName = "Wizard App";
+			project.ExtraLanguages.Add(CultureInfo.GetCultureInfo("de"));
+			for (int i = 0; i < locations; i++)
+				project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = Path.Combine(mRoot, "site" + i), IsActive = true });
+			project.SaveUpdateProject(Path.Combine(mRoot, "app.aup"));
+			return project;
+		}
+
+		/// <summary>Handles the next modal dialog of type T that opens.</summary>
+		private static Timer onDialog<T>(Action<T> handle) where T : Form
+		{
+			var timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
+				if (dialog != null && dialog.Visible)
+				{
+					timer.Stop();
+					handle(dialog);
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
+		/// <summary>Shows the form as the editor does (modal) and runs the user's steps in it.</summary>
+		private static void run(Form form, Action steps)
+		{
+			Exception failure = null;
+			form.Shown += delegate
+			{
+				activate(form);
+				form.BeginInvoke(new MethodInvoker(delegate
+				{
+					try { steps(); }
+					catch (Exception e) { failure = e; }
+					if (form.Visible)
+						form.Close();
+				}));
+			};
+			form.ShowDialog();
+			if (failure != null)
+				throw new Exception(failure.Message, failure);
+		}
+
+		/// <summary>Activates the form as a window manager does on a click (Xvfb has none, so Mono raises no Activated).</summary>
+		private static void activate(Form form)
+		{
+			typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
+		}
+
+		/// <summary>Enters the editor, as a click into it does, and types the text.</summary>
+		private static void type(editor::MSDN.Html.Editor.HtmlEditorControl editor, string text)
+		{
+			editor.Parent.Focus();
+			editor.Focus();
+			Application.DoEvents();
+			Assert.True(editor.ContainsFocus);
+			editor.SetPlainText(text);
+		}
+
+		private static void click(object owner, string button)
+		{
+			field<Button>(owner, button).PerformClick();
+			Application.DoEvents();
+		}
+
+		private static void pump(Func<bool> done, int seconds = 180)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		private static T field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (field != null)
+					return (T)field.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, name);
+		}
+	}
+}
