@@ -1,6 +1,7 @@
 extern alias editor;
 
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using System.Windows.Forms;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.UI.Zip;
 using Ralbevio.LannoRex.Update.MakeUpdate;
+using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
 using editor::Ralbevio.LannoRex.Update.MakeUpdate.UI;
 using Xunit;
 
@@ -71,6 +73,48 @@ namespace Ralbevio.LannoRex.Update.Tests
 					Assert.Contains(package.Entries, entry => entry.Name == "update.xml");
 			}
 			Assert.Equal(new Version(1, 0), Assert.Single(project.Targets).Version);
+			project.Dispose();
+		}
+
+		[Fact]
+		public void LocationThatCannotBeWrittenShowsTheErrorsPageAndRetryPublishesThere()
+		{
+			UpdateProject project = newProject(2);
+			string blocked = project.PublishLocations[1].RawUploadDirectory;
+			File.WriteAllText(blocked, "a file where the folder should be");
+			using (var wizard = new BuildWizardForm(project))
+			run(wizard, () =>
+			{
+				Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
+				field<TextBox>(wizard.CurrentPage, "txtVersion").Text = "2.0";
+				click(wizard, "btnNext");
+				Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
+				click(wizard, "btnPrevious");
+				Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
+				click(wizard, "btnNext");
+				click(wizard, "btnNext");
+				var progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+				Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
+				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+				Assert.False(field<Button>(wizard, "btnFinish").Enabled);
+				var states = field<List<BackgroundTask>>(progress, "mTaskList").ToDictionary(task => task.Name, task => task.State);
+				Assert.Equal(BackgroundTaskState.Complete, states["Build the update"]);
+				Assert.Equal(BackgroundTaskState.Complete, states["Publish changes to " + project.PublishLocations[0].RawUploadDirectory]);
+				Assert.Equal(BackgroundTaskState.Failed, states["Prepare " + blocked]);
+
+				click(wizard, "btnNext");
+				var errors = Assert.IsType<BuildErrorsPage>(wizard.CurrentPage);
+				Assert.Equal(blocked, Assert.Single(field<CheckedListBox>(errors, "lstLocations").Items.Cast<object>()).ToString());
+				File.Delete(blocked);
+				click(errors, "btnRetry");
+				progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+				Assert.Equal(2, field<List<BackgroundTask>>(progress, "mTaskList").Count);
+				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+				Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(progress, "txtLog").Text);
+				click(wizard, "btnFinish");
+			});
+			Assert.Contains("2.0", File.ReadAllText(Path.Combine(blocked, "Director.Xml")));
+			Assert.True(File.Exists(Path.Combine(blocked, "2.0.zip")));
 			project.Dispose();
 		}
 

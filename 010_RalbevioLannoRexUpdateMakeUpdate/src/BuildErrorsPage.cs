@@ -29,7 +29,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			Label lblLocations = new Label { Text = "Locations to retry:", Dock = DockStyle.Top, Height = 18 };
 			lstLocations.Dock = DockStyle.Fill;
 			lstLocations.CheckOnClick = true;
-			lstLocations.ItemCheck += delegate { BeginInvoke(new MethodInvoker(delegate { btnRetry.Enabled = lstLocations.CheckedItems.Count > 0; })); };
+			lstLocations.ItemCheck += delegate(object sender, ItemCheckEventArgs e) { btnRetry.Enabled = lstLocations.CheckedItems.Count + (e.NewValue == CheckState.Checked ? 1 : -1) > 0; };
 			btnRetry.Text = "&Retry";
 			btnRetry.Size = new Size(90, 25);
 			btnRetry.Dock = DockStyle.Right;
