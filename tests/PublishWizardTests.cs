@@ -118,6 +118,72 @@ namespace Ralbevio.LannoRex.Update.Tests
 			project.Dispose();
 		}
 
+		[Fact]
+		public void ManageOneLocationChangesTheNoUpdateTextAndRemovesAVersion()
+		{
+			UpdateProject project = newProject(1);
+			publish(project, "1.0");
+			publish(project, "1.1");
+			Timer manage = onDialog<ManageSingleLocationForm>(form =>
+			{
+				var list = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "list");
+				pump(() => list.Items.Count == 2 && field<bool>(form, "mIsEditing"), 30);
+				Timer text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
+				{
+					field<TextBox>(dialog, "txtText").Text = "You have the latest version.";
+					dialog.AcceptButton.PerformClick();
+				});
+				raise(field<PictureBox>(form, "picEditNoUpdatesText"), "OnClick");
+				text.Dispose();
+				list.ClearSelected();
+				list.SelectedIndex = 1;
+				Assert.Equal(new Version(1, 0), list.GetUpdateAt(1).Version);
+				click(field<object>(form, "editor"), "btnRemove");
+				Assert.True(list.GetIsUpdateRemovedAt(1));
+				closeTasksWhenDone();
+				click(form, "btnPublish");
+			});
+			ManagePublishLocationsHelper.ShowDialog(null, project);
+			manage.Dispose();
+			string director = File.ReadAllText(Path.Combine(project.PublishLocations[0].RawUploadDirectory, "Director.Xml"));
+			Assert.Contains("You have the latest version.", director);
+			Assert.Contains("number=\"1.1\"", director);
+			Assert.DoesNotContain("number=\"1.0\"", director);
+			project.Dispose();
+		}
+
+		/// <summary>Publishes a version through the wizard with what the project holds.</summary>
+		private static void publish(UpdateProject project, string version)
+		{
+			using (var wizard = new BuildWizardForm(project))
+			run(wizard, () =>
+			{
+				field<TextBox>(wizard.CurrentPage, "txtVersion").Text = version;
+				click(wizard, "btnNext");
+				click(wizard, "btnNext");
+				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+				click(wizard, "btnFinish");
+			});
+		}
+
+		/// <summary>Closes the next background-tasks window once its tasks have run, as the user does.</summary>
+		private static void closeTasksWhenDone()
+		{
+			Timer tasks = null;
+			tasks = onDialog<BackgroundTasksForm>(form =>
+			{
+				pump(() => form.Completed, 60);
+				Assert.True(form.AllCompleted, field<TextBox>(form, "txtLog").Text);
+				click(form, "btnClose");
+				tasks.Dispose();
+			});
+		}
+
+		private static void raise(Control control, string onEvent)
+		{
+			control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+		}
+
 		private UpdateProject newProject(int locations)
 		{
 			// as the main window makes it; nothing listens on this port
