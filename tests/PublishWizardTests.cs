@@ -40,7 +40,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				var settings = Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
 				field<TextBox>(settings, "txtVersion").Text = "1.2.0.0";
-				Timer targets = onDialog<BuildTargetsForm>(dialog =>
+				DialogHandler targets = onDialog<BuildTargetsForm>(dialog =>
 				{
 					field<ComboBox>(dialog, "cboVersion").Text = "1.0";
 					click(dialog, "btnAdd");
@@ -124,19 +124,18 @@ namespace Ralbevio.LannoRex.Update.Tests
 			UpdateProject project = newProject(1);
 			publish(project, "1.0");
 			publish(project, "1.1");
-			Timer manage = onDialog<ManageSingleLocationForm>(form =>
+			DialogHandler manage = onDialog<ManageSingleLocationForm>(form =>
 			{
 				var list = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "list");
 				pump(() => list.Items.Count == 2 && field<bool>(form, "mIsEditing"), 30);
-				Timer text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
+				DialogHandler text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
 				{
 					field<TextBox>(dialog, "txtText").Text = "You have the latest version.";
 					dialog.AcceptButton.PerformClick();
 				});
 				raise(field<PictureBox>(form, "picEditNoUpdatesText"), "OnClick");
 				text.Dispose();
-				list.ClearSelected();
-				list.SelectedIndex = 1;
+				pick(list, 1);
 				Assert.Equal(new Version(1, 0), list.GetUpdateAt(1).Version);
 				click(field<object>(form, "editor"), "btnRemove");
 				Assert.True(list.GetIsUpdateRemovedAt(1));
@@ -149,6 +148,49 @@ namespace Ralbevio.LannoRex.Update.Tests
 			Assert.Contains("You have the latest version.", director);
 			Assert.Contains("number=\"1.1\"", director);
 			Assert.DoesNotContain("number=\"1.0\"", director);
+			project.Dispose();
+		}
+
+		[Fact]
+		public void CompareTwoLocationsShowsDifferencesAndCopiesAnUpdateFromAToB()
+		{
+			UpdateProject project = newProject(2);
+			publish(project, "1.0");
+			project.PublishLocations[1].IsActive = false;
+			publish(project, "1.1");
+			DialogHandler select = onDialog<ManageSelectLocationForm>(form =>
+			{
+				field<CheckBox>(form, "chkCompare").Checked = true;
+				form.AcceptButton.PerformClick();
+			});
+			DialogHandler compare = onDialog<ManageCompareLocationsForm>(form =>
+			{
+				var listA = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstA");
+				var listB = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstB");
+				pump(() => field<bool>(form, "mReadyA") && field<bool>(form, "mReadyB"), 30);
+				Assert.Equal(new Version(1, 0), listB.GetUpdateAt(1).Version);
+				Assert.False(listB.GetIsUpdateNative(0));
+				listA.SelectedIndex = 1;
+				DialogHandler differences = onDialog<CompareUpdateDifferencesForm>(dialog =>
+				{
+					Assert.Equal("1.0", field<Control>(dialog, "header").Text);
+					click(dialog, "btnClose");
+				});
+				field<ToolStripMenuItem>(form, "tsmShowDifferencesA").PerformClick();
+				differences.Dispose();
+				listA.SelectedIndex = 0;
+				click(form, "btnCopyAToB");
+				Assert.True(listB.GetIsUpdateReplacedAt(0));
+				closeTasksWhenDone();
+				click(form, "btnPublish");
+				click(form, "btnCancel");
+			});
+			ManagePublishLocationsHelper.ShowDialog(null, project);
+			select.Dispose();
+			compare.Dispose();
+			string siteB = project.PublishLocations[1].RawUploadDirectory;
+			Assert.Contains("number=\"1.1\"", File.ReadAllText(Path.Combine(siteB, "Director.Xml")));
+			Assert.True(File.Exists(Path.Combine(siteB, "1.1.zip")));
 			project.Dispose();
 		}
 
@@ -169,13 +211,13 @@ namespace Ralbevio.LannoRex.Update.Tests
 		/// <summary>Closes the next background-tasks window once its tasks have run, as the user does.</summary>
 		private static void closeTasksWhenDone()
 		{
-			Timer tasks = null;
+			DialogHandler tasks = null;
 			tasks = onDialog<BackgroundTasksForm>(form =>
 			{
 				pump(() => form.Completed, 60);
+				tasks.Timer.Dispose();
 				Assert.True(form.AllCompleted, field<TextBox>(form, "txtLog").Text);
 				click(form, "btnClose");
-				tasks.Dispose();
 			});
 		}
 
@@ -198,21 +240,42 @@ namespace Ralbevio.LannoRex.Update.Tests
 			return project;
 		}
 
-		/// <summary>Handles the next modal dialog of type T that opens.</summary>
-		private static Timer onDialog<T>(Action<T> handle) where T : Form
+		/// <summary>Handles the next modal dialog of type T that opens; disposing it reports a failure there.</summary>
+		private static DialogHandler onDialog<T>(Action<T> handle) where T : Form
 		{
-			var timer = new Timer { Interval = 50 };
-			timer.Tick += delegate
+			var handler = new DialogHandler();
+			handler.Timer.Tick += delegate
 			{
 				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
 				if (dialog != null && dialog.Visible)
 				{
-					timer.Stop();
-					handle(dialog);
+					handler.Timer.Stop();
+					try { handle(dialog); }
+					catch (Exception e) { handler.Failure = e; dialog.Close(); }
 				}
 			};
-			timer.Start();
-			return timer;
+			handler.Timer.Start();
+			return handler;
+		}
+
+		private class DialogHandler : IDisposable
+		{
+			public readonly Timer Timer = new Timer { Interval = 50 };
+			public Exception Failure;
+
+			public void Dispose()
+			{
+				Timer.Dispose();
+				if (Failure != null)
+					throw new Exception(Failure.Message, Failure);
+			}
+		}
+
+		/// <summary>Clicks a row of a list, as the user does.</summary>
+		private static void pick(ListBox list, int index)
+		{
+			list.ClearSelected();
+			list.SelectedIndex = index;
 		}
 
 		/// <summary>Shows the form as the editor does (modal) and runs the user's steps in it.</summary>

@@ -116,6 +116,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			if (mListBStatusAnimation != null)
 				mListBStatusAnimation.Dispose();
 
+			mListAStatusAnimation = new Animation<System.Drawing.Image>(this);
+			mListAStatusAnimation.Animate += new EventHandler<AnimationEventArgs<System.Drawing.Image>>(mListAStatusAnimation_Animate);
+			mListBStatusAnimation = new Animation<System.Drawing.Image>(this);
+			mListBStatusAnimation.Animate += new EventHandler<AnimationEventArgs<System.Drawing.Image>>(mListBStatusAnimation_Animate);
+
 			// Stopping before starting discards any check still running, so results from a stale
 			// load do not arrive after the reload.
 			lstA.StopChecking();

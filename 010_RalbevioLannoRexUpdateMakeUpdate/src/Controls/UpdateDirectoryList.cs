@@ -968,11 +968,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 
 		protected override void OnSelectedIndexChanged(EventArgs e)
 		{
-			base.OnSelectedIndexChanged(e);
+			// The paired list follows first, so handlers read both selections at the same row.
 			if (mPairedList != null && mPairedList.Items.Count == Items.Count)
 			{
 				mPairedList.SelectedIndex = SelectedIndex;
 			}
+			base.OnSelectedIndexChanged(e);
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
