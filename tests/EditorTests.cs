@@ -21,16 +21,31 @@ namespace Ralbevio.LannoRex.Update.Tests
 	/// of its own (see ActionBuilderProjectTests' EditorHost); dialogs the run opens are answered by
 	/// a timer on that thread. The server is 127.0.0.1:1, where nothing listens.
 	/// </summary>
-	public class EditorTests
+	public class EditorTests : IClassFixture<EditorTests.EditorThreadEnd>
 	{
+		/// <summary>Ends the editor's UI thread after the last run, so other tests' message loops end again.</summary>
+		public class EditorThreadEnd : IDisposable
+		{
+			public void Dispose()
+			{
+				if (host.IsValueCreated)
+				{
+					host.Value.Stop();
+					AppDomain.Unload(domain);
+				}
+			}
+		}
+
 		/// <summary>
 		/// One application domain and one UI thread for all runs: under Mono, once one thread has
 		/// made WinForms controls, the message loop of another no longer ends (see
 		/// ActionBuilderProjectTests' EditorHost).
 		/// </summary>
+		private static AppDomain domain;
+
 		private static readonly Lazy<EditorHost> host = new Lazy<EditorHost>(() =>
 		{
-			AppDomain domain = AppDomain.CreateDomain("Editor", null, AppDomain.CurrentDomain.SetupInformation);
+			domain = AppDomain.CreateDomain("Editor", null, AppDomain.CurrentDomain.SetupInformation);
 			return (EditorHost)domain.CreateInstanceAndUnwrap(typeof(EditorHost).Assembly.FullName, typeof(EditorHost).FullName);
 		});
 
@@ -89,22 +104,29 @@ namespace Ralbevio.LannoRex.Update.Tests
 			private readonly HashSet<Form> mAnswered = new HashSet<Form>();
 
 			private readonly System.Collections.Concurrent.BlockingCollection<string> mScenarios = new System.Collections.Concurrent.BlockingCollection<string>();
+			private readonly Thread mThread;
 			private readonly System.Collections.Concurrent.BlockingCollection<string> mResults = new System.Collections.Concurrent.BlockingCollection<string>();
 
 			public EditorHost()
 			{
 				// The editor's preferences (Mono: under XDG_DATA_HOME) go to a folder of the test run.
 				Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "EditorTests", Guid.NewGuid().ToString("N")));
-				var ui = new Thread(() =>
+				mThread = new Thread(() =>
 				{
 					EditorUtilities.UserPreferences.SkipCheckForUpdates = true;
 					Application.ThreadException += (sender, e) => mSteps.Add("error " + e.Exception);
 					foreach (string scenario in mScenarios.GetConsumingEnumerable())
 						mResults.Add(runHere(scenario));
 				});
-				ui.SetApartmentState(ApartmentState.STA);
-				ui.IsBackground = true;
-				ui.Start();
+				mThread.SetApartmentState(ApartmentState.STA);
+				mThread.IsBackground = true;
+				mThread.Start();
+			}
+
+			public void Stop()
+			{
+				mScenarios.CompleteAdding();
+				mThread.Join(TimeSpan.FromSeconds(30));
 			}
 
 			public string Run(string scenario)
