@@ -360,7 +360,8 @@ namespace Ralbevio.LannoRex.Update.Tests
 				MainForm form = newMainForm();
 				UpdateProject project = open(form, newProjectFile(UpdateType.CustomUpdater));
 				var pane = (CustomUpdaterProjectPane)field(form, "customUpdaterProjectPane");
-				mSteps.Add(pane.Visible && pane.Project == project ? "CustomUpdaterProjectPane" : "no pane");
+				bool otherPanes = ((Control)field(form, "actionListProjectPane")).Visible || ((Control)field(form, "msiProjectPane")).Visible;
+				mSteps.Add(pane.Visible && pane.Project == project && !otherPanes ? "CustomUpdaterProjectPane" : "no pane");
 				((Control)field(pane, "txtCustomUpdaterFileName")).Text = "setup.exe";
 				mSteps.Add(project.CustomUpdaterFileName);
 				form.Close();
