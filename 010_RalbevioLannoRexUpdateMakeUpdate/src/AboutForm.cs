@@ -19,10 +19,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			lblVersion = new Label { Location = new Point(88, 44), AutoSize = true };
 			Label lblEditor = new Label { Text = "Make Update: builds and publishes update packages.", Location = new Point(88, 68), AutoSize = true };
 			Button btnOK = new Button { Text = "OK", Location = new Point(292, 104), Size = new Size(80, 26), DialogResult = DialogResult.OK };
+			ClientSize = new Size(384, 142);
 			Controls.AddRange(new Control[] { picImage, lblProduct, lblVersion, lblEditor, btnOK });
 			AcceptButton = CancelButton = btnOK;
 			Text = "About " + Properties.Resources.LannoRexUpdate;
-			ClientSize = new Size(384, 142);
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;

@@ -30,10 +30,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			Button btnCopyDesigner = new Button { Text = "Copy for &designer", Location = new Point(262, 304), Size = new Size(120, 26), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
 			Button btnCopyCode = new Button { Text = "Copy &code", Location = new Point(388, 304), Size = new Size(90, 26), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
 			Button btnClose = new Button { Text = "Close", Location = new Point(488, 304), Size = new Size(80, 26), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
+			ClientSize = new Size(580, 342);
 			Controls.AddRange(new Control[] { lblLanguage, cboLanguage, lblLocation, cboLocation, txtCode, btnCopyDesigner, btnCopyCode, btnClose });
 			CancelButton = btnClose;
 			Text = "Copy Controller Settings";
-			ClientSize = new Size(580, 342);
 			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
 

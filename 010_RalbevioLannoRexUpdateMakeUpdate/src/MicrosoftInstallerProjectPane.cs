@@ -25,8 +25,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			Label lblArguments = new Label { Text = "Additional msiexec arguments:", Location = new Point(12, 66), AutoSize = true };
 			txtArguments = new TextBox { Location = new Point(12, 86), Width = 508, Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
 			errorProvider = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
-			Controls.AddRange(new Control[] { lblPackage, txtPackage, btnBrowse, lblArguments, txtArguments });
 			Size = new Size(540, 200);
+			Controls.AddRange(new Control[] { lblPackage, txtPackage, btnBrowse, lblArguments, txtArguments });
 			txtPackage.TextChanged += delegate { if (mProject != null) mProject.CustomUpdaterFileName = txtPackage.Text; };
 			txtArguments.TextChanged += delegate { if (mProject != null) mProject.CustomUpdaterArguments = txtArguments.Text; };
 			btnBrowse.Click += btnBrowse_Click;
