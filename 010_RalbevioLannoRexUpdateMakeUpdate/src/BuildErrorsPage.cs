@@ -18,6 +18,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 		public BuildErrorsPage()
 		{
+			Dock = DockStyle.Fill;
 			MainText = "Publishing failed";
 			DescriptionText = "Mend the failed locations, then retry; the built update is published again.";
 			Label lblErrors = new Label { Text = "Errors:", Dock = DockStyle.Top, Height = 18 };

@@ -8,8 +8,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
 	/// <summary>
 	/// A .NET Framework that dynamic actions are compiled against: its compiler version and the
-	/// directory of its assemblies. The framework this program runs on is the one available.
+	/// directory of its assemblies. The framework this program runs on is the one available. Passed
+	/// by value to the compiler in its own application domain.
 	/// </summary>
+	[Serializable]
 	internal class TargetFramework
 	{
 		private static readonly List<TargetFramework> mAvailableFrameworks = new List<TargetFramework>

@@ -22,6 +22,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 
 		public DirectoryUpdateEditor()
 		{
+			Size = new Size(416, 290);
 			lblVersion.SetBounds(8, 8, 400, 20);
 			lblVersion.Font = new Font(Font.FontFamily, 10f, FontStyle.Bold);
 			Label lblSummary = new Label { Text = "Summary:", Location = new Point(8, 36), AutoSize = true };
