@@ -119,6 +119,27 @@ namespace Ralbevio.LannoRex.Update.Tests
 		}
 
 		[Fact]
+		public void WithNoActiveLocationTheRunSaysNoUpdateWasPublished()
+		{
+			UpdateProject project = newProject(1);
+			project.PublishLocations[0].IsActive = false;
+			using (var wizard = new BuildWizardForm(project))
+			run(wizard, () =>
+			{
+				click(wizard, "btnNext");
+				click(wizard, "btnNext");
+				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+				Assert.True(field<Button>(wizard, "btnFinish").Enabled);
+				var tasks = field<List<BackgroundTask>>(wizard.CurrentPage, "mTaskList");
+				Assert.Equal("No update published", tasks.Last().Name);
+				Assert.All(tasks, task => Assert.Equal(BackgroundTaskState.Complete, task.State));
+				click(wizard, "btnFinish");
+			});
+			Assert.False(Directory.Exists(project.PublishLocations[0].RawUploadDirectory));
+			project.Dispose();
+		}
+
+		[Fact]
 		public void ManageOneLocationChangesTheNoUpdateTextAndRemovesAVersion()
 		{
 			UpdateProject project = newProject(1);
