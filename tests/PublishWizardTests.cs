@@ -34,185 +34,200 @@ namespace Ralbevio.LannoRex.Update.Tests
 		[Fact]
 		public void WizardBuildsAndPublishesToTwoFolders()
 		{
-			UpdateProject project = newProject(2);
-			using (var wizard = new BuildWizardForm(project))
-			run(wizard, () =>
+			onUiThread(() =>
 			{
-				var settings = Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
-				field<TextBox>(settings, "txtVersion").Text = "1.2.0.0";
-				DialogHandler targets = onDialog<BuildTargetsForm>(dialog =>
+				UpdateProject project = newProject(2);
+				using (var wizard = new BuildWizardForm(project))
+				run(wizard, () =>
 				{
-					field<ComboBox>(dialog, "cboVersion").Text = "1.0";
-					click(dialog, "btnAdd");
-					click(dialog, "btnOK");
+					var settings = Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
+					field<TextBox>(settings, "txtVersion").Text = "1.2.0.0";
+					DialogHandler targets = onDialog<BuildTargetsForm>(dialog =>
+					{
+						field<ComboBox>(dialog, "cboVersion").Text = "1.0";
+						click(dialog, "btnAdd");
+						click(dialog, "btnOK");
+					});
+					click(settings, "btnEditVersionsToUpdate");
+					targets.Dispose();
+					var summary = field<editor::MSDN.Html.Editor.HtmlEditorControl>(settings, "richSummary");
+					field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 0;
+					type(summary, "Fixes the report.");
+					field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 1;
+					type(summary, "Behebt den Bericht.");
+					field<TextBox>(settings, "txtCustomData").Text = "channel=beta";
+					click(wizard, "btnNext");
+					Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
+					click(wizard, "btnNext");
+					Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+					pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled, 120);
+					Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(wizard.CurrentPage, "txtLog").Text);
+					click(wizard, "btnFinish");
 				});
-				click(settings, "btnEditVersionsToUpdate");
-				targets.Dispose();
-				var summary = field<editor::MSDN.Html.Editor.HtmlEditorControl>(settings, "richSummary");
-				field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 0;
-				type(summary, "Fixes the report.");
-				field<ComboBox>(settings, "cboCurrentLanguage").SelectedIndex = 1;
-				type(summary, "Behebt den Bericht.");
-				field<TextBox>(settings, "txtCustomData").Text = "channel=beta";
-				click(wizard, "btnNext");
-				Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
-				click(wizard, "btnNext");
-				Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
-				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled, 120);
-				Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(wizard.CurrentPage, "txtLog").Text);
-				click(wizard, "btnFinish");
+				foreach (PublishLocation location in project.PublishLocations)
+				{
+					string director = File.ReadAllText(Path.Combine(location.RawUploadDirectory, "Director.Xml"));
+					Assert.Contains("1.2.0.0", director);
+					Assert.Contains("Fixes the report.", director);
+					Assert.Contains("Behebt den Bericht.", director);
+					Assert.Contains("channel=beta", director);
+					using (var package = new ZReader(File.OpenRead(Path.Combine(location.RawUploadDirectory, "1.2.0.0.zip"))))
+						Assert.Contains(package.Entries, entry => entry.Name == "update.xml");
+				}
+				Assert.Equal(new Version(1, 0), Assert.Single(project.Targets).Version);
+				project.Dispose();
 			});
-			foreach (PublishLocation location in project.PublishLocations)
-			{
-				string director = File.ReadAllText(Path.Combine(location.RawUploadDirectory, "Director.Xml"));
-				Assert.Contains("1.2.0.0", director);
-				Assert.Contains("Fixes the report.", director);
-				Assert.Contains("Behebt den Bericht.", director);
-				Assert.Contains("channel=beta", director);
-				using (var package = new ZReader(File.OpenRead(Path.Combine(location.RawUploadDirectory, "1.2.0.0.zip"))))
-					Assert.Contains(package.Entries, entry => entry.Name == "update.xml");
-			}
-			Assert.Equal(new Version(1, 0), Assert.Single(project.Targets).Version);
-			project.Dispose();
 		}
 
 		[Fact]
 		public void LocationThatCannotBeWrittenShowsTheErrorsPageAndRetryPublishesThere()
 		{
-			UpdateProject project = newProject(2);
-			string blocked = project.PublishLocations[1].RawUploadDirectory;
-			File.WriteAllText(blocked, "a file where the folder should be");
-			using (var wizard = new BuildWizardForm(project))
-			run(wizard, () =>
+			onUiThread(() =>
 			{
-				Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
-				field<TextBox>(wizard.CurrentPage, "txtVersion").Text = "2.0";
-				click(wizard, "btnNext");
-				Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
-				click(wizard, "btnPrevious");
-				Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
-				click(wizard, "btnNext");
-				click(wizard, "btnNext");
-				var progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
-				Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
-				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
-				Assert.False(field<Button>(wizard, "btnFinish").Enabled);
-				var states = field<List<BackgroundTask>>(progress, "mTaskList").ToDictionary(task => task.Name, task => task.State);
-				Assert.Equal(BackgroundTaskState.Complete, states["Build the update"]);
-				Assert.Equal(BackgroundTaskState.Complete, states["Publish changes to " + project.PublishLocations[0].RawUploadDirectory]);
-				Assert.Equal(BackgroundTaskState.Failed, states["Prepare " + blocked]);
+				UpdateProject project = newProject(2);
+				string blocked = project.PublishLocations[1].RawUploadDirectory;
+				File.WriteAllText(blocked, "a file where the folder should be");
+				using (var wizard = new BuildWizardForm(project))
+				run(wizard, () =>
+				{
+					Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
+					field<TextBox>(wizard.CurrentPage, "txtVersion").Text = "2.0";
+					click(wizard, "btnNext");
+					Assert.IsType<PublishSettingsPage>(wizard.CurrentPage);
+					click(wizard, "btnPrevious");
+					Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
+					click(wizard, "btnNext");
+					click(wizard, "btnNext");
+					var progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+					Assert.False(field<Button>(wizard, "btnPrevious").Enabled);
+					pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+					Assert.False(field<Button>(wizard, "btnFinish").Enabled);
+					var states = field<List<BackgroundTask>>(progress, "mTaskList").ToDictionary(task => task.Name, task => task.State);
+					Assert.Equal(BackgroundTaskState.Complete, states["Build the update"]);
+					Assert.Equal(BackgroundTaskState.Complete, states["Publish changes to " + project.PublishLocations[0].RawUploadDirectory]);
+					Assert.Equal(BackgroundTaskState.Failed, states["Prepare " + blocked]);
 
-				click(wizard, "btnNext");
-				var errors = Assert.IsType<BuildErrorsPage>(wizard.CurrentPage);
-				Assert.Equal(blocked, Assert.Single(field<CheckedListBox>(errors, "lstLocations").Items.Cast<object>()).ToString());
-				File.Delete(blocked);
-				click(errors, "btnRetry");
-				progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
-				Assert.Equal(2, field<List<BackgroundTask>>(progress, "mTaskList").Count);
-				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
-				Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(progress, "txtLog").Text);
-				click(wizard, "btnFinish");
+					click(wizard, "btnNext");
+					var errors = Assert.IsType<BuildErrorsPage>(wizard.CurrentPage);
+					Assert.Equal(blocked, Assert.Single(field<CheckedListBox>(errors, "lstLocations").Items.Cast<object>()).ToString());
+					File.Delete(blocked);
+					click(errors, "btnRetry");
+					progress = Assert.IsType<PublishProgressPage>(wizard.CurrentPage);
+					Assert.Equal(2, field<List<BackgroundTask>>(progress, "mTaskList").Count);
+					pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+					Assert.True(field<Button>(wizard, "btnFinish").Enabled, field<TextBox>(progress, "txtLog").Text);
+					click(wizard, "btnFinish");
+				});
+				Assert.Contains("2.0", File.ReadAllText(Path.Combine(blocked, "Director.Xml")));
+				Assert.True(File.Exists(Path.Combine(blocked, "2.0.zip")));
+				project.Dispose();
 			});
-			Assert.Contains("2.0", File.ReadAllText(Path.Combine(blocked, "Director.Xml")));
-			Assert.True(File.Exists(Path.Combine(blocked, "2.0.zip")));
-			project.Dispose();
 		}
 
 		[Fact]
 		public void WithNoActiveLocationTheRunSaysNoUpdateWasPublished()
 		{
-			UpdateProject project = newProject(1);
-			project.PublishLocations[0].IsActive = false;
-			using (var wizard = new BuildWizardForm(project))
-			run(wizard, () =>
+			onUiThread(() =>
 			{
-				click(wizard, "btnNext");
-				click(wizard, "btnNext");
-				pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
-				Assert.True(field<Button>(wizard, "btnFinish").Enabled);
-				var tasks = field<List<BackgroundTask>>(wizard.CurrentPage, "mTaskList");
-				Assert.Equal("No update published", tasks.Last().Name);
-				Assert.All(tasks, task => Assert.Equal(BackgroundTaskState.Complete, task.State));
-				click(wizard, "btnFinish");
+				UpdateProject project = newProject(1);
+				project.PublishLocations[0].IsActive = false;
+				using (var wizard = new BuildWizardForm(project))
+				run(wizard, () =>
+				{
+					click(wizard, "btnNext");
+					click(wizard, "btnNext");
+					pump(() => field<Button>(wizard, "btnFinish").Enabled || field<Button>(wizard, "btnNext").Enabled);
+					Assert.True(field<Button>(wizard, "btnFinish").Enabled);
+					var tasks = field<List<BackgroundTask>>(wizard.CurrentPage, "mTaskList");
+					Assert.Equal("No update published", tasks.Last().Name);
+					Assert.All(tasks, task => Assert.Equal(BackgroundTaskState.Complete, task.State));
+					click(wizard, "btnFinish");
+				});
+				Assert.False(Directory.Exists(project.PublishLocations[0].RawUploadDirectory));
+				project.Dispose();
 			});
-			Assert.False(Directory.Exists(project.PublishLocations[0].RawUploadDirectory));
-			project.Dispose();
 		}
 
 		[Fact]
 		public void ManageOneLocationChangesTheNoUpdateTextAndRemovesAVersion()
 		{
-			UpdateProject project = newProject(1);
-			publish(project, "1.0");
-			publish(project, "1.1");
-			DialogHandler manage = onDialog<ManageSingleLocationForm>(form =>
+			onUiThread(() =>
 			{
-				var list = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "list");
-				pump(() => list.Items.Count == 2 && field<bool>(form, "mIsEditing"), 30);
-				DialogHandler text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
+				UpdateProject project = newProject(1);
+				publish(project, "1.0");
+				publish(project, "1.1");
+				DialogHandler manage = onDialog<ManageSingleLocationForm>(form =>
 				{
-					field<TextBox>(dialog, "txtText").Text = "You have the latest version.";
-					dialog.AcceptButton.PerformClick();
+					var list = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "list");
+					pump(() => list.Items.Count == 2 && field<bool>(form, "mIsEditing"), 30);
+					DialogHandler text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
+					{
+						field<TextBox>(dialog, "txtText").Text = "You have the latest version.";
+						dialog.AcceptButton.PerformClick();
+					});
+					raise(field<PictureBox>(form, "picEditNoUpdatesText"), "OnClick");
+					text.Dispose();
+					pick(list, 1);
+					Assert.Equal(new Version(1, 0), list.GetUpdateAt(1).Version);
+					click(field<object>(form, "editor"), "btnRemove");
+					Assert.True(list.GetIsUpdateRemovedAt(1));
+					closeTasksWhenDone();
+					click(form, "btnPublish");
 				});
-				raise(field<PictureBox>(form, "picEditNoUpdatesText"), "OnClick");
-				text.Dispose();
-				pick(list, 1);
-				Assert.Equal(new Version(1, 0), list.GetUpdateAt(1).Version);
-				click(field<object>(form, "editor"), "btnRemove");
-				Assert.True(list.GetIsUpdateRemovedAt(1));
-				closeTasksWhenDone();
-				click(form, "btnPublish");
+				ManagePublishLocationsHelper.ShowDialog(null, project);
+				manage.Dispose();
+				string director = File.ReadAllText(Path.Combine(project.PublishLocations[0].RawUploadDirectory, "Director.Xml"));
+				Assert.Contains("You have the latest version.", director);
+				Assert.Contains("number=\"1.1\"", director);
+				Assert.DoesNotContain("number=\"1.0\"", director);
+				project.Dispose();
 			});
-			ManagePublishLocationsHelper.ShowDialog(null, project);
-			manage.Dispose();
-			string director = File.ReadAllText(Path.Combine(project.PublishLocations[0].RawUploadDirectory, "Director.Xml"));
-			Assert.Contains("You have the latest version.", director);
-			Assert.Contains("number=\"1.1\"", director);
-			Assert.DoesNotContain("number=\"1.0\"", director);
-			project.Dispose();
 		}
 
 		[Fact]
 		public void CompareTwoLocationsShowsDifferencesAndCopiesAnUpdateFromAToB()
 		{
-			UpdateProject project = newProject(2);
-			publish(project, "1.0");
-			project.PublishLocations[1].IsActive = false;
-			publish(project, "1.1");
-			DialogHandler select = onDialog<ManageSelectLocationForm>(form =>
+			onUiThread(() =>
 			{
-				field<CheckBox>(form, "chkCompare").Checked = true;
-				form.AcceptButton.PerformClick();
-			});
-			DialogHandler compare = onDialog<ManageCompareLocationsForm>(form =>
-			{
-				var listA = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstA");
-				var listB = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstB");
-				pump(() => field<bool>(form, "mReadyA") && field<bool>(form, "mReadyB"), 30);
-				Assert.Equal(new Version(1, 0), listB.GetUpdateAt(1).Version);
-				Assert.False(listB.GetIsUpdateNative(0));
-				listA.SelectedIndex = 1;
-				DialogHandler differences = onDialog<CompareUpdateDifferencesForm>(dialog =>
+				UpdateProject project = newProject(2);
+				publish(project, "1.0");
+				project.PublishLocations[1].IsActive = false;
+				publish(project, "1.1");
+				DialogHandler select = onDialog<ManageSelectLocationForm>(form =>
 				{
-					Assert.Equal("1.0", field<Control>(dialog, "header").Text);
-					click(dialog, "btnClose");
+					field<CheckBox>(form, "chkCompare").Checked = true;
+					form.AcceptButton.PerformClick();
 				});
-				field<ToolStripMenuItem>(form, "tsmShowDifferencesA").PerformClick();
-				differences.Dispose();
-				listA.SelectedIndex = 0;
-				click(form, "btnCopyAToB");
-				Assert.True(listB.GetIsUpdateReplacedAt(0));
-				closeTasksWhenDone();
-				click(form, "btnPublish");
-				click(form, "btnCancel");
+				DialogHandler compare = onDialog<ManageCompareLocationsForm>(form =>
+				{
+					var listA = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstA");
+					var listB = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstB");
+					pump(() => field<bool>(form, "mReadyA") && field<bool>(form, "mReadyB"), 30);
+					Assert.Equal(new Version(1, 0), listB.GetUpdateAt(1).Version);
+					Assert.False(listB.GetIsUpdateNative(0));
+					listA.SelectedIndex = 1;
+					DialogHandler differences = onDialog<CompareUpdateDifferencesForm>(dialog =>
+					{
+						Assert.Equal("1.0", field<Control>(dialog, "header").Text);
+						click(dialog, "btnClose");
+					});
+					field<ToolStripMenuItem>(form, "tsmShowDifferencesA").PerformClick();
+					differences.Dispose();
+					listA.SelectedIndex = 0;
+					click(form, "btnCopyAToB");
+					Assert.True(listB.GetIsUpdateReplacedAt(0));
+					closeTasksWhenDone();
+					click(form, "btnPublish");
+					click(form, "btnCancel");
+				});
+				ManagePublishLocationsHelper.ShowDialog(null, project);
+				select.Dispose();
+				compare.Dispose();
+				string siteB = project.PublishLocations[1].RawUploadDirectory;
+				Assert.Contains("number=\"1.1\"", File.ReadAllText(Path.Combine(siteB, "Director.Xml")));
+				Assert.True(File.Exists(Path.Combine(siteB, "1.1.zip")));
+				project.Dispose();
 			});
-			ManagePublishLocationsHelper.ShowDialog(null, project);
-			select.Dispose();
-			compare.Dispose();
-			string siteB = project.PublishLocations[1].RawUploadDirectory;
-			Assert.Contains("number=\"1.1\"", File.ReadAllText(Path.Combine(siteB, "Director.Xml")));
-			Assert.True(File.Exists(Path.Combine(siteB, "1.1.zip")));
-			project.Dispose();
 		}
 
 		/// <summary>Publishes a version through the wizard with what the project holds.</summary>
@@ -315,6 +330,22 @@ namespace Ralbevio.LannoRex.Update.Tests
 				}));
 			};
 			form.ShowDialog();
+			if (failure != null)
+				throw new Exception(failure.Message, failure);
+		}
+
+		/// <summary>Runs a test's windows on a thread of their own, as the editor's UI thread.</summary>
+		private static void onUiThread(Action body)
+		{
+			Exception failure = null;
+			var thread = new System.Threading.Thread(() =>
+			{
+				try { body(); }
+				catch (Exception e) { failure = e; }
+			});
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			thread.Join();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
