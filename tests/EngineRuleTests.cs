@@ -157,34 +157,56 @@ namespace Ralbevio.LannoRex.Update.Tests
             public void Close() { Closed(this, EventArgs.Empty); }
         }
 
+        /// <summary>
+        /// Runs in an application domain of its own: under Mono, once another thread of a domain has
+        /// made WinForms controls (the editor's tests), a message loop there no longer ends on ExitThread.
+        /// </summary>
         [Fact]
         public void ThreadSafeUICallsTheUIOnTheThreadThatMadeIt()
         {
-            var ui = new RecordingUI();
-            ThreadSafeUI safe = null;
-            int uiThread = 0;
-            var ready = new ManualResetEvent(false);
-            var loop = new Thread(() =>
-            {
-                uiThread = Thread.CurrentThread.ManagedThreadId;
-                safe = new ThreadSafeUI(ui);
-                var context = new ApplicationContext();
-                safe.Closed += (s, e) => context.ExitThread();
-                safe.Open(new UpdateUIContext(0, 1));
-                ready.Set();
-                Application.Run(context);
-            });
-            loop.SetApartmentState(ApartmentState.STA);
-            loop.Start();
-            ready.WaitOne();
+            AppDomain domain = AppDomain.CreateDomain("ThreadSafeUI", null, AppDomain.CurrentDomain.SetupInformation);
+            string failure = ((ThreadSafeUIRun)domain.CreateInstanceAndUnwrap(typeof(ThreadSafeUIRun).Assembly.FullName, typeof(ThreadSafeUIRun).FullName)).Run();
+            Assert.True(failure == null, failure);
+        }
 
-            Assert.True(safe.InvokeRequired);
-            safe.Update(UpdateUIState.Running, UpdateState.ExecutingCritical, "x", 1, 2);
-            Assert.Equal(YesNoResponse.Yes, safe.ShowYesNoPrompt("?"));
-            safe.Close();
-            Assert.True(loop.Join(10000));
-            Assert.Equal(YesNoResponse.No, safe.ShowYesNoPrompt("after close"));
-            Assert.Equal(new[] { uiThread, uiThread, uiThread }, ui.Threads);
+        public class ThreadSafeUIRun : MarshalByRefObject
+        {
+            public string Run()
+            {
+                try
+                {
+                    var ui = new RecordingUI();
+                    ThreadSafeUI safe = null;
+                    int uiThread = 0;
+                    var ready = new ManualResetEvent(false);
+                    var loop = new Thread(() =>
+                    {
+                        uiThread = Thread.CurrentThread.ManagedThreadId;
+                        safe = new ThreadSafeUI(ui);
+                        var context = new ApplicationContext();
+                        safe.Closed += (s, e) => context.ExitThread();
+                        safe.Open(new UpdateUIContext(0, 1));
+                        ready.Set();
+                        Application.Run(context);
+                    });
+                    loop.SetApartmentState(ApartmentState.STA);
+                    loop.Start();
+                    ready.WaitOne();
+
+                    Assert.True(safe.InvokeRequired);
+                    safe.Update(UpdateUIState.Running, UpdateState.ExecutingCritical, "x", 1, 2);
+                    Assert.Equal(YesNoResponse.Yes, safe.ShowYesNoPrompt("?"));
+                    safe.Close();
+                    Assert.True(loop.Join(10000));
+                    Assert.Equal(YesNoResponse.No, safe.ShowYesNoPrompt("after close"));
+                    Assert.Equal(new[] { uiThread, uiThread, uiThread }, ui.Threads);
+                    return null;
+                }
+                catch (Exception ex)
+                {
+                    return ex.ToString();
+                }
+            }
         }
     }
 }
