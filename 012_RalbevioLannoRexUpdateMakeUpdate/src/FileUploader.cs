@@ -1819,7 +1819,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         try
         {
-          getResponseWithCancelation (request);
+          getResponseWithCancelation (request).Close ();
         }
         catch (WebException exception)
         {

@@ -561,6 +561,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			catch( HttpRequestException hex )
 			{
+				// Mono's handler reports a refused connection as a SocketException.
+				if( hex.InnerException is System.Net.Sockets.SocketException )
+					return "ServerNotFound";
 				if( hex.InnerException != null )
 				{
 					WebException ex = hex.InnerException as WebException;
@@ -640,6 +643,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			catch( HttpRequestException hex )
 			{
+				// Mono's handler reports a refused connection as a SocketException.
+				if( hex.InnerException is System.Net.Sockets.SocketException )
+					return ServerLoginResult.ServerNotFound;
 
 				if( hex.InnerException != null )
 				{

@@ -188,10 +188,7 @@ namespace LannoRexServer
 					return;
 				case "GET api/manager/getmanagersettings":
 					string settings = Path.Combine(folder, "manager.json");
-					if (File.Exists(settings))
-						sendFile(response, settings);
-					else
-						json(response, new { ApplicationId = id });
+					json(response, File.Exists(settings) ? JObject.Parse(File.ReadAllText(settings)) : new JObject { { "ApplicationId", id } });
 					return;
 				case "GET api/publishing/retrieveapplicationaccesslists":
 					json(response, accessLists(id).Select(l => new { Id = long.Parse(l[1], CultureInfo.InvariantCulture), Name = l[2], IsSelected = false }));

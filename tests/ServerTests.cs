@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Xml.Linq;
+using Ralbevio.LannoRex.Update.Engine;
+using Ralbevio.LannoRex.Update.Engine.Core.Design;
+using Ralbevio.LannoRex.Update.MakeUpdate;
+using Ralbevio.LannoRex.Update.MakeUpdate.ServerApi;
+using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
+using Xunit;
+
+namespace Ralbevio.LannoRex.Update.Tests
+{
+    /// <summary>
+    /// The editor's server jobs (M2, M3, M4, M12, the latest-published status) through 012's server
+    /// client, against the server stand-in started on a free 127.0.0.1 port with a new data folder.
+    /// The editor finds the server through its "PublishLocation" app setting, so each test runs in
+    /// an AppDomain whose configuration names that port.
+    /// </summary>
+    public class ServerTests
+    {
+        private static readonly Guid AnnsApp = new Guid("5d1c8a52-0e7b-4d0e-9d5e-2f6f0a1b3c01");
+        private static readonly Guid AnnsPublishedApp = new Guid("5d1c8a52-0e7b-4d0e-9d5e-2f6f0a1b3c02");
+        private static readonly Guid BobsApp = new Guid("5d1c8a52-0e7b-4d0e-9d5e-2f6f0a1b3c03");
+        private const string CliToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
+
+        [Fact]
+        public void SignInWithAVerificationCodeListsTheApplicationsUntilSignOut()
+        {
+            inServerDomain(nameof(signInWithCode));
+        }
+
+        [Fact]
+        public void NewProjectIsPushedListedOpenedAgainAndPublishedWithAnAccessList()
+        {
+            inServerDomain(nameof(newProjectPushedAndPublished));
+        }
+
+        [Fact]
+        public void LocalProjectIsAttachedToAnApplicationPublishedFromTheCommandLine()
+        {
+            inServerDomain(nameof(attachToPublishedApplication));
+        }
+
+        [Fact]
+        public void SignInResultsFollowTheServersAnswer()
+        {
+            inServerDomain(nameof(signInResults));
+        }
+
+        [Fact]
+        public void PushOfAnotherAccountsApplicationIsRefused()
+        {
+            inServerDomain(nameof(pushRefused));
+        }
+
+        private static void signInWithCode()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = ServerLoginManager.BuilderServer;
+                Assert.Equal(ServerLoginResult.VerificationRequired, client.LoginAsync("bob", "pass").Result);
+                SendCodeResult sent = client.RequestVerificationCode().Result;
+                Assert.Equal(1, sent.Result);
+                string code = server.NextLine().Split(' ').Last();
+                Assert.Equal("success", client.SendVerificationCode(code, sent.Provider, false, false).Result);
+                Assert.True(client.IsLoggedIn);
+                MyApplicationListItem item = Assert.Single(client.GetMyProjects().Result);
+                Assert.Equal("Bob's app", item.Name);
+                Assert.False(item.HasAup);
+                Assert.Equal(DateTime.MinValue, item.LastPublishedDateUTC);
+
+                // Sign out as the status bar's button does.
+                foreach (Cookie cookie in client.CookieContainer.GetCookies(new Uri(ServerLoginManager.PUBLISHLOCATION)))
+                    cookie.Expired = true;
+                Assert.False(client.IsLoggedIn);
+                Assert.Throws<ServerApiException>(() => client.GetMyProjects().GetAwaiter().GetResult());
+            }
+        }
+
+        private static void newProjectPushedAndPublished()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = signIn();
+                MyApplicationListItem item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp);
+
+                // As the start pane makes a project for an application never published, named anew
+                // in the new-project form; saved by the main window, pushed when it closes.
+                UpdateProject project = newProject(item.ApplicationId, item.Name);
+                ManagerSettingsPayload manager = client.GetManagerSettings(project.ApplicationId).Result;
+                manager.PublicKey = project.PublicKey;
+                manager.PrimaryExecutable = "annsapp.exe";
+                project.ApplicationName = "Ann's renamed app";
+                Assert.True(client.SaveProjectAsync(project).Result.Result);
+                client.UpdateManagerSettings(manager).Wait();
+                project.SaveUpdateProject(Path.Combine(Path.GetTempPath(), project.ApplicationId + ".aup"));
+                Assert.True(client.SaveProjectAsync(project).Result.Result);
+                close(project);
+
+                item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp);
+                Assert.True(item.HasAup);
+                Assert.Equal("Ann's renamed app", item.Name);
+                Assert.Equal(manager.PublicKey, client.GetManagerSettings(AnnsApp).Result.PublicKey);
+
+                // Opened again from the list, and published to the server with one access list.
+                project = UpdateProject.LoadUpdateProject(client.GetProjectAsync(AnnsApp).Result.Result, null);
+                try
+                {
+                    Assert.Equal("annsapp.exe", client.GetManagerSettings(AnnsApp).Result.PrimaryExecutable);
+                    Assert.Equal(AnnsApp, project.ApplicationId);
+                    PublishLocation location = new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true };
+                    location.ServerACLManager = new ServerACLManager(location) { Mode = AccessMode.VersionSetting };
+                    location.ServerACLManager.Lists.Add(client.GetAppAccessListsAsync(AnnsApp).Result.Single(l => l.Name == "Beta testers"));
+                    project.PublishLocations.Add(location);
+                    runTasks(project, new Version(1, 1), new BuildUpdateTask(null, ForceElevationMode.Default), new PreparePublishLocationTask(location),
+                        new PublishUpdateTask(location), new PublishAupTask());
+                }
+                finally
+                {
+                    close(project);
+                }
+
+                PublishedUpdateInfo latest = client.GetLatestPublishedUdateInfoAsync(AnnsApp).Result;
+                Assert.Equal(new Version(1, 1), latest.Version);
+                using (UpdateDirectoryChecker checker = new UpdateDirectoryChecker())
+                {
+                    checker.DownloadDirector(ServerLoginManager.PUBLISHLOCATION, AnnsApp, null, null, null, true);
+                    UpdateDirectoryUpdate update = Assert.Single(checker.Directory.Updates);
+                    Assert.Equal(latest.PostedDateUTC, update.PostedDateUtc);
+                    Assert.Equal(AccessMode.VersionSetting, update.VersionAccessMode);
+                    Assert.Equal(7, Assert.Single(update.AccessLists).Id);
+                }
+                Assert.True(File.Exists(Path.Combine(server.Data, AnnsApp.ToString(), "published", "1.1.zip")));
+            }
+        }
+
+        private static void attachToPublishedApplication()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = signIn();
+                string localFile = Path.Combine(server.Data, "local.aup");
+                UpdateProject project = newProject(AnnsPublishedApp, "Published app");
+                try
+                {
+                    // Published by the command-line builder, with its user name and CLI token.
+                    project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true });
+                    project.SaveUpdateProject(localFile);
+                    runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default),
+                        new CLIPublishTask(AnnsPublishedApp, new Guid(CliToken), "ann", new List<string> { "Staff" }));
+                }
+                finally
+                {
+                    project.CloseFile();
+                    project.Dispose();
+                }
+                MyApplicationListItem item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp);
+                Assert.False(item.HasAup);
+                Assert.Equal(new Version(2, 0), item.Version);
+
+                // Attached as the start pane does for a published application without a project file.
+                string attached = Path.Combine(Path.GetTempPath(), AnnsPublishedApp + ".aup");
+                File.Copy(localFile, attached, true);
+                project = UpdateProject.LoadUpdateProject(attached, null);
+                try
+                {
+                    Assert.Equal(item.ApplicationId, project.ApplicationId);
+                    project.SaveUpdateProject(project.SaveLocation);
+                    Assert.True(client.SaveProjectAsync(project).Result.Result);
+                }
+                finally
+                {
+                    close(project);
+                }
+                Assert.True(client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp).HasAup);
+                using (FileStream stream = File.OpenRead(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "published", "Director.Xml")))
+                    Assert.Equal(8, Assert.Single(Assert.Single(UpdateDirectory.Load(stream).Updates).AccessLists).Id);
+            }
+        }
+
+        private static void signInResults()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = ServerLoginManager.BuilderServer;
+                Assert.Equal(ServerLoginResult.Unauthorized, client.LoginAsync("ann", "wrong").Result);
+                Assert.Equal(ServerLoginResult.LockedOut, client.LoginAsync("carl", "pw").Result);
+                Assert.Equal(ServerLoginResult.UnConfirmed, client.LoginAsync("dora", "pw").Result);
+                Assert.False(client.IsLoggedIn);
+                Assert.Equal(ServerLoginResult.VerificationRequired, client.LoginAsync("bob", "pass").Result);
+                client.RequestVerificationCode().Wait();
+                server.NextLine();
+                Assert.Equal("invalidCode", client.SendVerificationCode("000000", "Email", false, false).Result);
+                Assert.False(client.IsLoggedIn);
+                // The uploader's own sign-in sees refused credentials.
+                WebException refused = Assert.Throws<WebException>(() => ServerLoginManager.LoginToLannoRexServer(ServerLoginManager.PUBLISHLOCATION, "ann", "wrong", null));
+                Assert.True(FileTransferHelper.IsCredentialsError(refused));
+            }
+            Assert.Equal(ServerLoginResult.ServerNotFound, new LannoRexServer(ServerLoginManager.PUBLISHLOCATION, null).LoginAsync("ann", "secret").Result);
+        }
+
+        private static void pushRefused()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = signIn();
+                UpdateProject project = newProject(BobsApp, "Not Ann's");
+                try
+                {
+                    project.SaveUpdateProject(Path.Combine(Path.GetTempPath(), BobsApp + ".aup"));
+                    ServerApiResponse<bool> result = client.SaveProjectAsync(project).Result;
+                    Assert.False(result.Result);
+                    Assert.Equal("The application is not one of this account's", result.Message);
+                }
+                finally
+                {
+                    close(project);
+                }
+                Assert.False(File.Exists(Path.Combine(server.Data, BobsApp.ToString(), "project.aup")));
+            }
+        }
+
+        private static LannoRexServer signIn()
+        {
+            Assert.Equal(ServerLoginResult.Success, ServerLoginManager.BuilderServer.LoginAsync("ann", "secret").Result);
+            return ServerLoginManager.BuilderServer;
+        }
+
+        private static UpdateProject newProject(Guid applicationId, string name)
+        {
+            UpdateProject project = UpdateProject.NewUpdateProject(null);
+            project.ResetKeyPair();
+            project.ApplicationId = applicationId;
+            project.ApplicationName = name;
+            project.UpdateType = UpdateType.KJUpdate;
+            project.ActionLists[0].ActionBuilders.Add(UpdateActionInfo.CreateBuilderForAction(
+                new CreateFolderAction { TargetFolder = new TargetFolderInfo { SubPath = "logs" } }, project, null));
+            return project;
+        }
+
+        /// <summary>
+        /// Closes the project and deletes its file, as the main window does.
+        /// </summary>
+        private static void close(UpdateProject project)
+        {
+            string path = project.SaveLocation;
+            project.CloseFile();
+            project.Dispose();
+            File.Delete(path);
+            File.Delete(path + "l");
+        }
+
+        private static void runTasks(UpdateProject project, Version version, params BackgroundTask[] tasks)
+        {
+            var properties = new Dictionary<object, object> { { "UpdateVersion", version } };
+            var log = new BackgroundTaskLogger(null);
+            foreach (BackgroundTask task in tasks)
+            {
+                task.PerformNonInteractive(new BackgroundThreadManager(), project, properties, log);
+                Assert.True(task.Error == null && task.State == BackgroundTaskState.Complete, task.Name + ": " + task.Error + Environment.NewLine + log.GetText());
+            }
+        }
+
+        /// <summary>
+        /// The server program on the port of the PublishLocation setting, with a new data folder
+        /// (accounts, applications, access lists), and the editor's client made as the main window makes it.
+        /// </summary>
+        private sealed class Server : IDisposable
+        {
+            public readonly string Data = Path.Combine(Path.GetTempPath(), "ServerTests." + Guid.NewGuid().ToString("N"));
+            private readonly Process mProcess;
+            private readonly BlockingCollection<string> mConsole = new BlockingCollection<string>();
+
+            public Server()
+            {
+                Directory.CreateDirectory(Data);
+                File.WriteAllLines(Path.Combine(Data, "accounts.txt"), new[] { "ann secret " + CliToken, "bob pass verify", "carl pw locked", "dora pw unconfirmed" });
+                File.WriteAllLines(Path.Combine(Data, "applications.txt"), new[] { AnnsApp + " ann Ann's app", AnnsPublishedApp + " ann Published app", BobsApp + " bob Bob's app" });
+                File.WriteAllLines(Path.Combine(Data, "accesslists.txt"), new[] { AnnsApp + " 7 Beta testers", AnnsPublishedApp + " 8 Staff" });
+                string exe = Path.Combine(TestPackage.RepositoryFolder, "stubs", "LannoRexServer", "bin", "Debug", "LannoRexServer.exe");
+                mProcess = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", exe, new Uri(ServerLoginManager.PUBLISHLOCATION).Port, Data))
+                    { UseShellExecute = false, RedirectStandardOutput = true });
+                mProcess.OutputDataReceived += (sender, e) => { if (e.Data != null) mConsole.Add(e.Data); };
+                mProcess.BeginOutputReadLine();
+                Assert.StartsWith("LannoRex server on", NextLine());
+                ServerLoginManager.BuilderServer = new LannoRexServer(ServerLoginManager.PUBLISHLOCATION, null);
+            }
+
+            public string NextLine()
+            {
+                string line;
+                Assert.True(mConsole.TryTake(out line, 60000), "The server wrote nothing.");
+                return line;
+            }
+
+            public void Dispose()
+            {
+                mProcess.Kill();
+                mProcess.WaitForExit();
+                Directory.Delete(Data, true);
+            }
+        }
+
+        private static void inServerDomain(string test)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            XDocument config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            config.Root.AddFirst(new XElement("appSettings", new XElement("add", new XAttribute("key", "PublishLocation"), new XAttribute("value", "http://127.0.0.1:" + port + "/"))));
+            string configFile = Path.GetTempFileName();
+            config.Save(configFile);
+            AppDomain domain = AppDomain.CreateDomain(test, null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configFile });
+            try
+            {
+                domain.SetData("test", test);
+                domain.DoCallBack(runInDomain);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(configFile);
+            }
+        }
+
+        private static void runInDomain()
+        {
+            try
+            {
+                typeof(ServerTests).GetMethod((string)AppDomain.CurrentDomain.GetData("test"), BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            }
+            catch (TargetInvocationException ex)
+            {
+                // Only plain exceptions cross back to the test's domain.
+                throw new Exception(ex.InnerException.ToString());
+            }
+        }
+    }
+}
