@@ -61,7 +61,14 @@ namespace LannoRexServer
 				catch (Exception ex)
 				{
 					Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url.AbsolutePath, ex);
-					reply(context.Response, 500, ex.Message);
+					try
+					{
+						reply(context.Response, 500, "Server error");
+					}
+					catch (Exception)
+					{
+						context.Response.Abort();
+					}
 				}
 			}
 		}
