@@ -474,7 +474,7 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
                     string[] pathList;
                     // An empty PATH entry combines to a bare file name, which File.Exists resolves
                     // against the current directory.
-                    pathList = Environment.GetEnvironmentVariable("PATH").Split(new char[] { ';' });
+                    pathList = Environment.GetEnvironmentVariable("PATH").Split(new char[] { Path.PathSeparator });
                     bool found = false;
                     foreach (string path in pathList) {
 
@@ -511,7 +511,7 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
                         // If the value exists and its string version is not null, ...
                         if (dir != null) {
                             // Return the combined path to the directory of the tool.
-                            return Path.Combine(dir, "..\\MakeUpdate");
+                            return Path.Combine(dir, "..", "MakeUpdate");
                         }
                     }
                 }
