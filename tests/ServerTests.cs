@@ -1,3 +1,5 @@
+extern alias editor;
+
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,6 +9,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Ralbevio.LannoRex.Update.Engine;
 using Ralbevio.LannoRex.Update.Engine.Core.Design;
@@ -14,14 +18,16 @@ using Ralbevio.LannoRex.Update.MakeUpdate;
 using Ralbevio.LannoRex.Update.MakeUpdate.ServerApi;
 using Ralbevio.LannoRex.Update.MakeUpdate.Tasks;
 using Xunit;
+using EditorForms = editor::Ralbevio.LannoRex.Update.MakeUpdate.UI;
 
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// The editor's server jobs (M2, M3, M4, M12, the latest-published status) through 012's server
-    /// client, against the server stand-in started on a free 127.0.0.1 port with a new data folder.
-    /// The editor finds the server through its "PublishLocation" app setting, so each test runs in
-    /// an AppDomain whose configuration names that port.
+    /// The editor's server jobs (M2, M3, M4, M12, the latest-published status) through its start
+    /// pane and main window and through 012's server client and tasks, against the server stand-in
+    /// started on a free 127.0.0.1 port with a new data folder. The editor finds the server through
+    /// its "PublishLocation" app setting, so each test runs in an AppDomain whose configuration names
+    /// that port.
     /// </summary>
     public class ServerTests
     {
@@ -31,15 +37,9 @@ namespace Ralbevio.LannoRex.Update.Tests
         private const string CliToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
 
         [Fact]
-        public void SignInWithAVerificationCodeListsTheApplicationsUntilSignOut()
+        public void UpdatePublishedToTheServerWithAnAccessListIsTheLatestAndListedInItsDirector()
         {
-            inServerDomain(nameof(signInWithCode));
-        }
-
-        [Fact]
-        public void NewProjectIsPushedListedOpenedAgainAndPublishedWithAnAccessList()
-        {
-            inServerDomain(nameof(newProjectPushedAndPublished));
+            inServerDomain(nameof(publishWithAccessList));
         }
 
         [Fact]
@@ -60,61 +60,171 @@ namespace Ralbevio.LannoRex.Update.Tests
             inServerDomain(nameof(pushRefused));
         }
 
-        private static void signInWithCode()
+        [Fact]
+        public void StartPaneSignsInWithTheCodeThenANewProjectIsPushedOpenedAgainAndSignedOut()
+        {
+            inServerDomain(nameof(startPaneNewProject));
+        }
+
+        [Fact]
+        public void StartPaneRefusesToAttachAProjectOfAnotherApplication()
+        {
+            inServerDomain(nameof(startPaneAttachOther));
+        }
+
+        private static void startPaneNewProject()
         {
             using (Server server = new Server())
             {
-                LannoRexServer client = ServerLoginManager.BuilderServer;
-                Assert.Equal(ServerLoginResult.VerificationRequired, client.LoginAsync("bob", "pass").Result);
-                SendCodeResult sent = client.RequestVerificationCode().Result;
-                Assert.Equal(1, sent.Result);
-                string code = server.NextLine().Split(' ').Last();
-                Assert.Equal("success", client.SendVerificationCode(code, sent.Provider, false, false).Result);
-                Assert.True(client.IsLoggedIn);
-                MyApplicationListItem item = Assert.Single(client.GetMyProjects().Result);
-                Assert.Equal("Bob's app", item.Name);
-                Assert.False(item.HasAup);
-                Assert.Equal(DateTime.MinValue, item.LastPublishedDateUTC);
+                Assert.Equal("Invalid Credentials;Enter Email code:;Bob's app;Logged in as: bob;New Project Information;New Project;LannoRex Update;Bob's new app True;"
+                    + "opened Bob's new app;Logout;Not logged in", onStartPane(server, (form, pane, steps) =>
+                {
+                    signInWith(pane, "ann", "wrong");
+                    waitFor(() => steps.Count == 1);
+                    signInWith(pane, "bob", "pass");
+                    waitFor(() => ((Control)field(pane, "pnlSendCode")).Visible);
+                    steps.Add(((Control)field(pane, "lblProvider")).Text);
+                    ((TextBox)field(pane, "txtCode")).Text = server.NextLine().Split(' ').Last();
+                    ((Button)field(pane, "btnSendCode")).PerformClick();
+                    ListView projects = (ListView)field(pane, "lvwMyProjects");
+                    waitFor(() => projects.Items.Count > 0);
+                    steps.AddRange(projects.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    ToolStripItem loginLabel = (ToolStripItem)field(form, "tsLoginLabel");
+                    steps.Add(loginLabel.Text);
 
-                // Sign out as the status bar's button does.
-                foreach (Cookie cookie in client.CookieContainer.GetCookies(new Uri(ServerLoginManager.PUBLISHLOCATION)))
-                    cookie.Expired = true;
-                Assert.False(client.IsLoggedIn);
-                Assert.Throws<ServerApiException>(() => client.GetMyProjects().GetAwaiter().GetResult());
+                    // A new project for the application never published, renamed in the form; closing it pushes it.
+                    projects.Items[0].Selected = true;
+                    ((Button)field(pane, "btnSelectProject")).PerformClick();
+                    waitFor(() => field(form, "mUpdateProject") != null);
+                    ((ToolStripItem)field(form, "tsmCloseProject")).PerformClick();
+                    waitFor(() => field(form, "mUpdateProject") == null && projects.Items.Count > 0 && projects.Items[0].Text == "Bob's new app");
+                    MyApplicationListItem item = (MyApplicationListItem)projects.Items[0].Tag;
+                    steps.Add(item.Name + " " + item.HasAup);
+
+                    // Opened again from the list, then signed out.
+                    projects.Items[0].Selected = true;
+                    ((Button)field(pane, "btnSelectProject")).PerformClick();
+                    waitFor(() => field(form, "mUpdateProject") != null);
+                    steps.Add("opened " + ((UpdateProject)field(form, "mUpdateProject")).ApplicationName);
+                    ((ToolStripSplitButton)field(form, "tsLogoutButton")).PerformButtonClick();
+                    waitFor(() => loginLabel.Text == "Not logged in");
+                    steps.Add(loginLabel.Text);
+                }));
             }
         }
 
-        private static void newProjectPushedAndPublished()
+        private static void startPaneAttachOther()
         {
             using (Server server = new Server())
             {
                 LannoRexServer client = signIn();
-                MyApplicationListItem item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp);
-
-                // As the start pane makes a project for an application never published, named anew
-                // in the new-project form; saved by the main window, pushed when it closes.
-                UpdateProject project = newProject(item.ApplicationId, item.Name);
-                ManagerSettingsPayload manager = client.GetManagerSettings(project.ApplicationId).Result;
-                manager.PublicKey = project.PublicKey;
-                manager.PrimaryExecutable = "annsapp.exe";
-                project.ApplicationName = "Ann's renamed app";
-                Assert.True(client.SaveProjectAsync(project).Result.Result);
-                client.UpdateManagerSettings(manager).Wait();
-                project.SaveUpdateProject(Path.Combine(Path.GetTempPath(), project.ApplicationId + ".aup"));
-                Assert.True(client.SaveProjectAsync(project).Result.Result);
-                close(project);
-
-                item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp);
-                Assert.True(item.HasAup);
-                Assert.Equal("Ann's renamed app", item.Name);
-                Assert.Equal(manager.PublicKey, client.GetManagerSettings(AnnsApp).Result.PublicKey);
-
-                // Opened again from the list, and published to the server with one access list.
-                project = UpdateProject.LoadUpdateProject(client.GetProjectAsync(AnnsApp).Result.Result, null);
+                UpdateProject project = newProject(AnnsPublishedApp, "Published app");
+                project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true });
+                string otherFile = Path.Combine(server.Data, "other.aup");
                 try
                 {
-                    Assert.Equal("annsapp.exe", client.GetManagerSettings(AnnsApp).Result.PrimaryExecutable);
-                    Assert.Equal(AnnsApp, project.ApplicationId);
+                    project.SaveUpdateProject(Path.Combine(server.Data, "published.aup"));
+                    runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default), new CLIPublishTask(AnnsPublishedApp, new Guid(CliToken), "ann"));
+                    project.ApplicationId = Guid.NewGuid();
+                    project.SaveUpdateProject(otherFile);
+                }
+                finally
+                {
+                    project.CloseFile();
+                    project.Dispose();
+                }
+                string temporaryCopy = Path.Combine(Path.GetTempPath(), AnnsPublishedApp + ".aup");
+                File.Delete(temporaryCopy);
+
+                Assert.Equal("Published app;Open;Error Opening Project", onStartPane(server, (form, pane, steps) =>
+                {
+                    signInWith(pane, "ann", "secret");
+                    ListView projects = (ListView)field(pane, "lvwMyProjects");
+                    waitFor(() => projects.Items.Count > 0);
+                    ListViewItem published = projects.Items.Cast<ListViewItem>().Single(i => ((MyApplicationListItem)i.Tag).ApplicationId == AnnsPublishedApp);
+                    steps.Add(published.Text);
+                    published.Selected = true;
+                    ((OpenFileDialog)field(pane, "openFileDialog")).FileName = otherFile;
+                    ((Button)field(pane, "btnSelectProject")).PerformClick();
+                    waitFor(() => steps.Count == 3);
+                }));
+                Assert.False(File.Exists(temporaryCopy));
+                Assert.False(File.Exists(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "project.aup")));
+            }
+        }
+
+        /// <summary>
+        /// The main window's start pane as a user works it, on a UI thread of its own; each dialog
+        /// or message box is noted by its title (ErrorInfoDialog: its main text) and closed
+        /// (message boxes with Yes, file dialogs with their Open button, others with OK).
+        /// </summary>
+        private static string onStartPane(Server server, Action<EditorForms.MainForm, object, List<string>> scenario)
+        {
+            List<string> steps = new List<string>();
+            Thread ui = new Thread(() =>
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(server.Data, "user"));
+                EditorForms.MainForm form = new EditorForms.MainForm();
+                form.Show();
+                System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
+                answerer.Tick += delegate
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && d.DialogResult == DialogResult.None).ToList())
+                    {
+                        EditorForms.NewProjectInformationForm newProject = dialog as EditorForms.NewProjectInformationForm;
+                        if (newProject != null)
+                            newProject.ApplicationName = "Bob's new app";
+                        steps.Add(dialog is EditorForms.ErrorInfoDialog ? ((EditorForms.ErrorInfoDialog)dialog).MainText : dialog.Text);
+                        // A file dialog takes the file name set before it opened through its own Open button.
+                        Button open = dialog.GetType().Name == "DialogForm" ? dialog.AcceptButton as Button : null;
+                        if (open != null)
+                            open.PerformClick();
+                        else
+                            dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
+                    }
+                };
+                answerer.Start();
+                scenario(form, field(form, "startPane"), steps);
+                answerer.Dispose();
+                form.Close();
+                form.Dispose();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(120000), "The start pane did not finish.");
+            return string.Join(";", steps);
+        }
+
+        private static void signInWith(object pane, string user, string password)
+        {
+            ((TextBox)field(pane, "txtUsername")).Text = user;
+            ((TextBox)field(pane, "txtPassword")).Text = password;
+            ((Button)field(pane, "btnLogin")).PerformClick();
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 1500 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static object field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static void publishWithAccessList()
+        {
+            using (Server server = new Server())
+            {
+                LannoRexServer client = signIn();
+                UpdateProject project = newProject(AnnsApp, "Ann's app");
+                try
+                {
+                    project.SaveUpdateProject(Path.Combine(Path.GetTempPath(), AnnsApp + ".aup"));
                     PublishLocation location = new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true };
                     location.ServerACLManager = new ServerACLManager(location) { Mode = AccessMode.VersionSetting };
                     location.ServerACLManager.Lists.Add(client.GetAppAccessListsAsync(AnnsApp).Result.Single(l => l.Name == "Beta testers"));
@@ -126,6 +236,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 {
                     close(project);
                 }
+                Assert.True(client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp).HasAup);
 
                 PublishedUpdateInfo latest = client.GetLatestPublishedUdateInfoAsync(AnnsApp).Result;
                 Assert.Equal(new Version(1, 1), latest.Version);
