@@ -37,7 +37,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         private const string CliToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
 
         [Fact]
-        public void UpdatePublishedToTheServerWithAnAccessListIsTheLatestAndListedInItsDirector()
+        public void UpdatePublishedToTheServerWithAnAccessListIsTheLatestListedInItsDirectorAndFoundByAController()
         {
             inServerDomain(nameof(publishWithAccessList));
         }
@@ -249,6 +249,19 @@ namespace Ralbevio.LannoRex.Update.Tests
                     Assert.Equal(7, Assert.Single(update.AccessLists).Id);
                 }
                 Assert.True(File.Exists(Path.Combine(server.Data, AnnsApp.ToString(), "published", "1.1.zip")));
+
+                // A controller pointed at the application's folder on the server finds the update.
+                using (Ralbevio.LannoRex.Update.Controller.UpdateController controller = new Ralbevio.LannoRex.Update.Controller.UpdateController
+                    { ApplicationId = AnnsApp, UpdateLocation = ServerLoginManager.PUBLISHLOCATION + AnnsApp + "/", Version = new Version(1, 0) })
+                {
+                    ManualResetEvent done = new ManualResetEvent(false);
+                    Ralbevio.LannoRex.Update.Controller.CheckForUpdateCompletedEventArgs result = null;
+                    controller.CheckForUpdateCompleted += (sender, e) => { result = e; done.Set(); };
+                    controller.CheckForUpdateAsync();
+                    Assert.True(done.WaitOne(30000));
+                    Assert.True(result.Error == null && result.Result, "" + result.Error);
+                    Assert.Equal(new Version(1, 1), controller.CurrentUpdate.Version);
+                }
             }
         }
 
