@@ -184,10 +184,17 @@ namespace Ralbevio.LannoRex.Update.Tests
                     }
                 };
                 answerer.Start();
-                scenario(form, field(form, "startPane"), steps);
+                object pane = field(form, "startPane");
+                scenario(form, pane, steps);
                 answerer.Dispose();
-                form.Close();
+                // Every window this thread made, the start pane's file dialog too, goes before the
+                // domain does: under Mono a window finalized at unload stops the run.
+                ((OpenFileDialog)field(pane, "openFileDialog")).Dispose();
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                    open.Dispose();
                 form.Dispose();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
