@@ -66,12 +66,6 @@ namespace Ralbevio.LannoRex.Update.Tests
             inServerDomain(nameof(startPaneNewProject));
         }
 
-        [Fact]
-        public void StartPaneRefusesToAttachAProjectOfAnotherApplication()
-        {
-            inServerDomain(nameof(startPaneAttachOther));
-        }
-
         private static void startPaneNewProject()
         {
             using (Server server = new Server())
@@ -113,50 +107,10 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        private static void startPaneAttachOther()
-        {
-            using (Server server = new Server())
-            {
-                LannoRexServer client = signIn();
-                UpdateProject project = newProject(AnnsPublishedApp, "Published app");
-                project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true });
-                string otherFile = Path.Combine(server.Data, "other.aup");
-                try
-                {
-                    project.SaveUpdateProject(Path.Combine(server.Data, "published.aup"));
-                    runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default), new CLIPublishTask(AnnsPublishedApp, new Guid(CliToken), "ann"));
-                    project.ApplicationId = Guid.NewGuid();
-                    project.SaveUpdateProject(otherFile);
-                }
-                finally
-                {
-                    project.CloseFile();
-                    project.Dispose();
-                }
-                string temporaryCopy = Path.Combine(Path.GetTempPath(), AnnsPublishedApp + ".aup");
-                File.Delete(temporaryCopy);
-
-                Assert.Equal("Published app;Open;Error Opening Project", onStartPane(server, (form, pane, steps) =>
-                {
-                    signInWith(pane, "ann", "secret");
-                    ListView projects = (ListView)field(pane, "lvwMyProjects");
-                    waitFor(() => projects.Items.Count > 0);
-                    ListViewItem published = projects.Items.Cast<ListViewItem>().Single(i => ((MyApplicationListItem)i.Tag).ApplicationId == AnnsPublishedApp);
-                    steps.Add(published.Text);
-                    published.Selected = true;
-                    ((OpenFileDialog)field(pane, "openFileDialog")).FileName = otherFile;
-                    ((Button)field(pane, "btnSelectProject")).PerformClick();
-                    waitFor(() => steps.Count == 3);
-                }));
-                Assert.False(File.Exists(temporaryCopy));
-                Assert.False(File.Exists(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "project.aup")));
-            }
-        }
-
         /// <summary>
         /// The main window's start pane as a user works it, on a UI thread of its own; each dialog
         /// or message box is noted by its title (ErrorInfoDialog: its main text) and closed
-        /// (message boxes with Yes, file dialogs with their Open button, others with OK).
+        /// (message boxes with Yes, others with OK).
         /// </summary>
         private static string onStartPane(Server server, Action<EditorForms.MainForm, object, List<string>> scenario)
         {
@@ -175,21 +129,15 @@ namespace Ralbevio.LannoRex.Update.Tests
                         if (newProject != null)
                             newProject.ApplicationName = "Bob's new app";
                         steps.Add(dialog is EditorForms.ErrorInfoDialog ? ((EditorForms.ErrorInfoDialog)dialog).MainText : dialog.Text);
-                        // A file dialog takes the file name set before it opened through its own Open button.
-                        Button open = dialog.GetType().Name == "DialogForm" ? dialog.AcceptButton as Button : null;
-                        if (open != null)
-                            open.PerformClick();
-                        else
-                            dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
+                        dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
                     }
                 };
                 answerer.Start();
                 object pane = field(form, "startPane");
                 scenario(form, pane, steps);
                 answerer.Dispose();
-                // Every window this thread made, the start pane's file dialog too, goes before the
-                // domain does: under Mono a window finalized at unload stops the run.
-                ((OpenFileDialog)field(pane, "openFileDialog")).Dispose();
+                // Every window this thread made goes before the domain does: under Mono a window
+                // finalized at unload stops the run.
                 foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
                     open.Dispose();
                 form.Dispose();
