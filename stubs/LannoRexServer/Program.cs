@@ -61,7 +61,14 @@ namespace LannoRexServer
 				catch (Exception ex)
 				{
 					Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url.AbsolutePath, ex);
-					reply(context.Response, 500, ex.Message);
+					try
+					{
+						reply(context.Response, 500, "Server error");
+					}
+					catch (Exception)
+					{
+						context.Response.Abort();
+					}
 				}
 			}
 		}
@@ -188,10 +195,7 @@ namespace LannoRexServer
 					return;
 				case "GET api/manager/getmanagersettings":
 					string settings = Path.Combine(folder, "manager.json");
-					if (File.Exists(settings))
-						sendFile(response, settings);
-					else
-						json(response, new { ApplicationId = id });
+					json(response, File.Exists(settings) ? JObject.Parse(File.ReadAllText(settings)) : new JObject { { "ApplicationId", id } });
 					return;
 				case "GET api/publishing/retrieveapplicationaccesslists":
 					json(response, accessLists(id).Select(l => new { Id = long.Parse(l[1], CultureInfo.InvariantCulture), Name = l[2], IsSelected = false }));
