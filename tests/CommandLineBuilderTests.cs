@@ -1,3 +1,5 @@
+extern alias launcher;
+
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,7 +38,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         /// <summary>
-        /// A saved project with one action.
+        /// A saved project with a built-in action and a dynamic one.
         /// </summary>
         private UpdateProject saveProject(string fileName)
         {
@@ -44,6 +46,10 @@ namespace Ralbevio.LannoRex.Update.Tests
             project.ResetKeyPair();
             project.ApplicationName = "Command-line test";
             project.ActionLists[0].ActionBuilders.Add(UpdateActionInfo.CreateBuilderForAction(new CreateFolderAction { TargetFolder = new TargetFolderInfo { SubPath = "logs" } }, project, null));
+            // A dynamic (code) action with the editor's template, compiled at build time (job M17).
+            var code = (DynamicActionBuilder)UpdateActionInfo.CreateBuilderForAction(new DynamicAction { Language = DynamicActionLanguage.CSharp }, project, null);
+            code.ResetCode();
+            project.ActionLists[0].ActionBuilders.Add(code);
             project.SaveUpdateProject(Path.Combine(mRoot, fileName));
             project.Dispose();
             return project;
@@ -102,7 +108,8 @@ namespace Ralbevio.LannoRex.Update.Tests
             UpdateDirectoryUpdate update = readDirector(project, publishDir).GetUpdate(new Version(2, 3, 4, 5));
             Assert.True(update.IsTest);
             Assert.Equal("Adds the logs folder.", update.PlainSummaryText);
-            Assert.True(File.Exists(Path.Combine(publishDir, "2.3.4.5.zip")));
+            using (var package = new launcher::Ralbevio.LannoRex.Update.UpdateLauncher.PackageManager(Path.Combine(publishDir, "2.3.4.5.zip")))
+                package.GetStream("Ralbevio.LannoRex.Update.DynamicActions.CSharp.dll").Close();
 
             // The program alone (README): version 2.4 published to the same folder.
             Assert.True(0 == run("mono", string.Format("\"{0}\" \"{1}\" 2.4 /publish:\"{2}\"", Path.Combine(CmdFolder, "LannoRexUpdateCmd.exe"), Path.Combine(mRoot, "app.aup"), publishDir), out output), output);

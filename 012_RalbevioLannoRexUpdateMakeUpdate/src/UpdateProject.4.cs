@@ -144,6 +144,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				mSynchronizingObject = synchronizingObject,
 				mUseRichSummaries = true
 			};
+			// Dynamic actions start with the locked references their code template uses.
+			ret.mDynamicActionAssemblyReferences.AddFrameworkAssembly(ret.mDynamicActionTargetFramework, "System", true);
+			ret.mDynamicActionAssemblyReferences.AddAssembly(typeof(Engine.Core.UpdateAction).Assembly, true);
 			// The defaults count as the starting state, so the new project is marked clean and not
 			// dirty, and it is then validated so its rules are evaluated at once.
 			ret.MarkClean();
