@@ -170,14 +170,20 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 				{
-					if (form.Modal && form.Visible && mAnswered.Add(form))
+					if (!form.Modal || !form.Visible)
+						continue;
+					if (!mAnswered.Add(form))
 					{
-						if (mAnswers.Count > 0)
-							mAnswers.Dequeue()(form);
-						else
-							form.DialogResult = DialogResult.Cancel;
-						return;
+						// Mono can lose an answer given while the dialog's loop starts: give it again.
+						if (form.DialogResult != DialogResult.None)
+							form.DialogResult = form.DialogResult;
+						continue;
 					}
+					if (mAnswers.Count > 0)
+						mAnswers.Dequeue()(form);
+					else
+						form.DialogResult = DialogResult.Cancel;
+					return;
 				}
 			}
 

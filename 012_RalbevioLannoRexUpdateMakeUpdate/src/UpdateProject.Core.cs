@@ -476,6 +476,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				{ }
 				catch (XmlException)
 				{ }
+				catch (System.Security.XmlSyntaxException)
+				{ }
 				catch (FormatException)
 				{ }
 			}
