@@ -28,11 +28,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 		{
 			public void Dispose()
 			{
+				// The domain stays loaded: under Mono, unloading it finalizes its WinForms windows, which can stop the run.
 				if (host.IsValueCreated)
-				{
 					host.Value.Stop();
-					AppDomain.Unload(domain);
-				}
 			}
 		}
 
@@ -41,11 +39,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 		/// made WinForms controls, the message loop of another no longer ends (see
 		/// ActionBuilderProjectTests' EditorHost).
 		/// </summary>
-		private static AppDomain domain;
-
 		private static readonly Lazy<EditorHost> host = new Lazy<EditorHost>(() =>
 		{
-			domain = AppDomain.CreateDomain("Editor", null, AppDomain.CurrentDomain.SetupInformation);
+			AppDomain domain = AppDomain.CreateDomain("Editor", null, AppDomain.CurrentDomain.SetupInformation);
 			return (EditorHost)domain.CreateInstanceAndUnwrap(typeof(EditorHost).Assembly.FullName, typeof(EditorHost).FullName);
 		});
 
@@ -133,16 +129,28 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				mScenarios.Add(scenario);
 				string result;
-				return mResults.TryTake(out result, TimeSpan.FromSeconds(90)) ? result : "timed out: " + string.Join(";", mSteps);
+				return mResults.TryTake(out result, TimeSpan.FromSeconds(90)) ? result : "timed out: " + string.Join(";", mSteps)
+					+ "; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + (f.Modal ? " modal" : "") + (f.Visible ? " visible" : "") + " " + f.DialogResult));
 			}
 
 			private string runHere(string scenario)
 			{
 				mSteps.Clear();
 				mAnswers.Clear();
-				var answerer = new System.Windows.Forms.Timer { Interval = 100 };
-				answerer.Tick += delegate { answer(); };
-				answerer.Start();
+				// The answers reach the UI thread through its message queue from a pool timer: under
+				// Mono a WinForms timer could stop ticking inside a later dialog's loop.
+				var marshal = new Control();
+				GC.KeepAlive(marshal.Handle);
+				var answerer = new System.Threading.Timer(delegate
+				{
+					try
+					{
+						marshal.BeginInvoke(new MethodInvoker(answer));
+					}
+					catch (InvalidOperationException)
+					{
+					}
+				}, null, 100, 100);
 				try
 				{
 					GetType().GetMethod(scenario).Invoke(this, null);
@@ -152,6 +160,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 					mSteps.Add("failed: " + ex.InnerException);
 				}
 				answerer.Dispose();
+				marshal.Dispose();
 				// Each run's main window listens to the one preferences object; the next run starts
 				// without the closed windows' handlers, as a new program would.
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())

@@ -405,7 +405,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
+                // The domain stays loaded: under Mono, unloading it finalizes its WinForms windows, which can stop the run.
                 File.Delete(configFile);
             }
         }
