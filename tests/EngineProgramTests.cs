@@ -138,10 +138,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             string executionId = Guid.NewGuid().ToString();
             using (var listener = new HttpListener())
             {
-                var tcp = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                string uri = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
+                string uri = "http://127.0.0.1:" + TestPackage.FreePort() + "/";
                 listener.Prefixes.Add(uri);
                 listener.Start();
                 new Thread(() =>

@@ -389,10 +389,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 
         private static void inServerDomain(string test)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestPackage.FreePort();
             XDocument config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             config.Root.AddFirst(new XElement("appSettings", new XElement("add", new XAttribute("key", "PublishLocation"), new XAttribute("value", "http://127.0.0.1:" + port + "/"))));
             string configFile = Path.GetTempFileName();

@@ -86,9 +86,9 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        private string LastUpdateKey
+        private static string lastUpdateKey(Guid applicationId)
         {
-            get { return string.Format(@"Software\TalviNor\LannoRexUpdate\LastUpdate\{0:B}", ApplicationId); }
+            return string.Format(@"Software\TalviNor\LannoRexUpdate\LastUpdate\{0:B}", applicationId);
         }
 
         /// <summary>
@@ -96,8 +96,19 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// </summary>
         public string LastUpdateResult()
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(LastUpdateKey) ?? Registry.CurrentUser.OpenSubKey(LastUpdateKey))
+            string name = lastUpdateKey(ApplicationId);
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(name) ?? Registry.CurrentUser.OpenSubKey(name))
                 return (key == null) ? null : (string)key.GetValue("Result");
+        }
+
+        /// <summary>A port of 127.0.0.1 that nothing listens on.</summary>
+        internal static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         internal static string Sha1(string file)
@@ -148,7 +159,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             {
                 try
                 {
-                    hive.DeleteSubKeyTree(string.Format(@"Software\TalviNor\LannoRexUpdate\LastUpdate\{0:B}", applicationId), false);
+                    hive.DeleteSubKeyTree(lastUpdateKey(applicationId), false);
                 }
                 catch (UnauthorizedAccessException)
                 {

@@ -69,7 +69,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             UpdateProject project = UpdateProject.NewUpdateProject(null);
             try
             {
-                var task = new PreparePublishLocationTask(new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + freePort() + "/updates" });
+                var task = new PreparePublishLocationTask(new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + TestPackage.FreePort() + "/updates" });
                 task.PerformNonInteractive(new BackgroundThreadManager(), project, new Dictionary<object, object>(), new BackgroundTaskLogger(null));
                 Assert.Equal(BackgroundTaskState.Failed, task.State);
                 Assert.Equal(WebExceptionStatus.ConnectFailure, Assert.IsType<WebException>(task.Error).Status);
@@ -131,7 +131,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 location.SetPassword(Password, null);
                 project.PublishLocations.Add(location);
                 project.SaveUpdateProject(Path.Combine(mRoot, "project.aup"));
-                BuiltUpdateInfo built = publish(project, new Version(1, 1));
+                BuiltUpdateInfo built = ProjectModelTests.publish(project, new Version(1, 1));
 
                 string served = Path.Combine(mRoot, "served", "updates", "app");
                 Assert.Equal(new[] { "1.1.zip", "Director.Xml" }, Directory.GetFiles(served).Select(Path.GetFileName).OrderBy(n => n));
@@ -153,26 +153,6 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        /// <summary>
-        /// The build wizard's publish run for the project's locations.
-        /// </summary>
-        private static BuiltUpdateInfo publish(UpdateProject project, Version version)
-        {
-            var properties = new Dictionary<object, object> { { "UpdateVersion", version } };
-            var tasks = new List<BackgroundTask> { new BuildUpdateTask(null, ForceElevationMode.Default) };
-            foreach (PublishLocation location in project.PublishLocations)
-            {
-                tasks.Add(new PreparePublishLocationTask(location));
-                tasks.Add(new PublishUpdateTask(location));
-            }
-            var log = new BackgroundTaskLogger(null);
-            foreach (BackgroundTask task in tasks)
-            {
-                task.PerformNonInteractive(new BackgroundThreadManager(), project, properties, log);
-                Assert.True(task.Error == null && task.State == BackgroundTaskState.Complete, task.Name + ": " + task.Error + Environment.NewLine + log.GetText());
-            }
-            return (BuiltUpdateInfo)properties["BuiltUpdateInfo"];
-        }
 
         private int startFtpServer()
         {
@@ -185,14 +165,6 @@ namespace Ralbevio.LannoRex.Update.Tests
             return startServer("rclone", "serve webdav \"" + Path.Combine(mRoot, "served") + "\" --addr 127.0.0.1:{0} --user " + User + " --pass " + Password, "rclone (Debian's rclone)");
         }
 
-        private static int freePort()
-        {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            return port;
-        }
 
         /// <summary>
         /// Starts a server on a free port of 127.0.0.1 and waits until it takes connections; fails
@@ -200,7 +172,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// </summary>
         private int startServer(string fileName, string argumentsFormat, string package)
         {
-            int port = freePort();
+            int port = TestPackage.FreePort();
             StringBuilder output = new StringBuilder();
             Process server = new Process { StartInfo = new ProcessStartInfo(fileName, string.Format(argumentsFormat, port)) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
             server.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
