@@ -563,6 +563,7 @@ namespace Ralbevio.LannoRex.Update.Controller
         internal static void VerifyPackage(string fileName, UpdateInformation update, string publicKeyToken)
         {
             bool valid;
+            byte[] hash;
             try
             {
                 using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
@@ -570,8 +571,9 @@ namespace Ralbevio.LannoRex.Update.Controller
                 using (FileStream stream = File.OpenRead(fileName))
                 {
                     rsa.FromXmlString(publicKeyToken);
+                    hash = sha1.ComputeHash(stream);
                     valid = (update.FileSize == 0 || stream.Length == update.FileSize)
-                        && rsa.VerifyHash(sha1.ComputeHash(stream), CryptoConfig.MapNameToOID("SHA1"), Convert.FromBase64String(update.Signature));
+                        && rsa.VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), Convert.FromBase64String(update.Signature));
                 }
             }
             catch (CryptographicException ex)
@@ -588,6 +590,7 @@ namespace Ralbevio.LannoRex.Update.Controller
                 File.Delete(fileName);
                 throw new ValidationException(Resources.Error_PackageInvalid);
             }
+            update.DownloadedFileHash = Convert.ToBase64String(hash);
         }
 
         /// <summary>
@@ -698,14 +701,8 @@ namespace Ralbevio.LannoRex.Update.Controller
             List<ProcessStartInfo> runs = new List<ProcessStartInfo>();
             foreach (UpdateInformation update in mChain)
             {
-                string hash;
-                using (SHA1 sha1 = new SHA1CryptoServiceProvider())
-                using (FileStream stream = File.OpenRead(update.DownloadedFile))
-                {
-                    hash = Convert.ToBase64String(sha1.ComputeHash(stream));
-                }
                 ProcessStartInfo startInfo = new ProcessStartInfo(launcher,
-                    string.Format(CultureInfo.InvariantCulture, "\"{0}\" \"{1}\" {2}", update.DownloadedFile, applicationFolder, hash));
+                    string.Format(CultureInfo.InvariantCulture, "\"{0}\" \"{1}\" {2}", update.DownloadedFile, applicationFolder, update.DownloadedFileHash));
                 startInfo.UseShellExecute = false;
                 runs.Add(startInfo);
             }

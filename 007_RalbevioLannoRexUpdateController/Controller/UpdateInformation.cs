@@ -37,6 +37,9 @@ namespace Ralbevio.LannoRex.Update.Controller
 
         internal string DownloadedFile { get; set; }
 
+        /// <summary>The SHA-1 of the package as it was checked, which the launcher checks again.</summary>
+        internal string DownloadedFileHash { get; set; }
+
         /// <summary>
         /// A target matches the version itself, or any version from it up when includeAllGreater is set.
         /// </summary>
