@@ -291,7 +291,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                     mController.ApplicationId = Guid.NewGuid();
                     run("Update Execution Log Viewer", form => { });
                     string args = Path.Combine(mRoot, "MakeUpdate", "args.txt");
-                    waitFor(() => File.Exists(args));
+                    waitFor(() => File.Exists(args) && new FileInfo(args).Length > 0);
                     Assert.Equal(mController.ApplicationId.ToString("N"), File.ReadAllText(args));
                     Assert.Empty(mMessages);
                 }

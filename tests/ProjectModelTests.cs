@@ -164,10 +164,11 @@ namespace Ralbevio.LannoRex.Update.Tests
                     Assert.Equal(first.Update.Signature, checker.Directory.GetUpdate(new Version(1, 1)).Signature);
                     Assert.Equal(project.ApplicationId, checker.Directory.GlobalData.ApplicationId);
 
-                    ManualResetEvent checkedUpdates = new ManualResetEvent(false);
-                    checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Set(); };
+                    // One event per update.
+                    CountdownEvent checkedUpdates = new CountdownEvent(2);
+                    checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Signal(); };
                     checker.BeginCheckUpdates(publishDir, project.ApplicationId, null, null, null, true);
-                    Assert.True(checkedUpdates.WaitOne(30000));
+                    Assert.True(checkedUpdates.Wait(30000));
                     Assert.Equal(new[] { PublishedUpdateState.Good, PublishedUpdateState.Good }, checker.UpdateStates.ToArray());
                 }
             }
@@ -272,10 +273,11 @@ namespace Ralbevio.LannoRex.Update.Tests
             using (UpdateDirectoryChecker checker = new UpdateDirectoryChecker())
             {
                 checker.DownloadDirector(directory, project.ApplicationId, null, null, null, true);
-                ManualResetEvent checkedUpdates = new ManualResetEvent(false);
-                checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Set(); };
+                // One event per update.
+                CountdownEvent checkedUpdates = new CountdownEvent(checker.Directory.Updates.Count);
+                checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Signal(); };
                 checker.BeginCheckUpdates(directory, project.ApplicationId, null, null, null, true);
-                Assert.True(checkedUpdates.WaitOne(30000));
+                Assert.True(checkedUpdates.Wait(30000));
                 Assert.All(checker.UpdateStates, state => Assert.Equal(PublishedUpdateState.Good, state));
                 return checker.Directory;
             }
