@@ -16,7 +16,12 @@ dotnet build LannoRexUpdate.slnx -nologo -v:q -clp:NoSummary || { echo "build fa
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
 rm -f tests/bin/results.xml
-xvfb-run -a mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml
+# A run that hangs is stopped after 45 minutes (then it has no results and fails); in its own
+# process group, so that a server a failed test left running is ended with it.
+setsid -w xvfb-run -a timeout -k 30 2700 mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml &
+runner_pid=$!
+wait $runner_pid
+kill -- -$runner_pid 2>/dev/null
 python3 - <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:

@@ -127,8 +127,10 @@ namespace Ralbevio.LannoRex.Update.Tests
 					}
 				});
 				ui.SetApartmentState(ApartmentState.STA);
+				ui.IsBackground = true;
 				ui.Start();
-				ui.Join();
+				if (!ui.Join(120000))
+					return "The editor's thread did not end.";
 				return (failure == null) ? null : failure.ToString();
 			}
 

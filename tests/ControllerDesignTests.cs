@@ -90,6 +90,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
             // Sends the closing of this test's windows to the X server.
             Application.DoEvents();
+            TestPackage.ReleaseClipboard();
         }
 
         /// <summary>

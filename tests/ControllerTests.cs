@@ -79,15 +79,16 @@ namespace Ralbevio.LannoRex.Update.Tests
                 for (int i = 0; i < updates; i++)
                 {
                     string summary = xdotool("search --sync --onlyvisible --name \"^Update complete$\"").Split('\n')[0];
-                    xdotool("search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1");
-                    // The next update's summary comes only once this one is gone.
+                    // The next update's summary comes only once this one is gone; a click the button missed is given again.
                     for (int wait = 0; xdotool("search --onlyvisible --name \"^Update complete$\"").Contains(summary); wait++)
                     {
-                        Assert.True(wait < 300);
+                        Assert.True(wait < 300, "The engine's summary did not close.");
+                        if (wait % 20 == 0)
+                            xdotool("search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1");
                         Thread.Sleep(100);
                     }
                 }
-                Assert.True(process.WaitForExit(60000));
+                Assert.True(process.WaitForExit(60000), "The example host did not end.");
                 process.WaitForExit();
             }
             lock (output) return output.ToString();

@@ -161,6 +161,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 				}
 				answerer.Dispose();
 				marshal.Dispose();
+				TestPackage.ReleaseClipboard();
 				// Each run's main window listens to the one preferences object; the next run starts
 				// without the closed windows' handlers, as a new program would.
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())

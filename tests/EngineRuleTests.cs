@@ -190,6 +190,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                         Application.Run(context);
                     });
                     loop.SetApartmentState(ApartmentState.STA);
+                    loop.IsBackground = true;
                     loop.Start();
                     ready.WaitOne();
 

@@ -43,7 +43,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
-        public void LocalProjectIsAttachedToAnApplicationPublishedFromTheCommandLine()
+        public void StartPaneAttachesALocalProjectOfItsOwnIdToAnApplicationPublishedFromTheCommandLineAndShowsTheLatestUpdate()
         {
             inServerDomain(nameof(attachToPublishedApplication));
         }
@@ -70,7 +70,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         {
             using (Server server = new Server())
             {
-                Assert.Equal("Invalid Credentials;Enter Email code:;Bob's app;Logged in as: bob;New Project Information;New Project;LannoRex Update;Bob's new app True;"
+                Assert.Equal("Invalid Credentials You username or password does not match.;Enter Email code:;Bob's app;Logged in as: bob;New Project Information;New Project;LannoRex Update;Bob's new app True;"
                     + "opened Bob's new app;Logout;Not logged in", onStartPane(server, (form, pane, steps) =>
                 {
                     signInWith(pane, "ann", "wrong");
@@ -121,20 +121,36 @@ namespace Ralbevio.LannoRex.Update.Tests
                 EditorForms.MainForm form = new EditorForms.MainForm();
                 form.Show();
                 System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
+                // A dialog is answered each time it is shown (a file dialog's window is shown again), and again when Mono lost the answer.
+                HashSet<Form> answered = new HashSet<Form>();
                 answerer.Tick += delegate
                 {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && d.DialogResult == DialogResult.None).ToList())
+                    answered.RemoveWhere(d => !d.Visible);
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && (answered.Add(d) || d.DialogResult == DialogResult.None)).ToList())
                     {
                         EditorForms.NewProjectInformationForm newProject = dialog as EditorForms.NewProjectInformationForm;
                         if (newProject != null)
                             newProject.ApplicationName = "Bob's new app";
-                        steps.Add(dialog is EditorForms.ErrorInfoDialog ? ((EditorForms.ErrorInfoDialog)dialog).MainText : dialog.Text);
-                        dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
+                        steps.Add(dialog is EditorForms.ErrorInfoDialog ? ((EditorForms.ErrorInfoDialog)dialog).MainText + " " + ((EditorForms.ErrorInfoDialog)dialog).DetailsText : dialog.Text);
+                        // Mono's file dialog takes the file name set on it when its Open button is clicked.
+                        Button open = dialog.GetType().Name == "DialogForm" ? dialog.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Open") : null;
+                        if (open != null)
+                            open.PerformClick();
+                        else
+                            dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
                     }
                 };
                 answerer.Start();
                 object pane = field(form, "startPane");
-                scenario(form, pane, steps);
+                try
+                {
+                    scenario(form, pane, steps);
+                }
+                catch (Exception ex)
+                {
+                    // An exception left on this thread would end the test run.
+                    steps.Add("failed: " + ex);
+                }
                 answerer.Dispose();
                 // Every window this thread made goes before the domain does: under Mono a window
                 // finalized at unload stops the run.
@@ -145,6 +161,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 GC.WaitForPendingFinalizers();
             });
             ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
             ui.Start();
             Assert.True(ui.Join(120000), "The start pane did not finish.");
             return string.Join(";", steps);
@@ -225,13 +242,15 @@ namespace Ralbevio.LannoRex.Update.Tests
             using (Server server = new Server())
             {
                 LannoRexServer client = signIn();
-                string localFile = Path.Combine(server.Data, "local.aup");
+                string localFile = Path.Combine(server.Data, "local.aup"), otherFile = Path.Combine(server.Data, "other.aup");
+                string publicKey;
                 UpdateProject project = newProject(AnnsPublishedApp, "Published app");
                 try
                 {
                     // Published by the command-line builder, with its user name and CLI token.
                     project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true });
                     project.SaveUpdateProject(localFile);
+                    publicKey = project.PublicKey;
                     runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default),
                         new CLIPublishTask(AnnsPublishedApp, new Guid(CliToken), "ann", new List<string> { "Staff" }));
                 }
@@ -240,25 +259,44 @@ namespace Ralbevio.LannoRex.Update.Tests
                     project.CloseFile();
                     project.Dispose();
                 }
+                using (project = newProject(BobsApp, "Other app"))
+                {
+                    project.SaveUpdateProject(otherFile);
+                    project.CloseFile();
+                }
                 MyApplicationListItem item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp);
                 Assert.False(item.HasAup);
                 Assert.Equal(new Version(2, 0), item.Version);
 
-                // Attached as the start pane does for a published application without a project file.
+                // The published application has no project file: the start pane attaches the one chosen
+                // in its file dialog; a file of another application is refused.
                 string attached = Path.Combine(Path.GetTempPath(), AnnsPublishedApp + ".aup");
-                File.Copy(localFile, attached, true);
-                project = UpdateProject.LoadUpdateProject(attached, null);
-                try
+                Assert.Equal("Open;Error Opening Project Unexpected error opening project:\n\nApplication ID doesn't match.;Open;New Project Information;attached Bob's new app;Latest published update: 2.0, ",
+                    onStartPane(server, (form, pane, steps) =>
                 {
-                    Assert.Equal(item.ApplicationId, project.ApplicationId);
-                    project.SaveUpdateProject(project.SaveLocation);
-                    Assert.True(client.SaveProjectAsync(project).Result.Result);
-                }
-                finally
-                {
-                    close(project);
-                }
-                Assert.True(client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp).HasAup);
+                    signInWith(pane, "ann", "secret");
+                    ListView projects = (ListView)field(pane, "lvwMyProjects");
+                    waitFor(() => projects.Items.Count > 1);
+                    ListViewItem row = projects.Items.Cast<ListViewItem>().Single(i => i.Text == "Published app");
+                    OpenFileDialog dialog = (OpenFileDialog)field(pane, "openFileDialog");
+                    foreach (string file in new[] { otherFile, localFile })
+                    {
+                        dialog.FileName = file;
+                        row.Selected = true;
+                        ((Button)field(pane, "btnSelectProject")).PerformClick();
+                        waitFor(() => field(form, "mUpdateProject") != null || steps.Count == 2);
+                    }
+                    steps.Add("attached " + ((UpdateProject)field(form, "mUpdateProject")).ApplicationName);
+                    ToolStripItem latest = (ToolStripItem)field(form, "sslLatestPublished");
+                    waitFor(() => latest.Text.Length > 0);
+                    steps.Add(latest.Text.Substring(0, latest.Text.IndexOf(',') + 2));
+                    ((ToolStripItem)field(form, "tsmCloseProject")).PerformClick();
+                    waitFor(() => field(form, "mUpdateProject") == null);
+                }));
+                File.Delete(attached);
+                File.Delete(attached + "l");
+                // The server's manager settings now hold the attached project's public key.
+                Assert.Contains(publicKey, File.ReadAllText(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "manager.json")));
                 using (FileStream stream = File.OpenRead(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "published", "Director.Xml")))
                     Assert.Equal(8, Assert.Single(Assert.Single(UpdateDirectory.Load(stream).Updates).AccessLists).Id);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Xml;
 using Microsoft.Win32;
@@ -131,6 +132,30 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// <summary>
         /// The exit code of a process, which has 30 s to end.
         /// </summary>
+        /// <summary>
+        /// Gives up the X clipboard that a test's window took. Under Mono a later clipboard read (the
+        /// action list pane reads it whenever its thread is idle) waits, spinning, for an owner whose
+        /// thread has ended.
+        /// </summary>
+        internal static void ReleaseClipboard()
+        {
+            IntPtr display = XOpenDisplay(null);
+            XSetSelectionOwner(display, XInternAtom(display, "CLIPBOARD", false), IntPtr.Zero, IntPtr.Zero);
+            XCloseDisplay(display);
+        }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(string name);
+
+        [DllImport("libX11")]
+        private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+
+        [DllImport("libX11")]
+        private static extern int XSetSelectionOwner(IntPtr display, IntPtr selection, IntPtr owner, IntPtr time);
+
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
         internal static int Wait(Process process)
         {
             if (!process.WaitForExit(30000))
