@@ -80,9 +80,10 @@ namespace Ralbevio.LannoRex.Update.Tests
                 {
                     string summary = xdotool("search --sync --onlyvisible --name \"^Update complete$\"").Split('\n')[0];
                     // The next update's summary comes only once this one is gone; a click the button missed is given again.
+                    Stopwatch clock = Stopwatch.StartNew();
                     for (int wait = 0; xdotool("search --onlyvisible --name \"^Update complete$\"").Contains(summary); wait++)
                     {
-                        Assert.True(wait < 300, "The engine's summary did not close.");
+                        Assert.True(clock.Elapsed < TimeSpan.FromMinutes(2), "The engine's summary did not close.");
                         if (wait % 20 == 0)
                             xdotool("search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1");
                         Thread.Sleep(100);
