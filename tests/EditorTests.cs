@@ -137,20 +137,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				mSteps.Clear();
 				mAnswers.Clear();
-				// The answers reach the UI thread through its message queue from a pool timer: under
-				// Mono a WinForms timer could stop ticking inside a later dialog's loop.
-				var marshal = new Control();
-				GC.KeepAlive(marshal.Handle);
-				var answerer = new System.Threading.Timer(delegate
-				{
-					try
-					{
-						marshal.BeginInvoke(new MethodInvoker(answer));
-					}
-					catch (InvalidOperationException)
-					{
-					}
-				}, null, 100, 100);
+				var answerer = new System.Windows.Forms.Timer { Interval = 100 };
+				answerer.Tick += delegate { answer(); };
+				answerer.Start();
 				try
 				{
 					GetType().GetMethod(scenario).Invoke(this, null);
@@ -160,7 +149,6 @@ namespace Ralbevio.LannoRex.Update.Tests
 					mSteps.Add("failed: " + ex.InnerException);
 				}
 				answerer.Dispose();
-				marshal.Dispose();
 				TestPackage.ReleaseClipboard();
 				// Each run's main window listens to the one preferences object; the next run starts
 				// without the closed windows' handlers, as a new program would.

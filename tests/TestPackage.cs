@@ -130,9 +130,6 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         /// <summary>
-        /// The exit code of a process, which has 30 s to end.
-        /// </summary>
-        /// <summary>
         /// Gives up the X clipboard that a test's window took. Under Mono a later clipboard read (the
         /// action list pane reads it whenever its thread is idle) waits, spinning, for an owner whose
         /// thread has ended.
@@ -156,6 +153,9 @@ namespace Ralbevio.LannoRex.Update.Tests
         [DllImport("libX11")]
         private static extern int XCloseDisplay(IntPtr display);
 
+        /// <summary>
+        /// The exit code of a process, which has 30 s to end.
+        /// </summary>
         internal static int Wait(Process process)
         {
             if (!process.WaitForExit(30000))

@@ -153,7 +153,6 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-
         private int startFtpServer()
         {
             return startServer(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
@@ -164,7 +163,6 @@ namespace Ralbevio.LannoRex.Update.Tests
         {
             return startServer("rclone", "serve webdav \"" + Path.Combine(mRoot, "served") + "\" --addr 127.0.0.1:{0} --user " + User + " --pass " + Password, "rclone (Debian's rclone)");
         }
-
 
         /// <summary>
         /// Starts a server on a free port of 127.0.0.1 and waits until it takes connections; fails
