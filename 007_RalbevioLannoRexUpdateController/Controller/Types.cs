@@ -206,7 +206,7 @@ namespace Ralbevio.LannoRex.Update.Controller
     }
 
     /// <summary>
-    /// The controller was disposed while an operation was running.
+    /// An operation was started on a controller that has been disposed.
     /// </summary>
     [Serializable]
     public class InstanceShutdownException : UpdateException

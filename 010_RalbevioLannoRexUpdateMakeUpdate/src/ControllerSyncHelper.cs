@@ -206,7 +206,15 @@ xmlns:ralbevio=""http://schemas.talvinor.com/wpf/xaml/lannorexupdate""-->
             {
                 // Starting from the toolbox data lets a designer paste the placeholder component,
                 // which can then read the serializable property bag added below.
-                clipboardContent = new ToolboxItemContainer(toolboxItem).ToolboxData;
+                try
+                {
+                    clipboardContent = new ToolboxItemContainer(toolboxItem).ToolboxData;
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono has no toolbox container: the plain data object carries the settings.
+                    clipboardContent = new DataObject();
+                }
             }
             else
             {

@@ -813,7 +813,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 CurrentProjectPane.Project = null;
 
                 // The path is captured before CloseFile and Dispose. It is used afterwards to
-                // delete the project file and its sibling with the same name and an .aupl
+                // delete the working copy and its sibling with the same name and an .aupl
                 // extension, for example x.aup and x.aupl.
                 string path = mUpdateProject.SaveLocation;
                 // Only the working copy in the temp folder is deleted, not a file the user opened.

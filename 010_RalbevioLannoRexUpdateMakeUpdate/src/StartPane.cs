@@ -590,6 +590,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                             }
                                         }
 
+                                        // The loaded copy is unchanged, so it is marked for the push.
+                                        project.SavedSincePushed = true;
                                         await ServerLoginManager.BuilderServer.SaveProjectAsync(project);
                                         await ServerLoginManager.BuilderServer.UpdateManagerSettings(managerSettings);
 

@@ -122,6 +122,11 @@ namespace Ralbevio.LannoRex.Update.Controller.Internal
             {
                 State = ControllerUIState.Updating;
             }
+            else if (e.PropertyName == "CurrentAction" && mController.CurrentAction == ControllerAction.None && State == ControllerUIState.Updating)
+            {
+                // The launcher chain ended and the application stayed open.
+                State = ControllerUIState.Standby;
+            }
             OnPropertyChanged("UpdateController." + e.PropertyName);
         }
 

@@ -83,7 +83,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 			UpdateDirectoryUpdate edited = new UpdateDirectoryUpdate(u.Version, txtSummary.Text, u.TranslatedPlainSummaryTexts, u.RichSummary,
 				u.TranslatedRichSummaries, txtCustomData.Text, u.TargetVersions, chkIsTest.Checked, chkAllowChaining.Checked, u.ForceElevationMode,
 				u.PostedDateUtc, u.Signature, u.FileSize, u.UacLauncherHash, u.VersionAccessMode, u.AccessLists);
-			mList.ReplaceUpdateAt(mIndices[0], null, edited);
+			mList.ReplaceUpdateAt(mIndices[0], mList, edited);
 		}
 
 		/// <summary>Forgets the shown updates.</summary>

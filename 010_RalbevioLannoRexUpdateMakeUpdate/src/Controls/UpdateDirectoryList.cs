@@ -494,8 +494,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 				// Any running check is stopped first so only one checker ever reports to this
 				// list.
 				StopChecking();
-				mUserName = userNameOverride;
-				mPassword = passwordOverride;
+				// The checker reports from other threads, which reach this one only through the
+				// handle: a list started while its form is still making its windows makes it first.
+				if (!IsHandleCreated)
+					CreateHandle();
+				mUserName = userNameOverride ?? mPublishLocation.GetUserName(null);
+				mPassword = passwordOverride ?? mPublishLocation.GetPassword(null);
 				mPublishLocationChecker = new UpdateDirectoryChecker();
 				mPublishLocationChecker.DownloadDirectorCompleted += mPublishLocationChecker_DownloadDirectorCompleted;
 				mPublishLocationChecker.DirectoryUpdateCheckCompleted += mPublishLocationChecker_DirectoryUpdateCheckCompleted;
