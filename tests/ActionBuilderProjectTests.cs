@@ -18,7 +18,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// Jobs M5, M6, M8 and M17 on the design side, as ActionListProjectPane drives them: the palette
+	/// Editing actions on the design side, as ActionListProjectPane drives them: the palette
 	/// of the built-in actions, a new builder per palette click, each builder's editor on a form
 	/// (under Xvfb), an action read back from the project file, a placeholder for an action whose
 	/// assembly is missing, and a dynamic C# action compiled at build time.

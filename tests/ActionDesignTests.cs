@@ -6,7 +6,7 @@ using Resources = Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// The design side of job M5: a builder reports and
+	/// The design side of adding an action: a builder reports and
 	/// clears its action's validation errors as the action list sees them.
 	/// </summary>
 	public class ActionDesignTests

@@ -15,7 +15,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// Jobs M5 to M8 on the model side, through the library calls that ActionListProjectPane
+	/// Editing actions and action lists on the model side, through the library calls that ActionListProjectPane
 	/// and its ActionList control make: each edit is undone back to the exact state before it and
 	/// redone to the exact state after it; an action of a custom assembly not yet found stays a
 	/// placeholder until the assembly is added.

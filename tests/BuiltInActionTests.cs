@@ -9,7 +9,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// Job E8: built-in actions run through their own Execute / RollbackExecute with an
+    /// The built-in actions run through their own Execute / RollbackExecute with an
     /// UpdateContext over a temporary application folder and package folder.
     /// </summary>
     public class BuiltInActionTests : IDisposable

@@ -21,7 +21,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// Job B1: the MSBuild task BuildUpdate (006) run by Mono's xbuild after a project's build, and
+    /// Building an update from the command line: the MSBuild task BuildUpdate (006) run by Mono's xbuild after a project's build, and
     /// the command-line builder LannoRexUpdateCmd it starts; then the task's command line as the
     /// program reads it, the version source and the order the task looks for the program in.
     /// </summary>
@@ -46,7 +46,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             project.ResetKeyPair();
             project.ApplicationName = "Command-line test";
             project.ActionLists[0].ActionBuilders.Add(UpdateActionInfo.CreateBuilderForAction(new CreateFolderAction { TargetFolder = new TargetFolderInfo { SubPath = "logs" } }, project, null));
-            // A dynamic (code) action with the editor's template, compiled at build time (job M17).
+            // A dynamic (code) action with the editor's template, compiled at build time.
             var code = (DynamicActionBuilder)UpdateActionInfo.CreateBuilderForAction(new DynamicAction { Language = DynamicActionLanguage.CSharp }, project, null);
             code.ResetCode();
             project.ActionLists[0].ActionBuilders.Add(code);

@@ -1,3 +1,5 @@
+extern alias editor;
+
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
@@ -21,7 +23,7 @@ using DesignResources = Ralbevio.LannoRex.Update.Controller.Design.Properties.Re
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// Job C2: the Windows Forms designer of UpdateController on a DesignSurface, as Visual Studio
+    /// The Windows Forms designer of UpdateController on a DesignSurface, as Visual Studio
     /// hosts it (this host gives the IUIService): new setup with its publish-location check, paste
     /// project settings, the version editor, the tools; then the rules they rest on.
     /// </summary>
@@ -214,14 +216,16 @@ namespace Ralbevio.LannoRex.Update.Tests
         {
             designing(() =>
             {
-                Guid appId = Guid.NewGuid();
-                copySettings(new Dictionary<string, string>
+                // The editor's Copy Controller Settings window, "Copy for designer", with the project's folder location.
+                MakeUpdate.UpdateProject project = ProjectModelTests.newProject();
+                string location = Path.Combine(mRoot, "updates");
+                project.PublishLocations.Add(new MakeUpdate.PublishLocation { RawUploadDirectory = location, IsActive = true });
+                using (Form copy = new editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.CopyControllerSettingsForm(project))
                 {
-                    { "Ralbevio.LannoRex.Update.UpdateController settings", string.Empty }, { "AppId", appId.ToString() },
-                    { "UpdateLocation", "http://127.0.0.1/updates/" }, { "PublicKeyToken", "<RSAKeyValue />" },
-                    { "ElevationType", "LannoRexUpdateService" }, { "UseHostAssemblyVersion", "False" },
-                    { "UpdateLocationUserName", "user" }, { "UpdateLocationPassword", "secret" }, { "UpdateLocationDomain", "" },
-                });
+                    copy.Show();
+                    copy.Controls.OfType<Button>().Single(button => button.Text == "Copy for &designer").PerformClick();
+                }
+                project.Dispose();
                 IDesignerHost host = (IDesignerHost)mSurface.GetService(typeof(IDesignerHost));
                 List<string> transactions = new List<string>();
                 host.TransactionOpened += delegate { transactions.Add(host.TransactionDescription); };
@@ -229,11 +233,9 @@ namespace Ralbevio.LannoRex.Update.Tests
                 Assert.Equal(new[] { DesignResources.PasteProjectSettings_TransactionDescription }, transactions);
                 Assert.False(host.InTransaction);
                 Assert.Equal(new[] { DesignResources.PasteProjectSettings_Success }, mMessages);
-                Assert.Equal(appId, mController.ApplicationId);
-                Assert.Equal("http://127.0.0.1/updates/", mController.UpdateLocation);
-                Assert.Equal(UpdateElevationType.LannoRexUpdateService, mController.ElevationType);
-                Assert.False(mController.UseHostAssemblyVersion);
-                Assert.Equal("secret", mController.UpdateLocationPassword);
+                Assert.Equal(project.ApplicationId, mController.ApplicationId);
+                Assert.Equal(project.PublicKey, mController.PublicKeyToken);
+                Assert.Equal(location, mController.UpdateLocation);
             });
         }
 

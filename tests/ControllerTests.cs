@@ -16,7 +16,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// The UpdateController (job C1): the example host program checks a folder that 012 published
+    /// The UpdateController in a host program: the example host program checks a folder that 012 published
     /// to, downloads and applies the update; then the rules it rests on.
     /// </summary>
     public class ControllerTests : IDisposable
@@ -203,7 +203,7 @@ namespace Ralbevio.LannoRex.Update.Tests
         [Fact]
         public void TheWpfDisplaysCoreChecksThenDownloadsAndIsReadyToApply()
         {
-            // As 003's UpdateDisplay drives it (job C3); its states map by number onto the WPF UpdateState.
+            // As 003's UpdateDisplay drives it; its states map by number onto the WPF UpdateState.
             SynchronizationContext.SetSynchronizationContext(null);
             UpdateProject project = publishVersions(Path.Combine(mRoot, "published"), new Version(1, 1));
             try
@@ -238,33 +238,6 @@ namespace Ralbevio.LannoRex.Update.Tests
             {
                 project.Dispose();
             }
-        }
-
-        [Fact]
-        public void SettingsCopiedByTheEditorArePastedOntoAController()
-        {
-            // The clipboard content as 010's ControllerSyncHelper.CopyControllerProjectSettings writes it.
-            Guid appId = Guid.NewGuid();
-            DataObject data = new DataObject();
-            data.SetData(DataFormats.Serializable, new Dictionary<string, string> {
-                { "Ralbevio.LannoRex.Update.UpdateController settings", string.Empty }, { "AppId", appId.ToString(string.Empty) },
-                { "UpdateLocation", "http://127.0.0.1/updates" }, { "PublicKeyToken", "<RSAKeyValue/>" },
-                { "ElevationType", UpdateElevationType.LannoRexUpdateService.ToString() }, { "UseHostAssemblyVersion", true.ToString() },
-                { "UpdateLocationUserName", "user" }, { "UpdateLocationPassword", null }, { "UpdateLocationDomain", "" } });
-
-            UpdateController controller = new UpdateController();
-            ClipboardPropertiesHelper.ApplyProperties(controller, ClipboardPropertiesHelper.GetProperties(data));
-            Assert.Equal(appId, controller.ApplicationId);
-            Assert.Equal("http://127.0.0.1/updates", controller.UpdateLocation);
-            Assert.Equal("<RSAKeyValue/>", controller.PublicKeyToken);
-            Assert.Equal(UpdateElevationType.LannoRexUpdateService, controller.ElevationType);
-            Assert.True(controller.UseHostAssemblyVersion);
-            Assert.Equal("user", controller.UpdateLocationUserName);
-            Assert.Null(controller.UpdateLocationPassword);
-
-            DataObject other = new DataObject();
-            other.SetData(DataFormats.Serializable, new Dictionary<string, string> { { "AppId", appId.ToString() } });
-            Assert.Null(ClipboardPropertiesHelper.GetProperties(other));
         }
     }
 }

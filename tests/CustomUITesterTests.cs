@@ -59,7 +59,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     }
 
     /// <summary>
-    /// Job E9: the custom-UI tester, started and driven over IPC as 010's CustomUpdateUIDialog drives
+    /// The custom-UI tester, started and driven over IPC as 010's CustomUpdateUIDialog drives
     /// it (one tester process per test run), plays the simulated update through a custom
     /// IUpdateUI wrapped in the engine's ThreadSafeUI.
     /// </summary>

@@ -88,9 +88,15 @@ namespace Ralbevio.LannoRex.Update.Tests
 		}
 
 		[Fact]
-		public void EachDialogOfTheMenusOpens()
+		public void EachDialogOfTheMenusOpensAndProjectSettingsReachTheProject()
 		{
-			check("ProjectSettingsForm;CopyControllerSettingsForm;CopyTesterSettingsForm;AboutForm;SupportForm;EditActionAssembliesForm", nameof(EditorHost.Dialogs));
+			check("ProjectSettingsForm;Renamed app True;CopyControllerSettingsForm;CopyTesterSettingsForm;AboutForm;SupportForm;EditActionAssembliesForm", nameof(EditorHost.Dialogs));
+		}
+
+		[Fact]
+		public void CheckForUpdatesOffersANewerVersionPublishedAtTheTesterLocation()
+		{
+			check("found:Version 99.0 is available. Download and install it now?;not downloaded", nameof(EditorHost.CheckForUpdates));
 		}
 
 		public class EditorHost : MarshalByRefObject
@@ -402,13 +408,54 @@ namespace Ralbevio.LannoRex.Update.Tests
 			{
 				MainForm form = newMainForm();
 				UpdateProject project = open(form, newProjectFile(UpdateType.KJUpdate));
-				foreach (string item in new[] { "tsmProjectSettings", "tsmProjectCopySettings", "tsmCopyTesterSetting", "tsmAbout", "tsmSupport" })
+				mAnswers.Enqueue(dialog =>
+				{
+					mSteps.Add(dialog.GetType().Name);
+					dialog.Controls.Find("ApplicationName", true).Single().Text = "Renamed app";
+					((CheckBox)dialog.Controls.Find("IsTest", true).Single()).Checked = true;
+					((Button)dialog.AcceptButton).PerformClick();
+				});
+				click(form, "tsmProjectSettings");
+				mSteps.Add(project.ApplicationName + " " + project.IsTest);
+				foreach (string item in new[] { "tsmProjectCopySettings", "tsmCopyTesterSetting", "tsmAbout", "tsmSupport" })
 				{
 					mAnswers.Enqueue(dialog => { mSteps.Add(dialog.GetType().Name); dialog.DialogResult = DialogResult.Cancel; });
 					click(form, item);
 				}
 				mAnswers.Enqueue(dialog => { mSteps.Add(dialog.GetType().Name); dialog.DialogResult = DialogResult.Cancel; });
 				click(field(form, "actionListProjectPane"), "tsmSelectActions");
+				form.Close();
+			}
+
+			/// <summary>
+			/// Help > Check for updates with TesterUpdateLocation.txt naming a folder where a newer
+			/// version of that application is published with its key; the offer is declined.
+			/// </summary>
+			public void CheckForUpdates()
+			{
+				string folder = Path.Combine(Path.GetTempPath(), "EditorTests", Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				UpdateProject project = ProjectModelTests.newProject();
+				project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = Path.Combine(folder, "updates"), IsActive = true });
+				project.SaveUpdateProject(Path.Combine(folder, "app.aup"));
+				ProjectModelTests.publish(project, new Version(99, 0));
+				File.WriteAllLines("TesterUpdateLocation.txt", new[] { project.ApplicationId.ToString(), Path.Combine(folder, "updates"), project.PublicKey });
+				MainForm form;
+				try
+				{
+					form = newMainForm();
+				}
+				finally
+				{
+					File.Delete("TesterUpdateLocation.txt");
+					project.Dispose();
+				}
+				mAnswers.Enqueue(dialog => { mSteps.Add("found:" + field(dialog, "msgbox_text")); dialog.DialogResult = DialogResult.No; });
+				click(form, "tsmCheckForUpdates");
+				for (DateTime end = DateTime.Now.AddSeconds(60); mSteps.Count == 0 && DateTime.Now < end; Thread.Sleep(20))
+					Application.DoEvents();
+				var controller = (Ralbevio.LannoRex.Update.Controller.UpdateController)field(form, "mUpdateController");
+				mSteps.Add(controller.CurrentUpdate != null && !controller.CurrentUpdate.IsDownloaded ? "not downloaded" : "downloaded");
 				form.Close();
 			}
 		}

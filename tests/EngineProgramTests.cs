@@ -29,7 +29,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     }
 
     /// <summary>
-    /// Jobs E1 to E6: the Engine UI (009) and the launcher (002) started as programs under
+    /// Applying updates: the Engine UI (009) and the launcher (002) started as programs under
     /// Mono on packages made as the editor makes them.
     /// </summary>
     public class EngineProgramTests

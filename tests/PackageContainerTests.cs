@@ -14,7 +14,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
     /// The package container: written by the editor's ZWriter, read by the launcher's ZReader and
-    /// PackageManager (job E6).
+    /// PackageManager.
     /// </summary>
     public class PackageContainerTests : IDisposable
     {

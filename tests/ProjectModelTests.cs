@@ -18,7 +18,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// The project model as the editor drives it (jobs M3, M4, M11, M12, M13): a project saved,
+    /// The project model as the editor drives it: a project saved,
     /// loaded and saved again; its broken rules; a signed package that the Engine UI applies; the
     /// package published to a folder with its Director.Xml, which the directory checker reads back.
     /// </summary>
@@ -177,109 +177,6 @@ namespace Ralbevio.LannoRex.Update.Tests
                 project.Dispose();
                 // The engine recorded its result for this application.
                 TestPackage.DeleteLastUpdate(project.ApplicationId);
-            }
-        }
-
-        [Fact]
-        public void ManagedLocationDropsARemovedVersionAndACopiedVersionReachesTheOtherLocation()
-        {
-            string dirA = Path.Combine(mRoot, "a"), dirB = Path.Combine(mRoot, "b");
-            UpdateProject project = newProject();
-            PublishLocation locationA = new PublishLocation { RawUploadDirectory = dirA, IsActive = true };
-            PublishLocation locationB = new PublishLocation { RawUploadDirectory = dirB };
-            project.PublishLocations.Add(locationA);
-            project.SaveUpdateProject(Path.Combine(mRoot, "project.aup"));
-            Directory.CreateDirectory(dirB);
-            try
-            {
-                publish(project, new Version(1, 1));
-                publish(project, new Version(1, 2));
-                project.PublishLocations.Add(locationB);
-                var manager = new BackgroundThreadManager();
-                var log = new BackgroundTaskLogger(null);
-
-                // One location (ManageSingleLocationForm): the directory downloaded, its "no updates" texts changed, version 1.1 removed,
-                // the directory published and the package deleted.
-                var properties = new Dictionary<object, object>();
-                new DownloadDirectoryTask(locationA, false).PerformNonInteractive(manager, project, properties, log);
-                UpdateDirectory directorA = (UpdateDirectory)properties["Director"];
-                Assert.True(directorA.GlobalData == UpdateDirectoryGlobalData.CreateForProject(project));
-                var globalData = new UpdateDirectoryGlobalData(project.ApplicationId, "No updates today.",
-                    new[] { new TranslatedTextItem(new System.Globalization.CultureInfo("de-DE"), "Heute nichts.") }, null, null);
-                directorA.ReplaceGlobalData(globalData);
-                directorA.RemoveUpdate(new Version(1, 1));
-                UpdateDirectoryUpdate old = directorA.GetUpdate(new Version(1, 2));
-                var changed = new UpdateDirectoryUpdate(old.Version, old.PlainSummaryText, old.TranslatedPlainSummaryTexts, old.RichSummary, old.TranslatedRichSummaries,
-                    "channel=beta", old.TargetVersions, old.IsTest, old.AllowChaining, old.ForceElevationMode, old.PostedDateUtc, old.Signature, old.FileSize,
-                    old.UacLauncherHash, old.VersionAccessMode, old.AccessLists);
-                Assert.True(UpdateDirectoryUpdate.UpdatesMatchFixedData(old, changed));
-                Assert.False(UpdateDirectoryUpdate.UpdatesMatchChangableData(old, changed));
-                directorA.AddOrReplaceUpdate(changed);
-                uploadDirector(project, locationA, directorA);
-                new FileUploader().DeleteFile(FileTransferHelper.AppendPath(locationA.GetUploadDirectory(project), "1.1.zip"), null, null, null, delegate { }, project.ApplicationId);
-                Assert.Equal(new[] { "1.2.zip", "Director.Xml" }, Directory.GetFiles(dirA).Select(Path.GetFileName).OrderBy(n => n));
-                UpdateDirectory readA = readDirector(project, dirA);
-                Assert.Equal(new[] { new Version(1, 2) }, readA.UpdateVersions);
-                Assert.True(readA.GlobalData == globalData);
-                Assert.True(UpdateDirectoryUpdate.UpdatesMatchChangableData(changed, readA.GetUpdate(new Version(1, 2))));
-                Assert.NotNull(project.GetSavedDirector(dirA));
-
-                // Two locations (ManageCompareLocationsForm): version 1.2 copied from A to the empty B, its package checked against the signature on the way.
-                properties = new Dictionary<object, object>();
-                new DownloadDirectoryTask(locationB, false).PerformNonInteractive(manager, project, properties, log);
-                UpdateDirectory directorB = (UpdateDirectory)properties["Director"];
-                UpdateDirectoryUpdate update = directorA.GetUpdate(new Version(1, 2));
-                using (Stream package = FileDownloader.GetDownloadStream(FileTransferHelper.AppendPath(locationA.GetUploadDirectory(project), "1.2.zip"), null, null, null, false))
-                using (MemoryStream copy = new MemoryStream())
-                using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
-                {
-                    package.CopyTo(copy);
-                    rsa.FromXmlString(project.PublicKey);
-                    Assert.True(rsa.VerifyData(copy.ToArray(), new SHA1CryptoServiceProvider(), Convert.FromBase64String(update.Signature)));
-                    copy.Position = 0;
-                    new FileUploader().UploadFile(copy, FileTransferHelper.AppendPath(locationB.GetUploadDirectory(project), "1.2.zip"), null, null, null, null, project.ApplicationId);
-                }
-                directorB.AddOrReplaceUpdate(update);
-                uploadDirector(project, locationB, directorB);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(dirA, "1.2.zip")), File.ReadAllBytes(Path.Combine(dirB, "1.2.zip")));
-                Assert.Equal(new[] { new Version(1, 2) }, readDirector(project, dirB).UpdateVersions);
-            }
-            finally
-            {
-                project.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// As the managing forms' publish task: a copy kept in the project, then Director.Xml uploaded.
-        /// </summary>
-        private static void uploadDirector(UpdateProject project, PublishLocation location, UpdateDirectory director)
-        {
-            project.SaveDirectorFile(location.GetUploadDirectory(project), director);
-            project.EnsureSaved();
-            using (MemoryStream stream = new MemoryStream())
-            {
-                director.Save(stream, false);
-                stream.Seek(0, SeekOrigin.Begin);
-                new FileUploader().UploadFile(stream, FileTransferHelper.AppendPath(location.GetUploadDirectory(project), "Director.Xml"), null, null, null, null, project.ApplicationId);
-            }
-        }
-
-        /// <summary>
-        /// The directory of a location as the checker reads it, every update checked good.
-        /// </summary>
-        private static UpdateDirectory readDirector(UpdateProject project, string directory)
-        {
-            using (UpdateDirectoryChecker checker = new UpdateDirectoryChecker())
-            {
-                checker.DownloadDirector(directory, project.ApplicationId, null, null, null, true);
-                // One event per update.
-                CountdownEvent checkedUpdates = new CountdownEvent(checker.Directory.Updates.Count);
-                checker.DirectoryUpdateCheckCompleted += delegate { checkedUpdates.Signal(); };
-                checker.BeginCheckUpdates(directory, project.ApplicationId, null, null, null, true);
-                Assert.True(checkedUpdates.Wait(30000));
-                Assert.All(checker.UpdateStates, state => Assert.Equal(PublishedUpdateState.Good, state));
-                return checker.Directory;
             }
         }
 

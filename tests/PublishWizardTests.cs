@@ -17,8 +17,8 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
 	/// <summary>
-	/// Jobs M11, M12, M17 through the editor's build wizard: settings, publish to folder
-	/// locations, the progress page, the build-errors page and retry.
+	/// The editor's build wizard: settings, publish to folder locations, the progress page, the
+	/// build-errors page and retry; then managing one location and comparing two, one of them on FTP.
 	/// </summary>
 	public class PublishWizardTests : IDisposable
 	{
@@ -149,17 +149,20 @@ namespace Ralbevio.LannoRex.Update.Tests
 		}
 
 		[Fact]
-		public void ManageOneLocationChangesTheNoUpdateTextAndRemovesAVersion()
+		public void ManageOneFtpLocationEditsAnUpdateChangesTheNoUpdateTextAndRemovesAVersion()
 		{
+			using (var ftp = new TransportTests())
 			onUiThread(() =>
 			{
-				UpdateProject project = newProject(1);
+				UpdateProject project = newProject(0, ftp);
 				publish(project, "1.0");
 				publish(project, "1.1");
 				DialogHandler manage = onDialog<ManageSingleLocationForm>(form =>
 				{
+					// Read with the user name and password stored on the location, without a sign-in.
 					var list = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "list");
 					pump(() => list.Items.Count == 2 && field<bool>(form, "mIsEditing"), 30);
+					Assert.False(field<Control>(form, "pnlLogin").Visible);
 					DialogHandler text = onDialog<EditNoUpdateDisplayTextForm>(dialog =>
 					{
 						field<TextBox>(dialog, "txtText").Text = "You have the latest version.";
@@ -167,6 +170,11 @@ namespace Ralbevio.LannoRex.Update.Tests
 					});
 					raise(field<PictureBox>(form, "picEditNoUpdatesText"), "OnClick");
 					text.Dispose();
+					// The edit is the list's own: its row stays native and draws.
+					pick(list, 0);
+					field<CheckBox>(field<object>(form, "editor"), "chkIsTest").Checked = true;
+					Assert.True(list.GetIsUpdateReplacedAt(0) && list.GetIsUpdateNative(0));
+					list.Refresh();
 					pick(list, 1);
 					Assert.Equal(new Version(1, 0), list.GetUpdateAt(1).Version);
 					click(field<object>(form, "editor"), "btnRemove");
@@ -176,20 +184,22 @@ namespace Ralbevio.LannoRex.Update.Tests
 				});
 				ManagePublishLocationsHelper.ShowDialog(null, project);
 				manage.Dispose();
-				string director = File.ReadAllText(Path.Combine(project.PublishLocations[0].RawUploadDirectory, "Director.Xml"));
+				string director = File.ReadAllText(Path.Combine(ftp.mRoot, "served", "updates", "Director.Xml"));
 				Assert.Contains("You have the latest version.", director);
-				Assert.Contains("number=\"1.1\"", director);
 				Assert.DoesNotContain("number=\"1.0\"", director);
+				using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(director)))
+					Assert.True(Assert.Single(UpdateDirectory.Load(stream).Updates).IsTest);
 				project.Dispose();
 			});
 		}
 
 		[Fact]
-		public void CompareTwoLocationsShowsDifferencesAndCopiesAnUpdateFromAToB()
+		public void CompareAFolderWithAnFtpLocationShowsDifferencesAndCopiesAnUpdateFromAToB()
 		{
+			using (var ftp = new TransportTests())
 			onUiThread(() =>
 			{
-				UpdateProject project = newProject(2);
+				UpdateProject project = newProject(1, ftp);
 				publish(project, "1.0");
 				project.PublishLocations[1].IsActive = false;
 				publish(project, "1.1");
@@ -202,7 +212,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 				{
 					var listA = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstA");
 					var listB = field<editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls.UpdateDirectoryList>(form, "lstB");
+					// B is read with the credentials stored on the location, without a sign-in.
 					pump(() => field<bool>(form, "mReadyA") && field<bool>(form, "mReadyB"), 30);
+					Assert.False(field<Control>(form, "pnlLoginB").Visible);
 					Assert.Equal(new Version(1, 0), listB.GetUpdateAt(1).Version);
 					Assert.False(listB.GetIsUpdateNative(0));
 					listA.SelectedIndex = 1;
@@ -223,7 +235,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 				ManagePublishLocationsHelper.ShowDialog(null, project);
 				select.Dispose();
 				compare.Dispose();
-				string siteB = project.PublishLocations[1].RawUploadDirectory;
+				string siteB = Path.Combine(ftp.mRoot, "served", "updates");
 				Assert.Contains("number=\"1.1\"", File.ReadAllText(Path.Combine(siteB, "Director.Xml")));
 				Assert.True(File.Exists(Path.Combine(siteB, "1.1.zip")));
 				project.Dispose();
@@ -262,7 +274,8 @@ namespace Ralbevio.LannoRex.Update.Tests
 			control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
 		}
 
-		private UpdateProject newProject(int locations)
+		/// <summary>Folder locations and, when given, an FTP location on that server with its user name and password stored on it.</summary>
+		private UpdateProject newProject(int locations, TransportTests ftp = null)
 		{
 			// as the main window makes it; nothing listens on this port
 			ServerLoginManager.BuilderServer = new LannoRexServer("http://127.0.0.1:9/", null);
@@ -272,6 +285,13 @@ namespace Ralbevio.LannoRex.Update.Tests
 			project.ExtraLanguages.Add(CultureInfo.GetCultureInfo("de"));
 			for (int i = 0; i < locations; i++)
 				project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = Path.Combine(mRoot, "site" + i), IsActive = true });
+			if (ftp != null)
+			{
+				var location = new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + ftp.startFtpServer() + "/updates", IsActive = true };
+				location.SetUserName(TransportTests.User, null);
+				location.SetPassword(TransportTests.Password, null);
+				project.PublishLocations.Add(location);
+			}
 			project.SaveUpdateProject(Path.Combine(mRoot, "app.aup"));
 			return project;
 		}
@@ -287,7 +307,20 @@ namespace Ralbevio.LannoRex.Update.Tests
 				{
 					handler.Timer.Stop();
 					try { handle(dialog); }
-					catch (Exception e) { handler.Failure = e; dialog.Close(); }
+					catch (Exception e)
+					{
+						// What closing the dialog asks (publish the changes?) is answered No.
+						handler.Failure = e;
+						var prompts = new Timer { Interval = 50 };
+						prompts.Tick += delegate
+						{
+							foreach (Form prompt in Application.OpenForms.Cast<Form>().Where(form => form.Modal && form.Visible && form != dialog).ToList())
+								prompt.DialogResult = DialogResult.No;
+						};
+						prompts.Start();
+						dialog.Close();
+						prompts.Dispose();
+					}
 				}
 			};
 			handler.Timer.Start();
@@ -340,8 +373,12 @@ namespace Ralbevio.LannoRex.Update.Tests
 			Exception failure = null;
 			var thread = new System.Threading.Thread(() =>
 			{
+				// An exception on this UI thread (a list's drawing, say) fails the test.
+				System.Threading.ThreadExceptionEventHandler onError = (sender, e) => failure = failure ?? e.Exception;
+				Application.ThreadException += onError;
 				try { body(); }
 				catch (Exception e) { failure = e; }
+				Application.ThreadException -= onError;
 			});
 			thread.SetApartmentState(System.Threading.ApartmentState.STA);
 			thread.Start();

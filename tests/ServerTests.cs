@@ -23,9 +23,10 @@ using EditorForms = editor::Ralbevio.LannoRex.Update.MakeUpdate.UI;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// The editor's server jobs (M2, M3, M4, M12, the latest-published status) through its start
-    /// pane and main window and through 012's server client and tasks, against the server stand-in
-    /// started on a free 127.0.0.1 port with a new data folder. The editor finds the server through
+    /// The editor's work with the server (sign-in, projects pushed and attached, publishing, the
+    /// latest-published status) through its start pane and main window and through 012's server
+    /// client and tasks, against the server stand-in started on a free 127.0.0.1 port with a new
+    /// data folder. The editor finds the server through
     /// its "PublishLocation" app setting, so each test runs in an AppDomain whose configuration names
     /// that port.
     /// </summary>
@@ -295,8 +296,11 @@ namespace Ralbevio.LannoRex.Update.Tests
                 }));
                 File.Delete(attached);
                 File.Delete(attached + "l");
-                // The server's manager settings now hold the attached project's public key.
+                // The server's manager settings now hold the attached project's public key, and the
+                // attach pushed the project: the server lists the application with its file.
                 Assert.Contains(publicKey, File.ReadAllText(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "manager.json")));
+                Assert.True(File.Exists(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "project.aup")));
+                Assert.True(client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp).HasAup);
                 using (FileStream stream = File.OpenRead(Path.Combine(server.Data, AnnsPublishedApp.ToString(), "published", "Director.Xml")))
                     Assert.Equal(8, Assert.Single(Assert.Single(UpdateDirectory.Load(stream).Updates).AccessLists).Id);
             }

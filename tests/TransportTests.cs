@@ -17,13 +17,13 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// Publishing to FTP and WebDAV locations (job M12) on local servers that each test starts on
+    /// Publishing to FTP and WebDAV locations on local servers that each test starts on
     /// 127.0.0.1 (pyftpdlib; rclone's WebDAV server), and the transport rules that rests on.
     /// </summary>
     public class TransportTests : IDisposable
     {
-        private const string User = "publisher", Password = "s3cret";
-        private readonly string mRoot = Path.Combine(Path.GetTempPath(), "TransportTests." + Guid.NewGuid().ToString("N"));
+        internal const string User = "publisher", Password = "s3cret";
+        internal readonly string mRoot = Path.Combine(Path.GetTempPath(), "TransportTests." + Guid.NewGuid().ToString("N"));
         private readonly List<Process> mServers = new List<Process>();
 
         public TransportTests()
@@ -153,7 +153,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        private int startFtpServer()
+        internal int startFtpServer()
         {
             return startServer(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
                 "-m pyftpdlib -i 127.0.0.1 -p {0} -w -d \"" + Path.Combine(mRoot, "served") + "\" -u " + User + " -P " + Password, "pyftpdlib (Debian's python3-pyftpdlib)");

@@ -12,7 +12,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// A custom action from a plug-in assembly (job E7): writes a file named after it into the
+    /// A custom action from a plug-in assembly: writes a file named after it into the
     /// application folder, removes it on rollback.
     /// </summary>
     public class RecordFileAction : UpdateAction
@@ -32,7 +32,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     }
 
     /// <summary>
-    /// Issue 3's check (jobs E7, E8): an update.xml with built-in actions and a custom action, written by
+    /// An update.xml with built-in actions and a custom action, written by
     /// the ActionSerializer as the editor's build writes it, read and run through UpdateEngine the way
     /// 009's Program drives it.
     /// </summary>

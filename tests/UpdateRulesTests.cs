@@ -5,7 +5,7 @@ using Xunit;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// Job M10: the rules UpdateProject registers on its properties (UpdateRules) report a broken
+    /// The rules UpdateProject registers on its properties (UpdateRules) report a broken
     /// rule on the property, which the editor shows through IDataErrorInfo.
     /// </summary>
     public class UpdateRulesTests
