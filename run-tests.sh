@@ -17,8 +17,8 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.conso
 export MONO_IOMAP=all
 rm -f tests/bin/results.xml
 # A run that hangs is stopped after 45 minutes (then it has no results and fails); in its own
-# process group, so that a server a failed test left running is ended with it.
-setsid -w xvfb-run -a timeout -k 30 2700 mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml &
+# process group (timeout stays in it), so that a server a failed test left running is ended with it.
+setsid -w xvfb-run -a timeout --foreground -k 30 2700 mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml &
 runner_pid=$!
 wait $runner_pid
 kill -- -$runner_pid 2>/dev/null
