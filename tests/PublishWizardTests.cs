@@ -286,12 +286,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 			for (int i = 0; i < locations; i++)
 				project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = Path.Combine(mRoot, "site" + i), IsActive = true });
 			if (ftp != null)
-			{
-				var location = new PublishLocation { RawUploadDirectory = "ftp://127.0.0.1:" + ftp.startFtpServer() + "/updates", IsActive = true };
-				location.SetUserName(TransportTests.User, null);
-				location.SetPassword(TransportTests.Password, null);
-				project.PublishLocations.Add(location);
-			}
+				project.PublishLocations.Add(TransportTests.locationWithCredentials("ftp://127.0.0.1:" + ftp.startFtpServer() + "/updates"));
 			project.SaveUpdateProject(Path.Combine(mRoot, "app.aup"));
 			return project;
 		}

@@ -22,7 +22,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     /// </summary>
     public class TransportTests : IDisposable
     {
-        internal const string User = "publisher", Password = "s3cret";
+        private const string User = "publisher", Password = "s3cret";
         internal readonly string mRoot = Path.Combine(Path.GetTempPath(), "TransportTests." + Guid.NewGuid().ToString("N"));
         private readonly List<Process> mServers = new List<Process>();
 
@@ -126,10 +126,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 project.ResetKeyPair();
                 project.ApplicationName = "Transport test";
                 project.CurrentPlainSummary = "Nothing to do.";
-                PublishLocation location = new PublishLocation { RawUploadDirectory = url, IsActive = true };
-                location.SetUserName(User, null);
-                location.SetPassword(Password, null);
-                project.PublishLocations.Add(location);
+                project.PublishLocations.Add(locationWithCredentials(url));
                 project.SaveUpdateProject(Path.Combine(mRoot, "project.aup"));
                 BuiltUpdateInfo built = ProjectModelTests.publish(project, new Version(1, 1));
 
@@ -151,6 +148,15 @@ namespace Ralbevio.LannoRex.Update.Tests
             {
                 project.Dispose();
             }
+        }
+
+        /// <summary>An active location at the url with this server's user name and password stored on it.</summary>
+        internal static PublishLocation locationWithCredentials(string url)
+        {
+            PublishLocation location = new PublishLocation { RawUploadDirectory = url, IsActive = true };
+            location.SetUserName(User, null);
+            location.SetPassword(Password, null);
+            return location;
         }
 
         internal int startFtpServer()
