@@ -106,7 +106,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             {
                 var run = TestPackage.Start(package.EngineExe, Simple(package, "1"));
                 Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Restart Windows for the pro edition.$\""));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --onlyvisible --name \"^No$\" mousemove --window %1 5 5 click 1"));
+                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^No$\" mousemove --window %1 5 5 click 1"));
                 Assert.Equal(0, TestPackage.Wait(run));
                 Assert.Equal("SUCCESS", package.LastUpdateResult());
             }
@@ -124,7 +124,7 @@ namespace Ralbevio.LannoRex.Update.Tests
 
                 var run = TestPackage.Start(launcher, arguments + TestPackage.Sha1(package.PackageFile));
                 Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Update complete$\""));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1"));
+                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1"));
                 Assert.Equal(0, TestPackage.Wait(run));
                 Assert.Equal("version 2", File.ReadAllText(Path.Combine(package.AppFolder, "MyApp-pro.txt")));
                 Assert.Equal("SUCCESS", package.LastUpdateResult());

@@ -2586,6 +2586,8 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         {
             private OperatingState mOperatingState;
             private bool mRunning;
+            // From Start until the monitor thread ends; mRunning waits for the other monitor as well.
+            private volatile bool mWatching;
             private ManualResetEvent mResetEvent;
             private volatile bool mCancelled;
             private int mQueuedPongCount;
@@ -2599,12 +2601,13 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             {
                 get
                 {
-                    return mRunning;
+                    return mWatching;
                 }
             }
 
             public void Start()
             {
+                mWatching = true;
                 ThreadPool.QueueUserWorkItem(monitorThread);
             }
 
@@ -2727,6 +2730,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                 finally
                 {
                     mRunning = false;
+                    mWatching = false;
                     UpdateContext.Ping -= this.UpdateContext_Ping;
                     UpdateContext.Pong -= this.UpdateContext_Pong;
                 }
