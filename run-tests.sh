@@ -18,7 +18,9 @@ export MONO_IOMAP=all
 rm -f tests/bin/results.xml
 # A run that hangs is stopped after 45 minutes (then it has no results and fails); in its own
 # process group (timeout stays in it), so that a server a failed test left running is ended with it.
-setsid -w xvfb-run -a timeout --foreground -k 30 2700 mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml &
+# Xvfb keeps running as it is when its last client closes (-noreset; xvfb-run's own screen kept):
+# a program that a test starts at that moment could not open the display while the server reset.
+setsid -w xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" timeout --foreground -k 30 2700 mono "$runner" tests/bin/Debug/Ralbevio.LannoRex.Update.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml &
 runner_pid=$!
 wait $runner_pid
 kill -- -$runner_pid 2>/dev/null
