@@ -54,16 +54,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 
         private static string xdotool(string arguments)
         {
-            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                bool ended = process.WaitForExit(60000);
-                if (!ended)
-                {
-                    process.Kill();
-                }
-                Assert.True(ended, "xdotool " + arguments);
-                return process.StandardOutput.ReadToEnd();
-            }
+            string output;
+            TestPackage.Xdotool(arguments, out output);
+            return output;
         }
 
         /// <summary>Runs the example host; the user closes the engine's summary of each update applied.</summary>

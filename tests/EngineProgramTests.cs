@@ -105,8 +105,8 @@ namespace Ralbevio.LannoRex.Update.Tests
             using (var package = new TestPackage(new UpdateAction[] { new SetSharedPropertyAction { PropertyName = "Edition", NewValue = "pro" }, restart }, null))
             {
                 var run = TestPackage.Start(package.EngineExe, Simple(package, "1"));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Restart Windows for the pro edition.$\""));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^No$\" mousemove --window %1 5 5 click 1"));
+                Assert.Equal(0, TestPackage.Xdotool("search --sync --onlyvisible --name \"^Restart Windows for the pro edition.$\"", out _));
+                Assert.Equal(0, TestPackage.Xdotool("search --sync --onlyvisible --name \"^No$\" mousemove --window %1 5 5 click 1", out _));
                 Assert.Equal(0, TestPackage.Wait(run));
                 Assert.Equal("SUCCESS", package.LastUpdateResult());
             }
@@ -123,8 +123,8 @@ namespace Ralbevio.LannoRex.Update.Tests
                 Assert.Empty(Directory.GetFiles(package.AppFolder));
 
                 var run = TestPackage.Start(launcher, arguments + TestPackage.Sha1(package.PackageFile));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Update complete$\""));
-                Assert.Equal(0, TestPackage.Run("xdotool", "search --sync --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1"));
+                Assert.Equal(0, TestPackage.Xdotool("search --sync --onlyvisible --name \"^Update complete$\"", out _));
+                Assert.Equal(0, TestPackage.Xdotool("search --sync --onlyvisible --name \"^Close$\" mousemove --window %1 5 5 click 1", out _));
                 Assert.Equal(0, TestPackage.Wait(run));
                 Assert.Equal("version 2", File.ReadAllText(Path.Combine(package.AppFolder, "MyApp-pro.txt")));
                 Assert.Equal("SUCCESS", package.LastUpdateResult());

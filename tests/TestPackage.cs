@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using System.Xml;
 using Microsoft.Win32;
 using Ralbevio.LannoRex.Update.Engine;
@@ -169,6 +170,33 @@ namespace Ralbevio.LannoRex.Update.Tests
         internal static int Run(string exe, string arguments)
         {
             return Wait(Start(exe, arguments));
+        }
+
+        /// <summary>
+        /// Runs xdotool, which has 60 s to end: its exit code and what it printed. A search that reads
+        /// a window just as it closes ends with an X error (BadWindow, exit 1), which says nothing of
+        /// the windows looked for, so it is run again then.
+        /// </summary>
+        internal static int Xdotool(string arguments, out string output)
+        {
+            while (true)
+            {
+                using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+                {
+                    Task<string> printed = process.StandardOutput.ReadToEndAsync(), error = process.StandardError.ReadToEndAsync();
+                    bool ended = process.WaitForExit(60000);
+                    if (!ended)
+                    {
+                        process.Kill();
+                    }
+                    Xunit.Assert.True(ended, "xdotool " + arguments);
+                    output = printed.Result;
+                    if (!error.Result.Contains("BadWindow"))
+                    {
+                        return process.ExitCode;
+                    }
+                }
+            }
         }
 
         public void Dispose()
