@@ -51,12 +51,11 @@ namespace Ralbevio.LannoRex.Update.Wpf
 
       // Kreiskoordinaten berechnen anhand der H und der B des Rechtecks
       Point sweepEndPoint = new Point();
-      // Uses Width/Height, which are NaN unless set explicitly, not the canvas size passed to
-      // Canvas_SizeChanged.
-      sweepEndPoint.X = this.Width / 2 * Math.Cos(angle) + this.Width / 2;
-      sweepEndPoint.Y = this.Height / 2 * Math.Sin(angle) + this.Height / 2;
+      // Uses the background ellipse size, which Canvas_SizeChanged sets to the canvas size.
+      sweepEndPoint.X = bgEllipse.Width / 2 * Math.Cos(angle) + bgEllipse.Width / 2;
+      sweepEndPoint.Y = bgEllipse.Height / 2 * Math.Sin(angle) + bgEllipse.Height / 2;
       // The large arc is needed once the end point passes below the centre, i.e. past 50 percent.
-      arc.IsLargeArc = sweepEndPoint.Y > this.Height / 2;
+      arc.IsLargeArc = sweepEndPoint.Y > bgEllipse.Height / 2;
       sweepPoint.Point = sweepEndPoint;
     }
     private void Canvas_SizeChanged(object sender, SizeChangedEventArgs e)
