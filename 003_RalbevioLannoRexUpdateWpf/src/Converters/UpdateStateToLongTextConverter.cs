@@ -36,6 +36,11 @@ namespace Ralbevio.LannoRex.Update.Wpf.Converters
                 return DependencyProperty.UnsetValue;
             }
 
+            if (values[0] == DependencyProperty.UnsetValue)
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
             Ralbevio.LannoRex.Update.Controller.UpdateState state =
                 (Ralbevio.LannoRex.Update.Controller.UpdateState)System.Enum.ToObject(
                     typeof(Ralbevio.LannoRex.Update.Controller.UpdateState), values[0]);
