@@ -198,10 +198,11 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
         {
             String result = "";
             if (!segment.StartsWith("/", StringComparison.Ordinal)) segment = "/" + segment;
-            int ndx = mPath.LastIndexOf(segment, StringComparison.Ordinal);
+            String escapedPath = new Uri(mPath).AbsoluteUri;
+            int ndx = escapedPath.LastIndexOf(segment, StringComparison.Ordinal);
             if (ndx > 0)
             {
-                result = mPath.Substring(0, ndx + segment.Length);
+                result = escapedPath.Substring(0, ndx + segment.Length);
             }
             return result;
         }
