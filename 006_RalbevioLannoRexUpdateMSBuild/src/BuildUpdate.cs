@@ -200,11 +200,22 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
                     // Start the process.
                     Process proc = Process.Start(info);
 
+                    // Collect standard error asynchronously so the tool never blocks on that pipe.
+                    StringBuilder errorOutput = new StringBuilder();
+                    proc.ErrorDataReceived += delegate(object sender, DataReceivedEventArgs e) {
+                        if (e.Data != null) {
+                            lock (errorOutput) {
+                                errorOutput.AppendLine(e.Data);
+                            }
+                        }
+                    };
+                    proc.BeginErrorReadLine();
+
                     // Give the data from the console to this task.
                     StreamReader reader = proc.StandardOutput;
                     // Standard output is read to the end before WaitForExit. Waiting first could
-                    // deadlock once the tool fills the output pipe. Standard error is redirected
-                    // but never read, so a tool that writes a lot to it could block.
+                    // deadlock once the tool fills the output pipe. Standard error is read
+                    // asynchronously and logged after the process exits.
                     string line;
                     while ((line = reader.ReadLine()) != null) {
                         Log.LogMessage(MessageImportance.High, line);
@@ -212,6 +223,11 @@ namespace Ralbevio.LannoRex.Update.MSBuild {
 
                     // Wait for the process to finish.
                     proc.WaitForExit();
+                    lock (errorOutput) {
+                        if (errorOutput.Length > 0) {
+                            Log.LogMessage(MessageImportance.High, errorOutput.ToString());
+                        }
+                    }
                     if (proc.ExitCode != 0) {
                         Log.LogError(Resources.Error_ExitCode, proc.ExitCode);
                     }
