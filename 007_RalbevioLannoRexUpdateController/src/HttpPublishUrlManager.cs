@@ -563,10 +563,12 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                     // create is attempted for it.
                     if (webResponse.StatusCode == HttpStatusCode.Forbidden)
                     {
+                        webResponse.Close();
                         return true;
                     }
                     else if (webResponse.StatusCode == HttpStatusCode.NotFound)
                     {
+                        webResponse.Close();
                         return false;
                     }
                     else
