@@ -304,12 +304,15 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                         NativeMethods.LogonUser(userName, domain, password, (int)NativeMethods.LogonTypes.NewCredentials, (int)NativeMethods.LogonProviders.Default, out mToken);
                     }
 
-                    // If the logon fails the token is invalid and no impersonation happens, so the
-                    // work runs under the current identity without any error.
-                    if (!mToken.IsInvalid)
+                    // If the logon fails the token is invalid and the logon error is thrown, so no
+                    // work runs under the current identity.
+                    if (mToken.IsInvalid)
                     {
-                        mContext = WindowsIdentity.Impersonate(mToken.DangerousGetHandle());
+                        Win32Exception logonError = new Win32Exception();
+                        mToken.Close();
+                        throw logonError;
                     }
+                    mContext = WindowsIdentity.Impersonate(mToken.DangerousGetHandle());
                 }
             }
 
