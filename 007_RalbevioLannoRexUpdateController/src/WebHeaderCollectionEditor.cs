@@ -431,8 +431,15 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
 						try
 						{
 							// Editing a committed row writes by name; when the name was changed,
-							// the entry under the old name stays in the collection.
+							// the entry under the old name is removed and a name already used by
+							// another row is refused.
+							string oldName = mList[e.RowIndex].Name;
+							bool renamed = !string.Equals(oldName, mEditingValue.Name, StringComparison.OrdinalIgnoreCase);
+							if(renamed && EditingCollection[mEditingValue.Name] != null)
+								throw new ArgumentException("A header with this name already exists.");
 							EditingCollection[mEditingValue.Name] = mEditingValue.Value;
+							if(renamed)
+								EditingCollection.Remove(oldName);
 						}
 						catch(ArgumentException ex)
 						{
