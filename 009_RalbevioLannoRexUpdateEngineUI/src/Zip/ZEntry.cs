@@ -245,6 +245,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI.Zip
                     }
 
                     File.Copy(tempFileName, fileName, true);
+                    File.SetAttributes(tempFileName, FileAttributes.Normal);
                     File.Delete(tempFileName);
                 }
             }
