@@ -513,6 +513,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
                                                     int index = this.lvAssemblies.Items.IndexOf(item);
                                                     this.lvAssemblies.Items.RemoveAt(index);
+                                                    notLoadedItems.Remove(((ReferenceWrapper)item.Tag).Reference.AssemblyName.FullName);
 
                                                     item = this.addTemporaryReferenceToList(loadedReference, inUse, index);
                                                     // The replacement is added to the baseline so that
