@@ -797,7 +797,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 ActionBuilder activeBuilder;
 
                 // When keeping the selection, builders are matched by reference after the rebuild.
-                // A builder that is no longer present would give index -1 to SetSelected.
+                // A builder that is no longer present is left out of the selection.
                 if (keepSelectedBuilder)
                 {
                     selectedBuilders = new List<ActionBuilder>(this.SelectedBuilders);
@@ -826,7 +826,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                             newActiveIndex = index;
                         }
 
-                        this.lstActions.SetSelected(index, true);
+                        if (index >= 0)
+                        {
+                            this.lstActions.SetSelected(index, true);
+                        }
                     }
 
                     if (newActiveIndex != -1)
