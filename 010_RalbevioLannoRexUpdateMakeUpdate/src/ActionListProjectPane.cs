@@ -1920,6 +1920,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 		private void pasteActions()
 		{
+			if (mReadOnly)
+			{
+				return;
+			}
+
 			using (new WaitCursor(this, true))
 			{
 				IDataObject pasteObject;
@@ -2059,6 +2064,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 				}
 			}
 			else
+			{
+				tsbPasteActions.Enabled = false;
+			}
+
+			if (mReadOnly)
 			{
 				tsbPasteActions.Enabled = false;
 			}
