@@ -17,7 +17,7 @@ namespace Aldedor.COM
 		public const int E_POINTER = -2147467261;
 		public const int E_ABORT = -2147467260;
 		public const int E_FAIL = -2147467259;
-		public const int E_ACCESSDENIED = -2147024890;
+		public const int E_ACCESSDENIED = -2147024891;
 		public const int E_HANDLE = -2147024890;
 		public const int E_INVALIDARG = -2147024809;
 		public const int E_UNEXPECTED = -2147418113;
