@@ -231,7 +231,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 // and the form goes straight to the canceled state.
                 if (loc.ThreadingManager.IsCanceled)
                 {
-                    this.Invoke(new ThreadStart(this.finishCanceled));
+                    this.BeginInvoke(new ThreadStart(this.finishCanceled));
                     return;
                 }
             }
@@ -274,11 +274,11 @@ try {
             {
                         if (task.State == BackgroundTaskState.Canceled)
                         {
-                            this.Invoke(new ThreadStart(this.finishCanceled));
+                            this.BeginInvoke(new ThreadStart(this.finishCanceled));
                         }
                         else
                         {
-                            this.Invoke(new Action<Exception>(this.finishError), task.Error);
+                            this.BeginInvoke(new Action<Exception>(this.finishError), task.Error);
                         }
                         return;
             }
@@ -301,7 +301,7 @@ try {
         
         lock (mStateLock)
     {
-    this.Invoke(new FinishCallback(this.finishComplete), sharedProps, allFinished);
+    this.BeginInvoke(new FinishCallback(this.finishComplete), sharedProps, allFinished);
             return;
     }
 
@@ -318,11 +318,11 @@ try {
                 // shown as a cancel, not as an error.
                 if (ex is AsyncCanceledException)
                 {
-                    this.Invoke(new ThreadStart(this.finishCanceled));
+                    this.BeginInvoke(new ThreadStart(this.finishCanceled));
                 }
                 else
                 {
-                    this.Invoke(new Action<Exception>(this.finishError), ex);
+                    this.BeginInvoke(new Action<Exception>(this.finishError), ex);
                 }
                 return;
                 }
@@ -365,7 +365,7 @@ void task_SubTaskStarting(object sender, SubTaskEventArgs e)
             // Popping restores the parent's last reported percentage, e.g. a parent at 40 that
             // starts a sub-task returns to 40 when it finishes.
             mProgressStack.Pop();
-            this.resetProgress(mProgressStack.Peek());
+            this.resetProgress(Math.Max(0, Math.Min(100, mProgressStack.Peek())));
         }
 
 void task_ProgressChanged(object sender, ProgressChangedEventArgs e)
