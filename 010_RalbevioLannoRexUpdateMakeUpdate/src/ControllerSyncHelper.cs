@@ -92,14 +92,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 if (!string.IsNullOrEmpty(this.mController.UpdateLocationUserName))
                 {
                     // {0} is the line break that puts each attribute on its own indented line. The
-                    // credential values are inserted as they are, without XMLEncode.
+                    // credential values are inserted through XMLEncode.
                     credentialInformation = string.Format(
                         CultureInfo.InvariantCulture,
                         @"{0}    UpdateLocationUserName=""{1}""{0}    UpdateLocationPassword=""{2}""{0}    UpdateLocationDomain=""{3}""",
                         Environment.NewLine,
-                        this.mController.UpdateLocationUserName,
-                        this.mController.UpdateLocationPassword,
-                        this.mController.UpdateLocationDomain);
+                        XMLEncode(this.mController.UpdateLocationUserName),
+                        XMLEncode(this.mController.UpdateLocationPassword ?? string.Empty),
+                        XMLEncode(this.mController.UpdateLocationDomain ?? string.Empty));
                 }
                 else
                 {
@@ -354,16 +354,13 @@ xmlns:ralbevio=""http://schemas.talvinor.com/wpf/xaml/lannorexupdate""-->
                 if (!this.mController.UseHostAssemblyVersion)
                 {
                     CodeTypeReference versionType = new CodeTypeReference(typeof(Version));
-                    // Emitted as new Version(major, minor, build, revision), so all four parts are
-                    // always written, even when some are zero.
+                    // Emitted as new Version(text) from the version string, so only the parts that
+                    // are defined are written.
                     statements.Add(new CodeAssignStatement(
                         new CodePropertyReferenceExpression(controllerVariable, "Version"),
                         new CodeObjectCreateExpression(
                             versionType,
-                            new CodePrimitiveExpression(this.mController.Version.Major),
-                            new CodePrimitiveExpression(this.mController.Version.Minor),
-                            new CodePrimitiveExpression(this.mController.Version.Build),
-                            new CodePrimitiveExpression(this.mController.Version.Revision))));
+                            new CodePrimitiveExpression(this.mController.Version.ToString()))));
                 }
 
                 statements.Add(new CodeAssignStatement(
