@@ -116,6 +116,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
             set
             {
                 mUseDefaultImage = value;
+                // The custom image only animates while it is the one in use.
+                stopAnimating();
+                if (!mUseDefaultImage)
+                    startAnimating();
                 // The preferred size depends on which image is in use, so switching between the
                 // default and custom image changes the control size.
                 resize();
