@@ -188,9 +188,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls {
 					mItemsInProgress[i] = mItemsInProgress[i - 1];
 				}
 
-				// This flag does not add to mInProgressItemCount; a sub-task that starts already
-				// in progress is not counted.
+				// A sub-task that starts already in progress is counted in mInProgressItemCount
+				// like any other running task.
 				mItemsInProgress[insertIndex] = (e.SubTask.State == BackgroundTaskState.InProgress);
+				if(mItemsInProgress[insertIndex]) {
+					mInProgressItemCount++;
+					if(mInProgressItemCount == 1) {
+						mInProgressAnimation.Data = AnimationDatas.Working;
+					}
+				}
 
 				e.SubTask.StateChanged += item_StateChanged;
 				e.SubTask.SubTaskStarting += item_SubTaskStarting;
