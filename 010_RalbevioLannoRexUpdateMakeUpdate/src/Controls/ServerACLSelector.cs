@@ -99,7 +99,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
                 }
                 else
                 {
-                    this.lstAccessLists.Enabled = true;
+                    this.lstAccessLists.Enabled = this.cboAccessMode.SelectedIndex == 1;
                     this.cboAccessMode.Enabled = true;
 
                     foreach (ServerAccessList list in this.ServerLists)
