@@ -211,7 +211,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 						// Setting the old partner's PairedList to null makes it call back here
 						// with value equal to this.mPairedList only after it is cleared, which
 						// then returns early at the equality check.
-						mPairedList.PairedList = null;
+						UpdateDirectoryList oldPairedList = mPairedList;
+						mPairedList = null;
+						oldPairedList.PairedList = null;
 					}
 					// pair this list
 					mPairedList = value;
