@@ -349,6 +349,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 this.txtCustomUpdaterFileName.ReadOnly = true;
                 this.txtCustomUpdaterArguments.ReadOnly = true;
                 this.btnBrowseForCustomUpdater.Enabled = false;
+                this.chkAllowUncompressedFiles.Enabled = false;
 
                 this.tsbAddFiles.Enabled = false;
                 this.tsmAddFiles.Enabled = false;
@@ -359,6 +360,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 this.txtCustomUpdaterFileName.ReadOnly = false;
                 this.txtCustomUpdaterArguments.ReadOnly = false;
                 this.btnBrowseForCustomUpdater.Enabled = true;
+                this.chkAllowUncompressedFiles.Enabled = true;
 
                 this.tsbAddFiles.Enabled = true;
                 this.tsmAddFiles.Enabled = true;
@@ -941,7 +943,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         private void chkAllowUncompressedFiles_CheckedChanged(object sender, EventArgs e)
         {
             // The checkbox can fire before any project is attached.
-            if(mProject != null) {
+            if(mProject != null && !this.mReadOnly) {
                 mProject.AllowUncompressedFiles = this.chkAllowUncompressedFiles.Checked;
             }
         }
