@@ -105,11 +105,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         }
 
         /// <summary>
-        /// Opening is cancelled when the current project cannot be released.
+        /// Opening is cancelled when the current project cannot be released at once.
         /// </summary>
         private async void startPane_ProjectOpening(object sender, CancelEventArgs e)
         {
-            e.Cancel = !await detachProject();
+            Task<bool> detaching = detachProject();
+            e.Cancel = !detaching.IsCompleted || !await detaching;
         }
 
         private void startPane_ProjectOpened(object sender, ProjectOpenedEventArgs e)
@@ -1045,7 +1046,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             base.OnFormClosing(e);
             Focus();
 
-            e.Cancel = !await detachProject();
+            Task<bool> detaching = detachProject();
+            if (!detaching.IsCompleted)
+            {
+                e.Cancel = true;
+                if (await detaching)
+                {
+                    Close();
+                }
+                return;
+            }
+            e.Cancel = !await detaching;
 
             if (!e.Cancel)
             {
