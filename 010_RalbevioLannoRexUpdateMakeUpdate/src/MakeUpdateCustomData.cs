@@ -236,12 +236,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                             builder.Append(c);
                             continue;
                         }
-                    // Everything except '=' is ignored here, so a name without '=' never gets a
-                    // value.
+                    // Everything except '=' and ';' is ignored here; ';' ends a name without '=',
+                    // so it never gets a value.
                     case State.AfterName:
                         if (c == '=')
                         {
                             state = State.BeforeValue;
+                        }
+                        else if (c == ';')
+                        {
+                            name = null;
+                            state = State.BeforeName;
                         }
                         continue;
                     // Everything up to the next ';' is ignored after a value.
