@@ -594,14 +594,27 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 		{
 			base.OnFontChanged(e);
 
-			// Dispose our current bold font.
-			if (mBoldFont != null)
-			{
-				mBoldFont.Dispose();
-			}
+			Font oldBoldFont = mBoldFont;
 
 			// Create a new bold font that scales nicely.
 			mBoldFont = new Font(Font, FontStyle.Bold);
+
+			foreach (Control pnl in pnlMenuItems.Controls)
+			{
+				foreach (Control ctl in pnl.Controls)
+				{
+					if (ctl is CategoryControl)
+					{
+						ctl.Font = mBoldFont;
+					}
+				}
+			}
+
+			// Dispose our previous bold font.
+			if (oldBoldFont != null)
+			{
+				oldBoldFont.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -841,7 +854,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			base.ScaleControl(factor, specified);
 
 			// Save our scaling factors, we'll need this to draw properly sized images.
-			mScale = factor;
+			mScale = new SizeF(mScale.Width * factor.Width, mScale.Height * factor.Height);
 
 			// Trigger our groups to be recreated so that everything is properly sized.
 			CreateGroups();
