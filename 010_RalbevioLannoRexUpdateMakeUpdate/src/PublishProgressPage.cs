@@ -251,11 +251,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            lock (mStateLock)
-            {
-                if (mThreadingManager != null)
-                    mThreadingManager.Cancel();
-            }
+            if (mThreadingManager != null)
+                mThreadingManager.Cancel();
         }
 
         private void expDetails_ExpandedChanged(object sender, EventArgs e)
