@@ -12,7 +12,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 	{
 		private bool mMainFormLoaded;
 		private bool mTimerElapsed;
-		private bool mUpdateCheckComplete = true;
+		private bool mUpdateCheckComplete = false;
 
 		private UpdateController mController;
 		private MakeUpdateApplicationContext mApplicationContext;
@@ -39,7 +39,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
 			setPositionFromPreferences();
 			if (Utilities.UserPreferences.SkipCheckForUpdates)
+			{
+				mUpdateCheckComplete = true;
 				timer.Enabled = true;
+			}
 			else
 				checkForUpdates();
 
