@@ -182,6 +182,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                     return false;
                 }
+                catch (FormatException)
+                {
+                    return false;
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
                 mMajor = v.Major;
                 mMinor = v.Minor;
                 mBuild = v.Build;
