@@ -155,7 +155,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI {
             // A page set before the form was first activated receives Shown here, once the form is
             // actually on screen.
             if (mPendingShownPage != null) {
-                mPendingShownPage.RaiseShown();
+                WizardPage pendingPage = mPendingShownPage;
+                mPendingShownPage = null;
+                pendingPage.RaiseShown();
             }
         }
 
