@@ -55,7 +55,16 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.CustomUpdateUITester
 
         private void testUpdateUIThread()
         {
-            IUpdateUI ui = new ThreadSafeUI(findUIType(mAssembly));
+            IUpdateUI ui;
+            try
+            {
+                ui = new ThreadSafeUI(findUIType(mAssembly));
+            }
+            catch (Exception ex)
+            {
+                mError = ex;
+                return;
+            }
             ui.RequestCancel += ui_RequestCancel;
             ui.RequestPause += ui_RequestPause;
             ui.RequestResume += ui_RequestResume;
