@@ -533,7 +533,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         static bool assemblyNamesMatchNoVersion(AssemblyName name1, AssemblyName name2)
         {
             if (name1.Name != name2.Name) return false;
-            if (name1.CultureInfo.LCID != name2.CultureInfo.LCID) return false;
+            if ((name1.CultureInfo ?? System.Globalization.CultureInfo.InvariantCulture).LCID !=
+                (name2.CultureInfo ?? System.Globalization.CultureInfo.InvariantCulture).LCID) return false;
 
             byte[] name1KeyToken = name1.GetPublicKeyToken();
             byte[] name2KeyToken = name2.GetPublicKeyToken();
