@@ -350,7 +350,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 case ListChangedType.Reset:
                 case ListChangedType.ItemDeleted:
                     mIsDirty = true;
-                    trimExtraBuilderInfos();
+                    if (!mIsMoving)
+                        trimExtraBuilderInfos();
                     break;
             }
 
@@ -375,13 +376,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
                 mIsMoving = true;
 
-                // With mIsMoving set, the remove and insert below still mark dirty and trim extra
-                // info but raise no ListChanged; the single ItemMoved is raised after.
+                // With mIsMoving set, the remove and insert below still mark dirty but neither trim
+                // extra info nor raise ListChanged; the single ItemMoved is raised after.
                 RemoveAt(oldIndex);
 
                 // Reinserting at oldIndex on failure keeps the builder in the list; the builder's
-                // extra info survives only if the trim at RemoveAt did not drop it, since it was
-                // missing from the list then.
+                // extra info survives because no trim runs while the move is in progress.
                 try
                 {
                     Insert(newIndex, builder);
