@@ -93,7 +93,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             // Skip flags are gathered by enumerating the builders a second time. The sequence must
             // yield the same builders in the same order, or flags will not line up with the XML.
-            if (collectionForExtraInformation != null)
+            if (builders != null && collectionForExtraInformation != null)
             {
                 List<bool> actionsAreSkipped = new List<bool>();
                 foreach (ActionBuilder builder in builders)
