@@ -35,13 +35,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				if (rows.Count > 0)
 				{
-					foreach (DataGridViewRow row in rows)
+					int[] indices = new int[rows.Count];
+					for (int i = 0; i < rows.Count; i++)
+						indices[i] = rows[i].Index;
+					Array.Sort(indices);
+					Array.Reverse(indices);
+
+					foreach (int index in indices)
 					{
 						// The new-entry row has no attribute behind it, so only earlier rows
 						// remove data.
-						if (row.Index < Action.NewAttributes.Count)
+						if (index < Action.NewAttributes.Count)
 						{
-							Action.NewAttributes.RemoveAt(row.Index);
+							Action.NewAttributes.RemoveAt(index);
 
 							RowCount = Action.NewAttributes.Count + 1;
 							RefreshEdit();
@@ -51,7 +57,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 						// Deleting the row being edited drops the pending edit rather than
 						// committing it.
-						if (row.Index == Editor.EditingRowIndex)
+						if (index == Editor.EditingRowIndex)
 						{
 							CancelEdit();
 							handled = true;
@@ -60,7 +66,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				}
 			}
 
-			return handled;
+			return handled || base.ProcessCmdKey(ref msg, keyData);
 		}
 	}
 }
