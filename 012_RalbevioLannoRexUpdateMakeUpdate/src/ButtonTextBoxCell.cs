@@ -125,6 +125,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             control.ButtonWidth = this.mButtonWidth;
             control.ButtonText = this.mButtonText;
 
+            if (this.mActiveControl != null)
+                this.mActiveControl.ButtonClick -= this.mActiveControl_ButtonClick;
             this.mActiveControl = control;
             // Paired with the unsubscribe in DetachEditingControl.
             this.mActiveControl.ButtonClick += this.mActiveControl_ButtonClick;
