@@ -72,8 +72,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate{
 					return;
 				this.mButtonVisible = value;
 				// The separate field keeps the requested visibility, because the child's Visible
-				// reads false while this control itself is hidden. The margin follows the button's
-				// own Visible.
+				// reads false while this control itself is hidden. The margin follows the requested
+				// visibility.
 				this.mButton.Visible = value;
 				this.resetMargins();
 				this.OnButtonVisibleChanged(EventArgs.Empty);
@@ -314,7 +314,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate{
 			// Check if the handle is created
 			if (this.IsHandleCreated && Environment.OSVersion.Platform == PlatformID.Win32NT) {
 				int rightMargin;
-				if (this.mButton.Visible)
+				if (this.mButtonVisible)
 					rightMargin = this.mButton.Width;
 				else
 					rightMargin = 0;
