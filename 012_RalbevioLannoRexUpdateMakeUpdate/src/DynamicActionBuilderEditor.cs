@@ -149,6 +149,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			                    MessageBoxButtons.YesNo, MessageBoxIcon.None, 
 			                    MessageBoxDefaultButton.Button1, getMessageBoxOptions()) != DialogResult.Yes)
 			{
+				cboLanguage.SelectedIndex = Builder.Action.Language == DynamicActionLanguage.VBNet ? 1 : 0;
 				return;
 			}
 
