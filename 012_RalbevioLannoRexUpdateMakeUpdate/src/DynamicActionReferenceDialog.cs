@@ -118,7 +118,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 if (e.NewIndex >= 0 && e.NewIndex < this.mProject.DynamicActionAssemblyReferences.Count && e.OldIndex >= 0 && e.OldIndex < this.mProject.DynamicActionAssemblyReferences.Count && e.NewIndex < this.list.Items.Count && e.OldIndex < this.list.Items.Count)
                 {
                     ListViewItem item = this.list.Items[e.OldIndex];
-                    this.list.Items.RemoveAt(e.NewIndex);
+                    this.list.Items.RemoveAt(e.OldIndex);
                     this.list.Items.Insert(e.NewIndex, item);
                 }
                 else
