@@ -194,7 +194,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             FileInfo sourceFile = null;
             try
             {
-                sourceFile = new FileInfo(filename);
+                // A relative path, as shown after browsing, is resolved against the project.
+                sourceFile = new FileInfo(string.IsNullOrEmpty(filename) ? filename : Builder.Project.ReconstructPath(filename));
             }
             catch (ArgumentException) { }
             catch (SecurityException) { }
