@@ -1234,8 +1234,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 catch (IOException)
                 {
                 }
-                // Drop any earlier registration of this mapping first. WatcherInfo.AddFile uses
-                // Dictionary.Add, which throws if the same file name is still present, and the
+                // Drop any earlier registration of this mapping first. WatcherInfo.AddFile replaces
+                // an entry with the same file name, and the
                 // mapping may also have moved to another directory.
                 this.removeMappingInternal(mapping);
                 if (path == null)
@@ -1293,7 +1293,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     WatcherInfo watcher;
                     if (mWatchers.TryGetValue(directoryPath, out watcher))
                     {
-                        watcher.RemoveFile(fileName);
+                        watcher.RemoveFile(fileName, mapping);
                     }
                 }
             }
@@ -1410,13 +1410,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 public void AddFile(string fileName, FileMappingInfo mapping)
                 {
-                    //if the file is already added it's first removed, this is verified in calling code
-                    mFileTable.Add(fileName, mapping);
+                    //if the file is already added its entry is replaced by this mapping
+                    mFileTable[fileName] = mapping;
                 }
 
-                public void RemoveFile(string fileName)
+                public void RemoveFile(string fileName, FileMappingInfo mapping)
                 {
-                    mFileTable.Remove(fileName);
+                    // Another mapping of the same file may have replaced this one's entry; that
+                    // entry stays.
+                    FileMappingInfo current;
+                    if (mFileTable.TryGetValue(fileName, out current) && current == mapping)
+                        mFileTable.Remove(fileName);
                 }
                 
                 #region FSW event handlers
