@@ -129,6 +129,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
       if (ActionReference.Type == GacReferenceType.File && ActionReference.IdentifierFolder == null)
       {
         ActionReference.IdentifierFolder = new TargetFolderInfo();
+        ctReferenceIdentityFolder.TargetFolder = ActionReference.IdentifierFolder;
       }
       lblIdentity.Text = this.GetReferenceTypeIdentityLabel(ActionReference.Type);
     }
