@@ -233,6 +233,7 @@ internal class InsertXmlElementActionBuilderEditor : XmlActionBuilderEditor
 		if (e.Row.Index < Builder.Action.NewAttributes.Count)
 		{
 			Builder.Action.NewAttributes.RemoveAt(e.Row.Index);
+			Builder.Invalidate();
 		}
 		if (e.Row.Index == mEditingAttributeIndex)
 		{
