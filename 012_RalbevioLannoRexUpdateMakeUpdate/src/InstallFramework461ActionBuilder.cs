@@ -195,7 +195,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
       string localUpdateFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.Combine("Northwind Labs", Path.Combine("LannoRex Update", Path.Combine("Action Files", @"NETFramework461"))));
       string installerFullPath = Path.Combine(localUpdateFolder, installerFileName);
       LogHelper.WriteLine(context, Resources.InstallFramework46ActionBuilder_Log_CheckingForInstallerFormat, installerFullPath);
-      // Only existence is checked; a file left by an interrupted download would be reused as is.
+      // Only existence is checked; a download is written to a ".part" file and moved here only when complete.
       if (!File.Exists(installerFullPath))
       {
         try
@@ -209,7 +209,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
           // Uses the proxy from the user's preferences; FileMode.Create truncates any partial file
           // left before.
           using (Stream installerStream = FileDownloader.GetDownloadStream(installerUri, null, null, UserPreferences.GetUserPreferences().WebProxy, true))
-          using (Stream fileStream = File.Open(installerFullPath, FileMode.Create, FileAccess.Write, FileShare.None))
+          using (Stream fileStream = File.Open(installerFullPath + ".part", FileMode.Create, FileAccess.Write, FileShare.None))
           {
             byte[] buffer = new byte[4096];
             int bytesRead;
@@ -218,6 +218,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
               fileStream.Write(buffer, 0, bytesRead);
             }
           }
+          File.Move(installerFullPath + ".part", installerFullPath);
           LogHelper.WriteLine(context, Resources.InstallFramework46ActionBuilder_Log_DownloadComplete);
         }
         catch (Exception ex)
