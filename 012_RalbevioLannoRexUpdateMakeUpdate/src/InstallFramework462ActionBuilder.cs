@@ -213,8 +213,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
           // FileMode.Create truncates any existing file. FileShare.None keeps other writers out
           // while the copy runs.
+          string tempFilePath = installerFilePath + ".part";
           using (Stream inputStream = FileDownloader.GetDownloadStream(downloadUri, null, null, UserPreferences.GetUserPreferences().WebProxy, true))
-          using (Stream outputStream = File.Open(installerFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
+          using (Stream outputStream = File.Open(tempFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
           {
             byte[] buffer = new byte[4096];
             int bytesRead;
@@ -223,6 +224,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             while ((bytesRead = inputStream.Read(buffer, 0, buffer.Length)) > 0)
               outputStream.Write(buffer, 0, bytesRead);
           }
+          File.Move(tempFilePath, installerFilePath);
           LogHelper.WriteLine(context, Resources.InstallFramework46ActionBuilder_Log_DownloadComplete);
         }
         catch (Exception ex)
