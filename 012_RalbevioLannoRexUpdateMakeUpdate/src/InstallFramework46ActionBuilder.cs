@@ -201,11 +201,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
           string folder = Path.GetDirectoryName(installerFilePath);
           if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
+          string tempFilePath = installerFilePath + ".tmp";
 
           // FileMode.Create truncates any file already at this path. FileShare.None blocks other
           // access while writing.
           using (Stream inputStream = FileDownloader.GetDownloadStream(downloadUri, null, null, UserPreferences.GetUserPreferences().WebProxy, true))
-          using (Stream outputStream = File.Open(installerFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
+          using (Stream outputStream = File.Open(tempFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
           {
             byte[] buffer = new byte[4096];
             int bytesRead;
@@ -214,6 +215,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             while ((bytesRead = inputStream.Read(buffer, 0, buffer.Length)) > 0)
               outputStream.Write(buffer, 0, bytesRead);
           }
+          File.Move(tempFilePath, installerFilePath);
           LogHelper.WriteLine(context, Resources.InstallFramework46ActionBuilder_Log_DownloadComplete);
         }
         catch (Exception ex)
