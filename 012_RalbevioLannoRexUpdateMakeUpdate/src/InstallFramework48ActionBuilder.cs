@@ -198,8 +198,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 			LogHelper.WriteLine(context, Properties.Resources.InstallFramework46ActionBuilder_Log_CheckingForInstallerFormat, filePath);
 
-			// Only existence is checked, so a file left truncated by an interrupted download would
-			// be reused as if complete.
+			// Only existence is checked; a failed download removes its partial file so it is not
+			// reused as if complete.
 			if (!File.Exists(filePath))
 			{
 				try
@@ -225,6 +225,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				}
 				catch (Exception ex)
 				{
+					try { File.Delete(filePath); }
+					catch (IOException) { }
+					catch (UnauthorizedAccessException) { }
+
 					// These exceptions are rethrown untouched without logging; every other failure
 					// first logs the cache path and the page where the user can fetch the
 					// installer by hand.
