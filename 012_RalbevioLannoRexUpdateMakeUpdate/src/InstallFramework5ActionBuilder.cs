@@ -80,9 +80,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		/// <param name="errors">The collection of errors to populate if validation fails.</param>
 		protected override void ValidateActionCore(ValidationErrorCollection errors)
 		{
-			// The error is raised only when all three names are empty, so a project with any one
-			// of them set passes validation whatever the runtime mode.
-			if (Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller && String.IsNullOrEmpty(Action.X64DesktopInstallerFileName) && String.IsNullOrEmpty(Action.X86DesktopInstallerFileName) && String.IsNullOrEmpty(Action.AspNetInstallerFileName))
+			// The error is raised when a name needed by the runtime mode is empty: the hosting
+			// name for AspNetCore, otherwise both desktop names.
+			if (Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller && (Action.RuntimeMode == FrameworkRuntimeMode.AspNetCore ? String.IsNullOrEmpty(Action.AspNetInstallerFileName) : (String.IsNullOrEmpty(Action.X64DesktopInstallerFileName) || String.IsNullOrEmpty(Action.X86DesktopInstallerFileName))))
 				errors.AddError(Properties.Resources.InstallFramework46ActionBuilder_Error_MissingDownloadedInstallerPath);
 
 			if (Action.PromptToRestart && String.IsNullOrEmpty(Action.RestartPrompt))
@@ -259,6 +259,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					if (ex is OutOfMemoryException || ex is ThreadAbortException || ex is StackOverflowException)
 						throw;
 
+					try { File.Delete(filePath[0]); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+
 						// An empty string is passed where the 4.8 builder gives a download page,
 						// because no such page is defined for these installers.
 						LogHelper.WriteLine(context, Properties.Resources.InstallFramework48ActionBuilder_DownloadInstallerFailed_Full, filePath[0], "");
@@ -289,6 +291,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					{
 						if (ex is OutOfMemoryException || ex is ThreadAbortException || ex is StackOverflowException)
 							throw;
+						try { File.Delete(filePath[1]); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 						LogHelper.WriteLine(context, Properties.Resources.InstallFramework48ActionBuilder_DownloadInstallerFailed_Full, filePath[1], "");
 
 						// let the exception fall out and cleanup at the next level
