@@ -260,6 +260,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 }
                 catch (Exception ex)
                 {
+                    // Remove any partial download so it is not taken for a complete cached installer
+                    if (File.Exists(localInstallerPath[0]))
+                        File.Delete(localInstallerPath[0]);
                     // Re-throw if it's one of these exceptions
                     if (ex is OutOfMemoryException || ex is System.Threading.ThreadAbortException || ex is StackOverflowException)
                     {
@@ -290,6 +293,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     }
                     catch (Exception ex)
                     {
+                        // Remove any partial download so it is not taken for a complete cached installer
+                        if (File.Exists(localInstallerPath[1]))
+                            File.Delete(localInstallerPath[1]);
                         // Re-throw if it's one of these exceptions
                         if (ex is OutOfMemoryException || ex is System.Threading.ThreadAbortException || ex is StackOverflowException)
                         {
