@@ -261,6 +261,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 }
                 catch (Exception ex)
                 {
+                    // Remove any partially written file so later builds download it again
+                    try { File.Delete(localInstallerPath[0]); } catch { }
                     // Re-throw if it's one of these exceptions
                     if (ex is OutOfMemoryException || ex is System.Threading.ThreadAbortException || ex is StackOverflowException)
                     {
@@ -291,6 +293,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     }
                     catch (Exception ex)
                     {
+                        // Remove any partially written file so later builds download it again
+                        try { File.Delete(localInstallerPath[1]); } catch { }
                         // Re-throw if it's one of these exceptions
                         if (ex is OutOfMemoryException || ex is System.Threading.ThreadAbortException || ex is StackOverflowException)
                         {
