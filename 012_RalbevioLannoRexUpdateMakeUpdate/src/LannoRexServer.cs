@@ -227,11 +227,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 
 			}
-			// Saves again after the upload, even when the upload failed, and clears
-			// SavedSincePushed. A failed push therefore is not retried by a later call unless the
-			// project changes again.
+			// Saves again after the upload, even when the upload failed. SavedSincePushed is
+			// cleared only when the upload succeeded, so a failed push is retried by a later call.
 			project.SaveUpdateProject( localAupLocation );
-			project.SavedSincePushed = false;
+			if( saveResult.Result )
+				project.SavedSincePushed = false;
 			return saveResult;
 		}
 
