@@ -70,6 +70,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 {
                     mFile.Attributes &= ~FileAttributes.ReadOnly;
                 }
+                FileAccess oldAccess = mAccess;
                 mAccess |= FileAccess.Write;
                 if (mStream != null)
                 {
@@ -80,8 +81,30 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 string name = FileName;
                 // Clearing mFile makes SetFileName treat the same name as a new file and actually
                 // reopen it, now with write access.
+                FileInfo oldFile = mFile;
                 mFile = null;
-                SetFileName(name, false);
+                try
+                {
+                    SetFileName(name, false);
+                }
+                catch
+                {
+                    // Try to take the lock again with the previous access before rethrowing.
+                    mAccess = oldAccess;
+                    try
+                    {
+                        SetFileName(name, false);
+                    }
+                    catch (IOException)
+                    {
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                    }
+                    if (mFile == null)
+                        mFile = oldFile;
+                    throw;
+                }
                 // The result is false if the reopen still fell back to read-only access, for
                 // example when force was false and the attribute stayed set.
                 return !mIsReadOnly;
