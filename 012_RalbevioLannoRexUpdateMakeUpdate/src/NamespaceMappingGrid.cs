@@ -1,6 +1,7 @@
 using Ralbevio.LannoRex.Update.Engine;
 using System.Windows.Forms;
 using System.ComponentModel;
+using System.Collections.Generic;
 
 namespace Ralbevio.LannoRex.Update.MakeUpdate
 {
@@ -39,13 +40,21 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 DataGridViewSelectedRowCollection selection = this.SelectedRows;
                 if (selection.Count > 0)
                 {
-                    foreach (DataGridViewRow row in selection)
+                    // Remove from the highest index down so earlier removals do not shift later ones.
+                    List<int> indices = new List<int>();
+                    foreach (DataGridViewRow selectedRow in selection)
+                    {
+                        indices.Add(selectedRow.Index);
+                    }
+                    indices.Sort();
+                    indices.Reverse();
+                    foreach (int index in indices)
                     {
                         // The grid keeps one extra row past the mapping count for new input, so a
                         // selected row at that index has no mapping to remove.
-                        if (row.Index < Editor.Builder.Action.NamespaceMappings.Count)
+                        if (index < Editor.Builder.Action.NamespaceMappings.Count)
                         {
-                            Editor.Builder.Action.NamespaceMappings.RemoveAt(row.Index);
+                            Editor.Builder.Action.NamespaceMappings.RemoveAt(index);
                             // The row count is reset after each removal to the mapping count plus
                             // that one trailing new-entry row.
                             this.RowCount = Editor.Builder.Action.NamespaceMappings.Count + 1;
@@ -54,7 +63,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         }
                         // This check runs even when nothing was removed, so selecting only the
                         // new-entry row while it is being edited still cancels the edit.
-                        if (row.Index == Editor.EditingRowIndex)
+                        if (index == Editor.EditingRowIndex)
                         {
                             // Cancelling edit if currently editing 
                             // a row that's been deleted
