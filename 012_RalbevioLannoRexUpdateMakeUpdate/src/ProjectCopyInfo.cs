@@ -35,6 +35,23 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			return ProjectCopyInfo.mSerializer;
 		}
 
+		private static bool isListNameTaken(ProjectActionList actionList, UpdateProject project, List<ProjectActionList> pastedLists)
+		{
+			foreach (ProjectActionList existingList in project.ActionLists)
+			{
+				if (!Object.ReferenceEquals(existingList, actionList)
+					&& String.Compare(existingList.Name, actionList.Name, StringComparison.OrdinalIgnoreCase) == 0)
+					return true;
+			}
+			foreach (ProjectActionList otherList in pastedLists)
+			{
+				if (!Object.ReferenceEquals(otherList, actionList)
+					&& String.Compare(otherList.Name, actionList.Name, StringComparison.OrdinalIgnoreCase) == 0)
+					return true;
+			}
+			return false;
+		}
+
 		private ProjectCopyInfo(byte[] data, bool[][] listActionsAreSkipped)
 		{
 			this.mData = data;
@@ -171,15 +188,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 							}
 
 							result.Add(actionList);
-							foreach (ProjectActionList existingList in project.ActionLists)
 							{
 								int tries = 2;
 								string tempName = actionList.Name;
 								// A clash gets the number appended using the resource format,
-								// counting up from 2 until free; each existing list is checked
-								// once in order, so a later rename can collide with an earlier
-								// list.
-								while (String.Compare(existingList.Name, actionList.Name, StringComparison.OrdinalIgnoreCase) == 0)
+								// counting up from 2 until the name is free among the project
+								// lists and the other pasted lists.
+								while (isListNameTaken(actionList, project, result))
 								{
 									// Hmm. The name is already used! Let's fix that.
 									actionList.Name = String.Format(
