@@ -293,6 +293,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // The placeholder row has no entry in the list, so only saved rows are removed.
             if (e.Row.Index < Builder.Action.Values.Count) {
                 Builder.Action.Values.RemoveAt(e.Row.Index);
+                Builder.Invalidate();
             }
             if (e.Row.Index == this.mEditingRowIndex) {
                 this.mEditingValue = null;
@@ -483,24 +484,31 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     DataGridViewSelectedRowCollection selectedRows = this.SelectedRows;
 
                     if (selectedRows.Count > 0) {
+                        List<int> indices = new List<int>();
                         foreach (DataGridViewRow row in selectedRows) {
-                            if (row.Index < Editor.Builder.Action.Values.Count) {
-                                Editor.Builder.Action.Values.RemoveAt(row.Index);
+                            indices.Add(row.Index);
+                        }
+                        indices.Sort();
+                        indices.Reverse();
+                        foreach (int index in indices) {
+                            if (index < Editor.Builder.Action.Values.Count) {
+                                Editor.Builder.Action.Values.RemoveAt(index);
+                                Editor.Builder.Invalidate();
                                 // Row count is always saved values plus one, for the placeholder
                                 // row.
                                 this.RowCount = Editor.Builder.Action.Values.Count + 1;
                                 this.RefreshEdit();
                                 handled = true;
                             }
-                            if (row.Index == Editor.mEditingRowIndex) {
+                            if (index == Editor.mEditingRowIndex) {
                                 this.CancelEdit();
                                 handled = true;
                             }
                         }
                     }
                 }
-                // Unhandled keys return false, so the grid does no further processing of them.
-                return handled;
+                // Unhandled keys go on to the grid's standard command-key processing.
+                return handled || base.ProcessCmdKey(ref msg, keyData);
             }
         }
 
