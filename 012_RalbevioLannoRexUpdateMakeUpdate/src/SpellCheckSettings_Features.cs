@@ -86,7 +86,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // The copy gets a null dictionary, so its CustomDictionary getter builds its own from
             // the same file path.
             copy.mCustomDictionary = null;
-            // The level is reset and then raised to 1 by SuspendUpdate. The copy is returned
+            // The level is reset and then raised to 1 directly. The copy is returned
             // suspended, so edits to it never reach the live checkers.
             copy.mSuspendLevel = 0;
             // When the source table is null, the copy still points to the same null, so a null
@@ -97,7 +97,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 foreach (DictionaryEntry entry in this.mAutocorrectTable)
                     copy.mAutocorrectTable.Add(entry.Key, entry.Value);
             }
-            copy.SuspendUpdate();
+            copy.mSuspendLevel = 1;
             return copy;
         }
 
