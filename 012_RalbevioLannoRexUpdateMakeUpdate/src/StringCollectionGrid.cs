@@ -196,6 +196,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                             // removal.
                             this.RowCount = this.mCollection.Count + 1;
                             this.RefreshEdit();
+                            this.OnCollectionUpdated(EventArgs.Empty);
                             return true;
                         }
                     }
@@ -217,7 +218,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         protected override void OnUserDeletingRow(DataGridViewRowCancelEventArgs e)
         {
             if (e.Row.Index < this.mCollection.Count)
+            {
                 this.mCollection.RemoveAt(e.Row.Index);
+                this.OnCollectionUpdated(EventArgs.Empty);
+            }
 
             if (e.Row.Index == this.mEditingRowIndex)
             {
