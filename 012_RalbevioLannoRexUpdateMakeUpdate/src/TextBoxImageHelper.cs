@@ -44,13 +44,6 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 			#region Events
 
-			// The handle may already exist, in which case HandleCreated will not fire again, so
-			// the edit handle is picked up now.
-			if (mControl.IsHandleCreated)
-			{
-				attach();
-			}
-
 			// The edit handle is lost whenever the control recreates its handle (for example on a
 			// RightToLeft change), so it is re-read on each HandleCreated.
 			mControl.HandleCreated += new EventHandler(mControl_HandleCreated);
@@ -83,6 +76,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 			// Trigger refresh
 			positionPictureBox();
+
+			// The handle may already exist, in which case HandleCreated will not fire again, so
+			// the edit handle is picked up now.
+			if (mControl.IsHandleCreated)
+			{
+				attach();
+			}
 			
 			#endregion
 		}
@@ -261,7 +261,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			{
 				// Get client boundaries for edit control
 				NativeMethods.RECT boundary = new NativeMethods.RECT();
-				if (mControl is TextBox)
+				if (mControl is TextBox || mControl is RichTextBox)
 				{
 					NativeMethods.GetClientRect(new HandleRef(mControl, mEditHandle), ref boundary);
 				}
@@ -279,8 +279,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				Point loc;
 				// In right-to-left layout the near side is visually on the right, so near-margin
-				// mode places the image at the right edge, just as far-margin mode does.
-				if (mUseNearMargin == false || (mUseNearMargin == true && IsRtl))
+				// mode places the image at the right edge and far-margin mode at the left edge.
+				if (mUseNearMargin == IsRtl)
 				{
 					// Image on far side
 					loc = new Point(boundary.right - this.ImageWidth, boundary.top);
