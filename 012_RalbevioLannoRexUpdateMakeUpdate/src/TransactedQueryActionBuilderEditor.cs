@@ -29,6 +29,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
     {
       base.BindAction();
 
+      mBackupQueryText = null;
+      mBackupFileName = null;
+
       // The query mode decides which handlers are attached: only the visible text box and the
       // opposite radio button are hooked, so UnbindAction must check the same flag to detach the
       // same pair.
