@@ -163,9 +163,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			// same property counts as a duplicate.
 			Dictionary<string, object> outputPropertyNames = 
 				new Dictionary<string, object>(1 + Action.Parameters.Count, StringComparer.Ordinal);
-			// When UseOutputPropertyName is set but the name is null, Add throws here; Validate02
-			// has already added its error by this point.
-			if (Action.UseOutputPropertyName)
+			// When UseOutputPropertyName is set but the name is null, nothing is added here;
+			// Validate02 has already added its error by this point.
+			if (Action.UseOutputPropertyName && Action.OutputPropertyName != null)
 				outputPropertyNames.Add(Action.OutputPropertyName, null);
 
 			Dictionary<string, object> invalidOutputParameterNames = 
@@ -212,10 +212,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				// Validate07
 				if (param.Size < 0)
 				{
-					// A null name is used as a dictionary key here and throws; empty names are
+					// A null name is stored as an empty key here; empty names are
 					// swapped for a placeholder when the error is built.
-					if (! negativeSizeParameters.ContainsKey(param.Name))
-						negativeSizeParameters.Add(param.Name, null);						
+					if (! negativeSizeParameters.ContainsKey(param.Name ?? String.Empty))
+						negativeSizeParameters.Add(param.Name ?? String.Empty, null);						
 				}
 				
 				// Validate05 | Validate06 : Output parameter names
@@ -226,8 +226,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					if(param.Direction == ParameterDirection.Input)
 					{
 						// Note: The output param cannot exist at this point
-						if (! invalidOutputParameterNames.ContainsKey(param.Name))
-							invalidOutputParameterNames.Add(param.Name, null);
+						if (! invalidOutputParameterNames.ContainsKey(param.Name ?? String.Empty))
+							invalidOutputParameterNames.Add(param.Name ?? String.Empty, null);
 					}
 					else
 					{
