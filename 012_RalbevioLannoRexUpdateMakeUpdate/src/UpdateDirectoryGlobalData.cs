@@ -141,7 +141,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return mApplicationId.GetHashCode() ^ mPlainNoUpdateDisplayText.GetHashCode() ^ mRichNoUpdateDisplayText.GetHashCode();
         }
 
 
