@@ -165,10 +165,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                             publishModeText = reader.GetAttribute("UpdateLogoImage");
                             if (!string.IsNullOrEmpty(publishModeText))
                             {
-                                using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(publishModeText)))
-                                {
-                                    project.mUpdateLogoImage = Image.FromStream(stream);
-                                }
+                                // The stream stays open for the lifetime of the image, as GDI+ requires.
+                                project.mUpdateLogoImage = Image.FromStream(new MemoryStream(Convert.FromBase64String(publishModeText)));
                             }
                             project.mUpdateTitleText = reader.GetAttribute("UpdateTitleText");
                             string targetFrameworkString = reader.GetAttribute("DynamicActionTargetFramework");
@@ -1095,7 +1093,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         // still empty. Only versions present in the original director are written,
                         // because the log entry needs the posted date and signature from that
                         // director.
-                        if (oldBuildOutputDictionary != null && project.mLogFile.IsEmpty)
+                        if (oldBuildOutputDictionary != null && originalDirector != null && project.mLogFile.IsEmpty)
                         {
                             foreach (KeyValuePair<Version, string> item in oldBuildOutputDictionary)
                             {
