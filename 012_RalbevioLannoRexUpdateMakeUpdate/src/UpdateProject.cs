@@ -1071,9 +1071,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				byte[] data = new byte[launcherData.Length];
 				launcherData.Read(data, 0, data.Length);
-				// The raw field is written directly, so no change notification is raised and the
-				// project is not marked dirty.
-				mUacLauncherData = data;
+				// The data is set through the shared setter, so the project is marked dirty.
+				setUacLauncherData(data, true);
 			}
 		}
 
