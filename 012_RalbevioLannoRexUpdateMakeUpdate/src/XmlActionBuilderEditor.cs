@@ -319,6 +319,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			if (e.Row.Index < this.Builder.Action.NamespaceMappings.Count)
 			{
 				this.Builder.Action.NamespaceMappings.RemoveAt(e.Row.Index);
+				this.Builder.Invalidate();
 			}
 
 			if (e.Row.Index == mEditingRowIndex)
