@@ -21,6 +21,9 @@ namespace Ralbevio.LannoRex.Update.Wpf.Converters
         throw new ArgumentNullException("parameter");
       if (values.Length < 3)
         return DependencyProperty.UnsetValue;
+      // The mode or action source may not have resolved yet, so let the target fall back.
+      if (values[0] == DependencyProperty.UnsetValue || values[2] == DependencyProperty.UnsetValue)
+        return DependencyProperty.UnsetValue;
       ControllerDisplayMode displayMode =
         (ControllerDisplayMode)Enum.ToObject(typeof(ControllerDisplayMode), values[0]);
       string state = parameter.ToString();

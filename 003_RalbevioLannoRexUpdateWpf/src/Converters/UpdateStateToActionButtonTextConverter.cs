@@ -20,6 +20,9 @@ namespace Ralbevio.LannoRex.Update.Wpf.Converters
       // unset.
       if (values.Length != 2)
         return DependencyProperty.UnsetValue;
+      // The state source may not have resolved yet, so let the target fall back.
+      if (values[0] == DependencyProperty.UnsetValue)
+        return DependencyProperty.UnsetValue;
 
       // binding returns these as objects so we need to convert them first
       UpdateState state = (UpdateState)Enum.ToObject(typeof(UpdateState), values[0]);

@@ -79,6 +79,12 @@ namespace Ralbevio.LannoRex.Update.Wpf.Converters
                 return DependencyProperty.UnsetValue;
             }
 
+            // The state source may not have resolved yet, so let the target fall back.
+            if (values[0] == DependencyProperty.UnsetValue)
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
             // values[0] must be the state enum or a boxed integral value, because Enum.ToObject
             // throws on null or on any other type. A number with no named state reaches no case
             // below.
