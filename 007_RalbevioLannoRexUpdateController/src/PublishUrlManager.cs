@@ -766,12 +766,14 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
             {
                 segment = "/" + segment;
             }
-            int index = mPath.LastIndexOf(segment);
+            // The segments come escaped from Uri.Segments, so they are looked for in the escaped path.
+            string escapedPath = new Uri(mPath).AbsoluteUri;
+            int index = escapedPath.LastIndexOf(segment);
             // Returns "" when the segment is not found; FtpWebRequest.Create then throws, and the
             // callers' catch blocks turn that into a failed result.
             if (index > 0)
             {
-                segmentedPath = mPath.Substring(0, index + segment.Length);
+                segmentedPath = escapedPath.Substring(0, index + segment.Length);
             }
             return segmentedPath;
         }
