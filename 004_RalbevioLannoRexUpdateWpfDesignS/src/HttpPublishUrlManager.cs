@@ -423,10 +423,12 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     // Forbidden is read as existing, since a listing can be denied on a folder
                     // that is there.
                     if (response.StatusCode == HttpStatusCode.Forbidden) {
+                        response.Close();
                         return true;
                     } 
 
                     if (response.StatusCode == HttpStatusCode.NotFound) {
+                        response.Close();
                         return false;
                     }
 
