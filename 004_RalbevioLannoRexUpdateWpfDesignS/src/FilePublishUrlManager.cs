@@ -243,12 +243,15 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
                                                 (int)0, //Logon32ProviderDefault
                                                 out mToken);
                     }
-                    // A failed LogonUser leaves an invalid handle and no impersonation; later file
-                    // calls then run as the current identity and fail or succeed on that basis.
-                    if (!mToken.IsInvalid)
+                    // If the logon fails the token is invalid and the logon error is thrown, so no
+                    // work runs under the current identity.
+                    if (mToken.IsInvalid)
                     {
-                        mContext = WindowsIdentity.Impersonate(mToken.DangerousGetHandle());
+                        System.ComponentModel.Win32Exception logonError = new System.ComponentModel.Win32Exception();
+                        mToken.Close();
+                        throw logonError;
                     }
+                    mContext = WindowsIdentity.Impersonate(mToken.DangerousGetHandle());
                 }
             }
 
