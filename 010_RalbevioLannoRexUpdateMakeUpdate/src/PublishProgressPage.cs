@@ -450,7 +450,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             hookTask(e.ParentTask);
 
             mProgressStack.Pop();
-            resetProgress(mProgressStack.Peek());
+            resetProgress(Math.Max(0, Math.Min(100, mProgressStack.Peek())));
         }
 
         private void task_ProgressChanged(object sender, ProgressChangedEventArgs e)
