@@ -118,7 +118,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 string locationAttribute;
                 if (!string.IsNullOrEmpty(location))
                 {
-                    locationAttribute = string.Format(CultureInfo.InvariantCulture, @"{0}    UpdateLocation=""{1}""", Environment.NewLine, location);
+                    locationAttribute = string.Format(CultureInfo.InvariantCulture, @"{0}    UpdateLocation=""{1}""", Environment.NewLine, XMLEncode(location));
                 }
                 else
                 {
@@ -153,7 +153,7 @@ xmlns:ralbevio=""http://schemas.talvinor.com/wpf/xaml/lannorexupdate""-->
                 // empty.
                 if (this.mLocation != null)
                 {
-                    locationAttribute = string.Format(CultureInfo.InvariantCulture, @"{0}    UpdateLocation=""{1}""", Environment.NewLine, this.mLocation.GetUploadDirectory(this.mProject));
+                    locationAttribute = string.Format(CultureInfo.InvariantCulture, @"{0}    UpdateLocation=""{1}""", Environment.NewLine, XMLEncode(this.mLocation.GetUploadDirectory(this.mProject) ?? string.Empty));
                 }
                 else
                 {
