@@ -1131,8 +1131,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             }
 
             // The open project must be released before the update can proceed. If the user
-            // declines, the update is cancelled.
-            if (!await detachProject())
+            // declines, or it cannot be released at once, the update is cancelled.
+            Task<bool> detaching = detachProject();
+            if (!detaching.IsCompleted || !await detaching)
             {
                 e.Response = UpdateStartingResponse.Cancel;
                 return;
