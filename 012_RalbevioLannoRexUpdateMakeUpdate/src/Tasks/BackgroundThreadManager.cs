@@ -5,7 +5,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks {
     /// </summary>
     class BackgroundThreadManager {
         private readonly object mLock;
-        private bool mIsCanceled;
+        private volatile bool mIsCanceled;
 
         public BackgroundThreadManager() {
             this.mLock = new object();
@@ -26,12 +26,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks {
         }
 
         /// <summary>
-        /// Nothing resets the flag, so a run needs a new manager after it is canceled.
+        /// Nothing resets the flag, so a run needs a new manager after it is canceled. It is set
+        /// without the lock: the window's thread calls this while a task may hold the lock and
+        /// wait for that thread to show its state change.
         /// </summary>
         public void Cancel() {
-            lock (this.mLock) {
-                this.mIsCanceled = true;
-            }
+            this.mIsCanceled = true;
         }
     }
 }
