@@ -37,7 +37,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return mFrameDelay ^ mFrames.Length;
         }
 
         public override bool Equals(object obj)
