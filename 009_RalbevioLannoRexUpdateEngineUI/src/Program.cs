@@ -1713,11 +1713,9 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                         string imageData = xr.GetAttribute(@"logoImage");
                         if (!string.IsNullOrEmpty(imageData))
                         {
-                            using (MemoryStream ms = new MemoryStream(
-                                Convert.FromBase64String(imageData)))
-                            {
-                                image = Image.FromStream(ms);
-                            }
+                            // The stream stays open for the lifetime of the image, as GDI+ requires.
+                            image = Image.FromStream(new MemoryStream(
+                                Convert.FromBase64String(imageData)));
                         }
 
                         string defaultTitleText = xr.GetAttribute(@"titleText");
