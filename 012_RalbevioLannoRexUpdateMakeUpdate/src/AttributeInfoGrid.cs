@@ -48,6 +48,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 						if (index < Action.NewAttributes.Count)
 						{
 							Action.NewAttributes.RemoveAt(index);
+							Editor.Builder.Invalidate();
 
 							RowCount = Action.NewAttributes.Count + 1;
 							RefreshEdit();

@@ -34,7 +34,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             bool processed = false;
 
             // Only Delete and Backspace with at least one selected row are handled here; every
-            // other key returns false, so normal grid processing goes on.
+            // other key goes on to the grid's standard command-key processing.
             if ((keyData == Keys.Delete) || (keyData == Keys.Back))
             {
                 DataGridViewSelectedRowCollection selection = this.SelectedRows;
@@ -55,6 +55,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         if (index < Editor.Builder.Action.NamespaceMappings.Count)
                         {
                             Editor.Builder.Action.NamespaceMappings.RemoveAt(index);
+                            Editor.Builder.Invalidate();
                             // The row count is reset after each removal to the mapping count plus
                             // that one trailing new-entry row.
                             this.RowCount = Editor.Builder.Action.NamespaceMappings.Count + 1;
@@ -82,7 +83,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 processed = false;
             }
 
-            return processed;
+            return processed || base.ProcessCmdKey(ref msg, keyData);
         }
     }
 }

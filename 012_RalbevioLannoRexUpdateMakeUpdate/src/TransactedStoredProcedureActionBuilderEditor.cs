@@ -157,8 +157,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             /// <summary>
             /// Delete and Backspace remove the selected stored rows here instead of using the
             /// grid's own row deletion. RowCount is reset to Parameters.Count + 1 to keep the
-            /// trailing new row. Returning false for any other key means this override never passes
-            /// keys to base.ProcessCmdKey.
+            /// trailing new row. Any other key goes on to base.ProcessCmdKey.
             /// </summary>
             protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
             {
@@ -168,19 +167,26 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     DataGridViewSelectedRowCollection sRows = this.SelectedRows;
                     if (sRows.Count > 0)
                     {
+                        // Removed from the highest index down so earlier removals do not shift later ones.
+                        List<int> indices = new List<int>();
                         foreach (DataGridViewRow row in sRows)
+                            indices.Add(row.Index);
+                        indices.Sort();
+                        indices.Reverse();
+                        foreach (int index in indices)
                         {
                             // Rows at or past Parameters.Count are the uncommitted new row and
                             // have nothing to remove from the list.
-                            if (row.Index < Editor.Builder.Action.Parameters.Count)
+                            if (index < Editor.Builder.Action.Parameters.Count)
                             {
-                                Editor.Builder.Action.Parameters.RemoveAt(row.Index);
+                                Editor.Builder.Action.Parameters.RemoveAt(index);
+                                Editor.Builder.Invalidate(false);
                                 this.RowCount = Editor.Builder.Action.Parameters.Count + 1;
                                 this.RefreshEdit();
                                 processed = true;
                             }
 
-                            if (row.Index == Editor.mEditingRowIndex)
+                            if (index == Editor.mEditingRowIndex)
                             {
                                 this.CancelEdit();
                                 processed = true;
@@ -189,7 +195,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     }
                 }
 
-                return processed;
+                return processed || base.ProcessCmdKey(ref msg, keyData);
             }
         }
         /// <summary>
@@ -234,6 +240,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 // The row is removed from the action at once. If the user cancels later in the
                 // delete, the action does not get it back.
                 Builder.Action.Parameters.RemoveAt(e.Row.Index);
+                Builder.Invalidate(false);
             }
 
             //清除編輯中的值
