@@ -219,6 +219,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         }
         catch (Exception ex)
         {
+          // A partly written installer is removed so later builds download it again.
+          try
+          {
+            if (File.Exists(installerFilePath))
+              File.Delete(installerFilePath);
+          }
+          catch (IOException)
+          {
+          }
+          catch (UnauthorizedAccessException)
+          {
+          }
+
           // Fatal runtime exceptions are rethrown at once, without logging.
           if (ex is OutOfMemoryException || ex is System.Threading.ThreadAbortException || ex is StackOverflowException)
             throw;
