@@ -90,13 +90,12 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
         protected override void ValidateActionCore(ValidationErrorCollection errors)
         {
-            // A downloaded installer is accepted if any one of the three names is set. The runtime
-            // mode is not checked, so a desktop action with only the web hosting name still
-            // passes.
+            // The error is raised when a name needed by the runtime mode is empty: the hosting
+            // name for AspNetCore, otherwise both desktop names.
             if (Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller
-                && string.IsNullOrEmpty(Action.X64DesktopInstallerFileName)
-                && string.IsNullOrEmpty(Action.X86DesktopInstallerFileName)
-                && string.IsNullOrEmpty(Action.AspNetInstallerFileName))
+                && (Action.RuntimeMode == FrameworkRuntimeMode.AspNetCore
+                    ? string.IsNullOrEmpty(Action.AspNetInstallerFileName)
+                    : (string.IsNullOrEmpty(Action.X64DesktopInstallerFileName) || string.IsNullOrEmpty(Action.X86DesktopInstallerFileName))))
             {
                 errors.AddError(Resources.InstallFramework46ActionBuilder_Error_MissingDownloadedInstallerPath);
             }
