@@ -13,7 +13,7 @@ using Ralbevio.LannoRex.Update.Engine.UI.Zip;
 namespace Ralbevio.LannoRex.Update.Tests
 {
     /// <summary>
-    /// An update package laid out as the editor's build lays it out (012 UpdateProject.3.cs): a build
+    /// An update package laid out as the editor's build lays it out (012 UpdateProject.UpdateXml.cs): a build
     /// folder with the engine files, update.xml (its header, then the actions written by the
     /// ActionSerializer) and the payload files, packed with ZWriter; beside it an empty application
     /// folder. The build folder is also what the launcher extracts, so the Engine UI runs from it.
