@@ -230,8 +230,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
                         NativeMethods.LogonUser(userName,
                                                 domain,
                                                 password,
-                                                (int)2, //Logon32LogonInteractive
-                                                (int)0, //Logon32ProviderDefault
+                                                (int)NativeMethods.LogonTypes.Interactive,
+                                                (int)NativeMethods.LogonProviders.Default,
                                                 out mToken);
                     }
                     else
@@ -239,8 +239,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
                         NativeMethods.LogonUser(userName,
                                                 domain,
                                                 password,
-                                                (int)9, //Logon32LogonNewCredentials
-                                                (int)0, //Logon32ProviderDefault
+                                                (int)NativeMethods.LogonTypes.NewCredentials,
+                                                (int)NativeMethods.LogonProviders.Default,
                                                 out mToken);
                     }
                     // If the logon fails the token is invalid and the logon error is thrown, so no
