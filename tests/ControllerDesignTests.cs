@@ -317,6 +317,27 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
+        public void AMissingFtpFolderWhoseNameHasASpaceIsCreated()
+        {
+            using (TransportTests ftp = new TransportTests())
+            {
+                Guid id = Guid.NewGuid();
+                PublishUrlManager manager = PublishUrlManager.GetManager("ftp://127.0.0.1:" + ftp.startFtpServer() + "/updates/my dir",
+                    new System.Net.NetworkCredential(TransportTests.User, TransportTests.Password));
+                CreateDirectoryCompletedEventArgs created = null;
+                ManualResetEvent done = new ManualResetEvent(false);
+                manager.CreateDirectoryCompleted += (sender, e) => { created = e; done.Set(); };
+                manager.CreateDirectoryAsync(id);
+                Assert.True(done.WaitOne(30000));
+                // Both folders are made on the server, with an empty index of the application in the last.
+                Assert.True(created.Error == null, "" + created.Error);
+                Assert.True(created.Result);
+                string folder = Path.Combine(ftp.mRoot, "served", "updates", "my dir");
+                Assert.Contains("AppId=\"" + id.ToString("D") + "\"", File.ReadAllText(Path.Combine(folder, "Director.Xml")));
+            }
+        }
+
+        [Fact]
         public void SettingsWithoutTheMarkerKeyAreNotPasted()
         {
             designing(() =>

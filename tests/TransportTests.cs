@@ -22,7 +22,7 @@ namespace Ralbevio.LannoRex.Update.Tests
     /// </summary>
     public class TransportTests : IDisposable
     {
-        private const string User = "publisher", Password = "s3cret";
+        internal const string User = "publisher", Password = "s3cret";
         internal readonly string mRoot = Path.Combine(Path.GetTempPath(), "TransportTests." + Guid.NewGuid().ToString("N"));
         private readonly List<Process> mServers = new List<Process>();
 
