@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Microsoft.Build.Framework;
 using Microsoft.Build.Utilities;
 using Microsoft.Win32;
@@ -230,6 +231,22 @@ namespace Ralbevio.LannoRex.Update.Tests
             Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "/targets:" }));
             Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new[] { "a.aup", "one" }));
             Assert.Throws<ArgumentException>(() => CommandLineOptions.Parse(new string[0]));
+        }
+
+        [Fact]
+        public void ALongErrorOutputOfTheProgramIsReadAndLogged()
+        {
+            // A program that writes about 100 KB to standard error, more than a pipe holds: the task
+            // must read it while the program runs, finish, and log it.
+            string tool = fakeTool(mRoot);
+            File.WriteAllText(tool, "#!/bin/sh\ni=0\nwhile [ $i -lt 2000 ]; do echo \"warning $i: ..............................................\" >&2; i=$((i+1)); done\n");
+            var engine = new BuildEngine();
+            bool done = false;
+            var thread = new Thread(() => done = newTask(engine, tool).Execute()) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "The task did not finish.");
+            Assert.True(done, string.Join(Environment.NewLine, engine.Lines));
+            Assert.Contains(engine.Lines, l => l.Contains("warning 0: ") && l.Contains("warning 1999: "));
         }
 
         [Fact]
