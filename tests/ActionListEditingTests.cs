@@ -130,6 +130,14 @@ namespace Ralbevio.LannoRex.Update.Tests
 				Assert.Equal("logs", ((CreateFolderAction)main[1].Action).TargetFolder.SubPath);
 				Assert.Equal("[edition] = \"pro\"", main.Condition(main[1]));
 				Assert.Equal(new[] { true, false, true }, main.Select(b => main.IsBuilderSkipped(b)));
+
+				// A builder moved within the list (as undo and redo of a move do) keeps its condition settings.
+				main.Move(1, 2);
+				Assert.Equal(new[] { typeof(CommentAction), typeof(CommentAction), typeof(CreateFolderAction) }, main.Select(b => b.Action.GetType()));
+				Assert.Equal("logs", ((CreateFolderAction)main[2].Action).TargetFolder.SubPath);
+				Assert.Equal("[edition] = \"pro\"", main.Condition(main[2]));
+				Assert.True(main.UseCondition(main[2]));
+				Assert.Equal(new[] { true, true, false }, main.Select(b => main.IsBuilderSkipped(b)));
 			}
 			finally
 			{
@@ -172,6 +180,13 @@ namespace Ralbevio.LannoRex.Update.Tests
 					});
 
 				Assert.Equal(new[] { "", "Third", Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.ActionList_CopiedPrimary_DefaultName, "Copied" }, project.ActionLists.Select(l => l.Name));
+
+				// Pasted again: "Copied" clashes and its numbered name is taken by an earlier list, yet every list gets a name of its own.
+				project.ActionLists[1].Name = String.Format(Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.Project_NewListDuplicateNameFormat, "Copied", 2);
+				foreach (ProjectActionList list in ((ProjectCopyInfo)ProjectCopyInfo.CreateFromData(ProjectCopyInfo.GetProjectData(source), Guid.Empty)).RecreateData(project))
+					project.ActionLists.Add(list);
+				string[] names = project.ActionLists.Select(l => l.Name).ToArray();
+				Assert.Equal(names.Distinct(StringComparer.OrdinalIgnoreCase), names);
 			}
 			finally
 			{

@@ -100,6 +100,28 @@ namespace Ralbevio.LannoRex.Update.Tests
         }
 
         [Fact]
+        public void SavedProjectWithBuildOutputsButNoDirectorLoads()
+        {
+            string file = Path.Combine(mRoot, "outputs.aup");
+            UpdateProject project = newProject();
+            project.SaveUpdateProject(file);
+            project.Dispose();
+            // A file may keep the build outputs of older versions without the published director; it still loads.
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<DynamicActionAssemblyReferences",
+                "<VersionBuildOutputs><BuildOutput Version=\"1.0\">Built 1.0</BuildOutput></VersionBuildOutputs><DynamicActionAssemblyReferences"));
+
+            UpdateProject loaded = UpdateProject.LoadUpdateProject(file, null);
+            try
+            {
+                Assert.Equal(new[] { "", "Second" }, loaded.ActionLists.Select(l => l.Name));
+            }
+            finally
+            {
+                loaded.Dispose();
+            }
+        }
+
+        [Fact]
         public void BrokenRulesAreListedInTheBrokenRulesText()
         {
             UpdateProject project = newProject();
