@@ -41,6 +41,11 @@ namespace Ralbevio.LannoRex.Update.Tests
 				run(wizard, () =>
 				{
 					var settings = Assert.IsType<BuildSettingsPage>(wizard.CurrentPage);
+					// The first page had its Shown when the window was first activated; a later activation does not repeat it.
+					int shown = 0;
+					settings.Shown += delegate { shown++; };
+					activate(wizard);
+					Assert.Equal(0, shown);
 					field<TextBox>(settings, "txtVersion").Text = "1.2.0.0";
 					DialogHandler targets = onDialog<BuildTargetsForm>(dialog =>
 					{

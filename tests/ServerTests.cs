@@ -339,6 +339,8 @@ namespace Ralbevio.LannoRex.Update.Tests
                     ServerApiResponse<bool> result = client.SaveProjectAsync(project).Result;
                     Assert.False(result.Result);
                     Assert.Equal("The application is not one of this account's", result.Message);
+                    // The project still counts as saved since its last push, so the editor offers the push again.
+                    Assert.True(project.SavedSincePushed);
                 }
                 finally
                 {
