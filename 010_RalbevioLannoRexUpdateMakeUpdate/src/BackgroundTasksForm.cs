@@ -353,6 +353,8 @@ void task_SubTaskStarting(object sender, SubTaskEventArgs e)
             // while its sub-task runs and rehooked after, and a new stack entry starts the bar at
             // 0 for the sub-task.
             this.unhookTask(e.ParentTask);
+            // The parent raises the end of its sub-task, so that handler stays on it.
+            e.ParentTask.SubTaskFinished += new EventHandler<SubTaskEventArgs>(this.task_SubTaskFinished);
             this.hookTask(e.SubTask);
             mProgressStack.Push(0);
             this.resetProgress(0);
@@ -361,6 +363,7 @@ void task_SubTaskStarting(object sender, SubTaskEventArgs e)
         void task_SubTaskFinished(object sender, SubTaskEventArgs e)
         {
             this.unhookTask(e.SubTask);
+            e.ParentTask.SubTaskFinished -= new EventHandler<SubTaskEventArgs>(this.task_SubTaskFinished);
             this.hookTask(e.ParentTask);
             // Popping restores the parent's last reported percentage, e.g. a parent at 40 that
             // starts a sub-task returns to 40 when it finishes.

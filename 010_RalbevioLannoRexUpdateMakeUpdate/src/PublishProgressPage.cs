@@ -438,6 +438,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         private void task_SubTaskStarting(object sender, SubTaskEventArgs e)
         {
             unhookTask(e.ParentTask);
+            // The parent raises the end of its subtask, so that handler stays on it.
+            e.ParentTask.SubTaskFinished += task_SubTaskFinished;
             hookTask(e.SubTask);
 
             mProgressStack.Push(0);
@@ -447,6 +449,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
         private void task_SubTaskFinished(object sender, SubTaskEventArgs e)
         {
             unhookTask(e.SubTask);
+            e.ParentTask.SubTaskFinished -= task_SubTaskFinished;
             hookTask(e.ParentTask);
 
             mProgressStack.Pop();
