@@ -247,6 +247,50 @@ namespace Ralbevio.LannoRex.Update.Tests
 			});
 		}
 
+		[Fact]
+		public void ATaskWhoseProgressIsUnknownShowsItsOwnProgressAgainAfterItsSubTask()
+		{
+			onUiThread(() =>
+			{
+				var task = new ProgressTask();
+				using (var form = new BackgroundTasksForm(newProject(0), "Tasks", new List<BackgroundTask> { task }))
+				run(form, () =>
+				{
+					pump(() => field<ProgressBar>(form, "prgProgress").Value == 80, 30);
+					int shown = field<ProgressBar>(form, "prgProgress").Value;
+					task.Seen.Set();
+					pump(() => form.Completed, 60);
+					Assert.True(form.AllCompleted, field<TextBox>(form, "txtLog").Text);
+					Assert.Equal(80, shown);
+				});
+			});
+		}
+
+		/// <summary>Reports unknown progress, runs a sub-task at 50 %, then reports 80 % and waits until the test has looked.</summary>
+		private class ProgressTask : BackgroundTask
+		{
+			public readonly System.Threading.ManualResetEvent Seen = new System.Threading.ManualResetEvent(false);
+			private readonly ProgressTask mSubTask;
+
+			public ProgressTask() : this(new ProgressTask(null)) { }
+
+			private ProgressTask(ProgressTask subTask) : base("progress", true) { mSubTask = subTask; }
+
+			protected override bool PerformCore(UpdateProject project, Dictionary<object, object> properties, Ralbevio.LannoRex.Update.Engine.Core.IUpdateLog log)
+			{
+				if (mSubTask == null)
+				{
+					ReportProgress(50);
+					return true;
+				}
+				ReportProgress(-1);
+				PerformSubTask(mSubTask);
+				ReportProgress(80);
+				Seen.WaitOne(30000);
+				return true;
+			}
+		}
+
 		/// <summary>Publishes a version through the wizard with what the project holds.</summary>
 		private static void publish(UpdateProject project, string version)
 		{
