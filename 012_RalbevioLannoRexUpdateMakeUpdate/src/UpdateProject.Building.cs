@@ -582,15 +582,15 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
               checkAsyncCanceled();
             };
 
-            bool useZipEncryption;
-            string[] exceptions;
-            // For KJUpdate and LannoRexManager packages the zip is never encrypted. The listed
-            // engine files and Update.xml are passed to CompressFolder separately as exceptions.
-            // Other types are encrypted unless uncompressed files are allowed.
+            bool forceCompressAll;
+            string[] forceCompressedFileNames;
+            // For KJUpdate and LannoRexManager packages only the listed engine files and Update.xml
+            // are always compressed; other types compress every file unless uncompressed files are
+            // allowed.
             if (this.UpdateType == UpdateType.KJUpdate || this.UpdateType == UpdateType.LannoRexManager)
             {
-              useZipEncryption = false;
-              exceptions = new string[] { "Update.xml",
+              forceCompressAll = false;
+              forceCompressedFileNames = new string[] { "Update.xml",
                 "Ralbevio.LannoRex.Update.Engine.UI.exe", "Ralbevio.LannoRex.Update.Engine.UI.exe.config",
                 "Ralbevio.LannoRex.Update.Engine.dll", "Ralbevio.LannoRex.Update.Engine.Core.dll", "Ralbevio.LannoRex.Update.Engine.resources.dll",
                 "Ralbevio.LannoRex.Update.Engine.UI.resources.dll", UacLauncherFileName,
@@ -598,14 +598,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             }
             else
             {
-              useZipEncryption = !this.mAllowUncompressedFiles;
-              exceptions = null;
+              forceCompressAll = !this.mAllowUncompressedFiles;
+              forceCompressedFileNames = null;
             }
 
             checkAsyncCanceled();
 
             CompressionUtility.CompressFolder(buildInfo.FullName, tempZipFileName, true, zipProgress,
-              procCheckCallback, useZipEncryption, exceptions);
+              procCheckCallback, forceCompressAll, forceCompressedFileNames);
 
             checkAsyncCanceled();
 
