@@ -60,7 +60,7 @@ static class UacLauncher
 		/// </summary>
 		/// <param name="publicKey">The project's public key (RSA XML).</param>
 		/// <param name="iconFile">The launcher's icon; null for none.</param>
-		public static void CreateDefaultBuilder(string publicKey, string iconFile, out byte[] consoleData, out byte[] windowsData)
+		public static void CompileLaunchers(string publicKey, string iconFile, out byte[] consoleData, out byte[] windowsData)
 		{
 			if (string.IsNullOrEmpty(publicKey)) throw new ArgumentNullException("publicKey");
 

@@ -48,9 +48,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				logger.WriteLine(Resources.Build_CreatingUacLauncher);
 				OnAsyncProgressChanged(progressStart, Resources.Build_CreatingUacLauncher);
-				byte[] uacLauncherKey, uacLauncherInitVector;
-				UacLauncherCreator.CreateDefaultBuilder(this.PublicKey, null, out uacLauncherKey, out uacLauncherInitVector);
-				setUacLauncherData(uacLauncherKey, false);
+				byte[] consoleData, windowsData;
+				UacLauncherCreator.CompileLaunchers(this.PublicKey, null, out consoleData, out windowsData);
+				setUacLauncherData(consoleData, false);
 			}
 
 			checkAsyncCanceled();

@@ -1023,7 +1023,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		{
 			byte[] consoleData;
 			byte[] windowsData;
-			UacLauncherCreator.CreateDefaultBuilder(PublicKey, iconFile, out consoleData, out windowsData);
+			UacLauncherCreator.CompileLaunchers(PublicKey, iconFile, out consoleData, out windowsData);
 			File.WriteAllBytes(fileName, consoleData);
 
 			setUacLauncherData(consoleData, true);
