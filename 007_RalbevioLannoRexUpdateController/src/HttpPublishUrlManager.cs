@@ -197,9 +197,9 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                     // The body is the form-encoded command line ending in "\n", followed directly
                     // by the raw document bytes. Here that is a single zero byte, because only the
                     // folder side effect of put_option=createdir is wanted.
-                    string uploadUtilPath = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
+                    string query = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
                     byte[] emptyFileContents = new byte[] { 0x00 };
-                    string requestString     = String.Format(CultureInfo.InvariantCulture, uploadUtilPath, HttpUtility.UrlEncode(directories[k]));
+                    string requestString     = String.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(directories[k]));
                     List<byte> uploadRequestContents = new List<byte>();
                     uploadRequestContents.AddRange(Encoding.UTF8.GetBytes(requestString));
                     uploadRequestContents.AddRange(emptyFileContents);
@@ -237,8 +237,8 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                         {
                             // Try to remove the make.dir document.  This is not needed for creating the directory on the server, but is good,
                             // so as to not leave anything around that is not used.  Any errors here are ignored.
-                            uploadUtilPath = "method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
-                            requestString     = String.Format(CultureInfo.InvariantCulture, uploadUtilPath, HttpUtility.UrlEncode(directories[k]));
+                            query = "method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
+                            requestString     = String.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(directories[k]));
                             uploadRequestContents.Clear();
                             uploadRequestContents.AddRange(Encoding.UTF8.GetBytes(requestString));
 
@@ -297,18 +297,16 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                 {
                     // now create the director file and upload it...
 
-                    string uploadUtilPath    = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
+                    string query             = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
                     // mPath ends in '/', so this is the file inside the target folder. The
                     // relative path is cut the same way as projName above.
                     string directorProjName  = mPath + "Director.Xml";
                     string directorPath      = directorProjName.Substring(webRoot.Length + 1);
-                    // Despite the name, these bytes are the real Director content for this
-                    // application, appended after the command line as the uploaded document.
-                    byte[] emptyFileContents = Encoding.UTF8.GetBytes(getDirector(applicationId));
-                    string requestString     = String.Format(CultureInfo.InvariantCulture, uploadUtilPath, HttpUtility.UrlEncode(directorPath));
+                    byte[] directorData      = Encoding.UTF8.GetBytes(getDirector(applicationId));
+                    string requestString     = String.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(directorPath));
                     List<byte> uploadRequestContents = new List<byte>();
                     uploadRequestContents.AddRange(Encoding.UTF8.GetBytes(requestString));
-                    uploadRequestContents.AddRange(emptyFileContents);
+                    uploadRequestContents.AddRange(directorData);
 
                     // upload the director file
 
@@ -384,9 +382,9 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
             // IsNullOrEmpty check just above.
             string filePath = projName.Substring(webRoot.Length + 1);
 
-            string uploadUtilPath = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
+            string query = "method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false\n";
             byte[] fileContents = Encoding.UTF8.GetBytes(Properties.Resources.PublishFolderTestContents);
-            string requestString = String.Format(CultureInfo.InvariantCulture, uploadUtilPath, HttpUtility.UrlEncode(filePath));
+            string requestString = String.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(filePath));
             List<byte> uploadRequestContents = new List<byte>();
             uploadRequestContents.AddRange(Encoding.UTF8.GetBytes(requestString));
             uploadRequestContents.AddRange(fileContents);
@@ -429,8 +427,8 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                 {
                     // Try to remove the uploaded test file.  This is not needed to upload the file to the server, but is good,
                     // so as to not leave anything around that is not used.  Any errors here are ignored.
-                    uploadUtilPath = "method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
-                    requestString  = String.Format(CultureInfo.InvariantCulture, uploadUtilPath, HttpUtility.UrlEncode(filePath));
+                    query = "method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
+                    requestString  = String.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(filePath));
                     uploadRequestContents.Clear();
                     uploadRequestContents.AddRange(Encoding.UTF8.GetBytes(requestString));
 
