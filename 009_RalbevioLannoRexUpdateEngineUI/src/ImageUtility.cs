@@ -178,11 +178,11 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
 
                 // Pen widths follow the average of both scale axes. For example, scale (1.5, 1.25)
                 // gives 1.375, which makes a 5.16 halo and a 2.75 arrow.
-                var scaleFactorCousins = (scaleFactor.Width + scaleFactor.Height) / 2;
+                var averageScale = (scaleFactor.Width + scaleFactor.Height) / 2;
 
                 // The wide halo is drawn first so the narrower arrow lands on top and keeps a
                 // light outline.
-                using (Pen pnHighlightColor = new Pen(highlightColor, 3.75f * scaleFactorCousins))
+                using (Pen pnHighlightColor = new Pen(highlightColor, 3.75f * averageScale))
                 {
                     pnHighlightColor.StartCap = LineCap.Round;
                     pnHighlightColor.EndCap = LineCap.Round;
@@ -191,7 +191,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                     g.DrawLine(pnHighlightColor, end, mid2);
                 }
 
-                using (Pen pnArrowColor = new Pen(arrowColor, 2f * scaleFactorCousins))
+                using (Pen pnArrowColor = new Pen(arrowColor, 2f * averageScale))
                 {
                     pnArrowColor.StartCap = LineCap.Round;
                     pnArrowColor.EndCap = LineCap.Round;
