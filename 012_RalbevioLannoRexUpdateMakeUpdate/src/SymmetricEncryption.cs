@@ -71,13 +71,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             if (mKey == null) 
                 throw new InvalidOperationException("Password must be provided or set.");
                 
-            var encryptedSage = Convert.FromBase64String(encryptedText);
+            var encryptedBytes = Convert.FromBase64String(encryptedText);
             var cipher = new RijndaelManaged().CreateDecryptor(mKey, mVector);
-            using (var stream = new MemoryStream(encryptedSage))
+            using (var stream = new MemoryStream(encryptedBytes))
                 {
                 using (var decrypt = new CryptoStream(stream, cipher, CryptoStreamMode.Read))
                     {
-                    var result = new byte[encryptedSage.Length];
+                    var result = new byte[encryptedBytes.Length];
                     var bytesRead = decrypt.Read(result, 0, result.Length);
                     return new ASCIIEncoding().GetString(result, 0, bytesRead);
                     }
