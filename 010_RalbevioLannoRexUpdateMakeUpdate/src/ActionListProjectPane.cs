@@ -2998,8 +2998,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 						// The gap between the first two displayed items is used as the spacing for
 						// every slot. The indicator is centred in that gap, shifted left by half
 						// its own width.
-						int landingSpot = DisplayedItems[1].Bounds.X - DisplayedItems[0].Bounds.Right;
-						xPos = DisplayedItems[DisplayedItems.Count - 1].Bounds.Right - DropIndicatorWidth / 2 + (landingSpot / 2);
+						int spacing = DisplayedItems[1].Bounds.X - DisplayedItems[0].Bounds.Right;
+						xPos = DisplayedItems[DisplayedItems.Count - 1].Bounds.Right - DropIndicatorWidth / 2 + (spacing / 2);
 					}
 					else
 					{
