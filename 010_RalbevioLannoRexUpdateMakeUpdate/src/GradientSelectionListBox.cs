@@ -25,7 +25,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
         private const int HoverGradientTopAmount = 8;
 
-        private const int HoverGradientMiddlemount = 2;
+        private const int HoverGradientMiddleAmount = 2;
 
         private const int HoverGradientBottomAmount = 22;
 
@@ -709,7 +709,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
                     ColorBlend colorBlend = new ColorBlend(3);
                     colorBlend.Colors[0] = Color.FromArgb(HoverGradientTopAmount, SystemColors.Highlight);
-                    colorBlend.Colors[1] = Color.FromArgb(HoverGradientMiddlemount, SystemColors.Highlight);
+                    colorBlend.Colors[1] = Color.FromArgb(HoverGradientMiddleAmount, SystemColors.Highlight);
                     colorBlend.Colors[2] = Color.FromArgb(HoverGradientBottomAmount, SystemColors.Highlight);
 
                     colorBlend.Positions[0] = 0.0f;
