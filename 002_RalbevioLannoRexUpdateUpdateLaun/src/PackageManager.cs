@@ -54,15 +54,15 @@ namespace Ralbevio.LannoRex.Update.UpdateLauncher
         {
             try
             {
-                using (RegistryKey k1 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\DotNetClient\v3.5", false))
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\DotNetClient\v3.5", false))
                 {
-                    if (k1 != null)
+                    if (key != null)
                     {
-                        object i1 = k1.GetValue("Install");
-                        if (i1 is int && (int)i1 == 1)
+                        object install = key.GetValue("Install");
+                        if (install is int && (int)install == 1)
                         {
-                            i1 = k1.GetValue("SP");
-                            if (i1 is int && (int)i1 >= 1)
+                            object servicePack = key.GetValue("SP");
+                            if (servicePack is int && (int)servicePack >= 1)
                             {
                                 return true;
                             }
@@ -84,23 +84,23 @@ namespace Ralbevio.LannoRex.Update.UpdateLauncher
         {
             try
             {
-                using (RegistryKey k1 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\NDP\v4\Full", false))
+                using (RegistryKey fullKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\NDP\v4\Full", false))
                 {
-                    if (k1 != null)
+                    if (fullKey != null)
                     {
-                        object k2 = k1.GetValue("Install");
-                        if (k2 is int && (int)k2 == 1)
+                        object fullInstall = fullKey.GetValue("Install");
+                        if (fullInstall is int && (int)fullInstall == 1)
                         {
                             return true;
                         }
                     }
                 }
-                using (RegistryKey k3 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\NDP\v4\Client", false))
+                using (RegistryKey clientKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\NET Framework Setup\NDP\v4\Client", false))
                 {
-                    if (k3 != null)
+                    if (clientKey != null)
                     {
-                        object k4 = k3.GetValue("Install");
-                        if (k4 is int && (int)k4 == 1)
+                        object clientInstall = clientKey.GetValue("Install");
+                        if (clientInstall is int && (int)clientInstall == 1)
                         {
                             return true;
                         }
