@@ -289,24 +289,24 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 }
 
                 bool isTest;
-                string strIsTest = getAttributeText(node, "isTest");
+                string attributeText = getAttributeText(node, "isTest");
 
-                if (!string.IsNullOrEmpty(strIsTest))
+                if (!string.IsNullOrEmpty(attributeText))
                 {
                     // bool.Parse takes only "True"/"False" in any case. XmlConvert writes
                     // "true"/"false", which it accepts.
-                    isTest = bool.Parse(strIsTest);
+                    isTest = bool.Parse(attributeText);
                 }
                 else
                 {
                     isTest = false;
                 }
 
-                strIsTest = getAttributeText(node, "allowChaining");
+                attributeText = getAttributeText(node, "allowChaining");
                 bool allowChaining;
-                if (!string.IsNullOrEmpty(strIsTest))
+                if (!string.IsNullOrEmpty(attributeText))
                 {
-                    allowChaining = bool.Parse(strIsTest);
+                    allowChaining = bool.Parse(attributeText);
                 }
                 else
                 {
@@ -314,13 +314,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     allowChaining = true;
                 }
 
-                strIsTest = getAttributeText(node, "forceElevationMode");
+                attributeText = getAttributeText(node, "forceElevationMode");
                 ForceElevationMode forceMode;
-                if (!string.IsNullOrEmpty(strIsTest))
+                if (!string.IsNullOrEmpty(attributeText))
                 {
                     // Enum.Parse is case-sensitive here and throws on an unknown name. writeUpdate
                     // writes the name with ToString, so the value round-trips.
-                    forceMode = (ForceElevationMode)Enum.Parse(typeof(ForceElevationMode), strIsTest);
+                    forceMode = (ForceElevationMode)Enum.Parse(typeof(ForceElevationMode), attributeText);
                 }
                 else
                 {
@@ -329,13 +329,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 string signature = getAttributeText(node, "signature");
 
-                strIsTest = getAttributeText(node, "fileSize");
+                attributeText = getAttributeText(node, "fileSize");
                 long fileSize;
-                if (!string.IsNullOrEmpty(strIsTest))
+                if (!string.IsNullOrEmpty(attributeText))
                 {
                     // Absent means 0. The value is read invariantly to match the invariant text
                     // writeUpdate writes.
-                    fileSize = long.Parse(strIsTest, CultureInfo.InvariantCulture);
+                    fileSize = long.Parse(attributeText, CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -344,11 +344,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
                 string uacLauncherHash = getAttributeText(node, "uacLauncherHash");
 
-                strIsTest = getAttributeText(node, "accessMode");
+                attributeText = getAttributeText(node, "accessMode");
                 AccessMode accessMode;
-                if (!string.IsNullOrEmpty(strIsTest))
+                if (!string.IsNullOrEmpty(attributeText))
                 {
-                    accessMode = (AccessMode)Enum.Parse(typeof(AccessMode), strIsTest);
+                    accessMode = (AccessMode)Enum.Parse(typeof(AccessMode), attributeText);
                 }
                 else
                 {
@@ -398,8 +398,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         // An Item without a culture attribute yields the empty name, which
                         // CultureInfo maps to the invariant culture.
                         var culture = new CultureInfo(getAttributeText(n, "culture"));
-                        strIsTest = n.InnerText;
-                        translatedPlainTexts.Add(new TranslatedTextItem(culture, strIsTest));
+                        attributeText = n.InnerText;
+                        translatedPlainTexts.Add(new TranslatedTextItem(culture, attributeText));
                     }
                 }
 
@@ -427,9 +427,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     foreach (XmlNode n in translations)
                     {
                         var culture = new CultureInfo(getAttributeText(n, "culture"));
-                        strIsTest = n.InnerText;
+                        attributeText = n.InnerText;
 
-                        translatedRichTexts.Add(new TranslatedTextItem(culture, strIsTest));
+                        translatedRichTexts.Add(new TranslatedTextItem(culture, attributeText));
                     }
                 }
 

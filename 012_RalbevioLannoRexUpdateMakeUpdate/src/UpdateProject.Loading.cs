@@ -71,9 +71,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         project.mEncryptedKeyPair = reader.GetAttribute("KeyPair");
                         project.DecryptKeyPair();
                         string buildLocation = reader.GetAttribute("BuildLocation");
-                        string publishModeText = reader.GetAttribute("PublishVersionMode");
+                        string attributeText = reader.GetAttribute("PublishVersionMode");
                         // for backward compatibility
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
                             PublishVersionMode publishMode;
                             try
@@ -85,7 +85,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                                 // to Direct.
                                 publishMode = (PublishVersionMode)Math.Max(Math.Min(
                                     2,
-                                    (int)Enum.Parse(typeof(PublishVersionMode), publishModeText)), 0);
+                                    (int)Enum.Parse(typeof(PublishVersionMode), attributeText)), 0);
                             }
                             catch (ArgumentException)
                             {
@@ -102,20 +102,20 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         // any case. The XmlConvert reads elsewhere also accept "1" and "0".
                         project.mIsTest = bool.Parse(reader.GetAttribute("IsTest"));
                         // this is for backward compatibility.
-                        publishModeText = reader.GetAttribute("AllowChaining");
-                        if(!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("AllowChaining");
+                        if(!string.IsNullOrEmpty(attributeText))
                         {
-                            project.AllowChaining = bool.Parse(publishModeText);
+                            project.AllowChaining = bool.Parse(attributeText);
                         }
                         else
                         {
                             // Files without AllowChaining load with chaining enabled.
                             project.AllowChaining = true;
                         }
-                        publishModeText = reader.GetAttribute("TargetMode");
-                        if(!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("TargetMode");
+                        if(!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mTargetMode = (UpdateTargetMode)Enum.Parse(typeof(UpdateTargetMode), publishModeText);
+                            project.mTargetMode = (UpdateTargetMode)Enum.Parse(typeof(UpdateTargetMode), attributeText);
                         }
                         else
                         {
@@ -133,40 +133,40 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         {
                             project.mActionBaseDirectory = reader.GetAttribute("ActionBaseDirectory") ?? string.Empty;
                         }
-                        publishModeText = reader.GetAttribute("UpdateType");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("UpdateType");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mUpdateType = (UpdateType)Enum.Parse(typeof(UpdateType), publishModeText);
+                            project.mUpdateType = (UpdateType)Enum.Parse(typeof(UpdateType), attributeText);
                             // The custom updater settings are read only for update types other
                             // than KJUpdate. The logo, title and framework settings are read only
                             // for KJUpdate.
                             if (project.mUpdateType != UpdateType.KJUpdate)
                             {
-                                publishModeText = reader.GetAttribute("CustomUpdaterFileName");
-                                string publishModeText2 = reader.GetAttribute("AllowUncompressedFiles");
-                                if (!string.IsNullOrEmpty(publishModeText2))
+                                attributeText = reader.GetAttribute("CustomUpdaterFileName");
+                                string allowUncompressedFilesText = reader.GetAttribute("AllowUncompressedFiles");
+                                if (!string.IsNullOrEmpty(allowUncompressedFilesText))
                                 {
-                                    project.mAllowUncompressedFiles = XmlConvert.ToBoolean(publishModeText2);
+                                    project.mAllowUncompressedFiles = XmlConvert.ToBoolean(allowUncompressedFilesText);
                                 }
                                 // only assign a non-null string.
-                                if (!string.IsNullOrEmpty(publishModeText))
+                                if (!string.IsNullOrEmpty(attributeText))
                                 {
-                                    project.mCustomUpdaterFileName = publishModeText;
+                                    project.mCustomUpdaterFileName = attributeText;
                                 }
-                                publishModeText = reader.GetAttribute("CustomUpdaterArguments");
-                                if (!string.IsNullOrEmpty(publishModeText))
+                                attributeText = reader.GetAttribute("CustomUpdaterArguments");
+                                if (!string.IsNullOrEmpty(attributeText))
                                 {
-                                    project.mCustomUpdaterArguments = publishModeText;
+                                    project.mCustomUpdaterArguments = attributeText;
                                 }
                             }
                         }
                         if (project.mUpdateType == UpdateType.KJUpdate)
                         {
-                            publishModeText = reader.GetAttribute("UpdateLogoImage");
-                            if (!string.IsNullOrEmpty(publishModeText))
+                            attributeText = reader.GetAttribute("UpdateLogoImage");
+                            if (!string.IsNullOrEmpty(attributeText))
                             {
                                 // The stream stays open for the lifetime of the image, as GDI+ requires.
-                                project.mUpdateLogoImage = Image.FromStream(new MemoryStream(Convert.FromBase64String(publishModeText)));
+                                project.mUpdateLogoImage = Image.FromStream(new MemoryStream(Convert.FromBase64String(attributeText)));
                             }
                             project.mUpdateTitleText = reader.GetAttribute("UpdateTitleText");
                             string targetFrameworkString = reader.GetAttribute("DynamicActionTargetFramework");
@@ -195,36 +195,36 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                             }
                         }
                         //Load the new UACLauncher.exe, this is for backwards compatibility issues.
-                        publishModeText = reader.GetAttribute("UACLauncher");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("UACLauncher");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mUacLauncherData = Convert.FromBase64String(publishModeText);
+                            project.mUacLauncherData = Convert.FromBase64String(attributeText);
                         }
                         //Load the new UACLauncher.exe, this is for backwards compatibility issues.
-                        publishModeText = reader.GetAttribute("HasCustomUACLauncher");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("HasCustomUACLauncher");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mHasCustomUacLauncher = XmlConvert.ToBoolean(publishModeText);
+                            project.mHasCustomUacLauncher = XmlConvert.ToBoolean(attributeText);
                         }
-                        publishModeText = reader.GetAttribute("CustomUpdateUI");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("CustomUpdateUI");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mCustomUIData = Convert.FromBase64String(publishModeText);
+                            project.mCustomUIData = Convert.FromBase64String(attributeText);
                         }
-                        publishModeText = reader.GetAttribute("UseCustomUpdateUI");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("UseCustomUpdateUI");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mUseCustomUpdateUI = XmlConvert.ToBoolean(publishModeText);
+                            project.mUseCustomUpdateUI = XmlConvert.ToBoolean(attributeText);
                         }
-                        publishModeText = reader.GetAttribute("UseAspNetReportingUI");
-                        if (!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("UseAspNetReportingUI");
+                        if (!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mUseAspNetReportingUI = Convert.ToBoolean(publishModeText);
+                            project.mUseAspNetReportingUI = Convert.ToBoolean(attributeText);
                         }
-                        publishModeText = reader.GetAttribute("UseRichTextSummaries");
-                        if(!string.IsNullOrEmpty(publishModeText))
+                        attributeText = reader.GetAttribute("UseRichTextSummaries");
+                        if(!string.IsNullOrEmpty(attributeText))
                         {
-                            project.mUseRichSummaries = XmlConvert.ToBoolean(publishModeText);
+                            project.mUseRichSummaries = XmlConvert.ToBoolean(attributeText);
                         }
                         reader.ReadToFollowing("CurrentSummary");
                         // CurrentSummary is searched for with ReadToFollowing rather than checked
@@ -300,20 +300,20 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                             {
                                 fontSize = XmlConvert.ToInt32(fontAttr);
                             }
-                            publishModeText = reader.GetAttribute("Bold");
-                            if (!string.IsNullOrEmpty(publishModeText))
+                            attributeText = reader.GetAttribute("Bold");
+                            if (!string.IsNullOrEmpty(attributeText))
                             {
-                                bold = XmlConvert.ToBoolean(publishModeText);
+                                bold = XmlConvert.ToBoolean(attributeText);
                             }
-                            publishModeText = reader.GetAttribute("Italic");
-                            if (!string.IsNullOrEmpty(publishModeText))
+                            attributeText = reader.GetAttribute("Italic");
+                            if (!string.IsNullOrEmpty(attributeText))
                             {
-                                italic = XmlConvert.ToBoolean(publishModeText);
+                                italic = XmlConvert.ToBoolean(attributeText);
                             }
-                            publishModeText = reader.GetAttribute("Underline");
-                            if (!string.IsNullOrEmpty(publishModeText))
+                            attributeText = reader.GetAttribute("Underline");
+                            if (!string.IsNullOrEmpty(attributeText))
                             {
-                                underline = XmlConvert.ToBoolean(publishModeText);
+                                underline = XmlConvert.ToBoolean(attributeText);
                             }
                             project.mDefaultRichTextSettings = new RichTextFormatSettings(fontName, fontSize, bold, underline, italic);
                             // DefaultRichTextFormat is read only through its attributes, so the
