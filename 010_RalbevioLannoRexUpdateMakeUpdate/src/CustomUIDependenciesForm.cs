@@ -148,13 +148,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 				return;
 			}
 
-			string DestinationName = fileInfo.Name;
+			string destinationName = fileInfo.Name;
 			FileMappingInfo newMapping = null;
 			try
 			{
 				// The source path is stored relative to the project where possible. The
 				// destination is the bare file name.
-				newMapping = new FileMappingInfo(mProject.GetRelativeOrAbsolutePath(fileInfo.FullName), DestinationName);
+				newMapping = new FileMappingInfo(mProject.GetRelativeOrAbsolutePath(fileInfo.FullName), destinationName);
 			}
 			catch (ArgumentException)
 			{
@@ -175,7 +175,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			{
 				// Entries are matched on destination name, ignoring case. A new file replaces any
 				// entry with the same file name, even one from another folder.
-				if (String.Compare(WorkingCollection[i].DestinationFileName, DestinationName, StringComparison.OrdinalIgnoreCase) == 0)
+				if (String.Compare(WorkingCollection[i].DestinationFileName, destinationName, StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					this.removeListItem(WorkingCollection[i], ref itemLookupTable);
 					WorkingCollection.RemoveAt(i);
@@ -488,28 +488,28 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 				if (mapping.SourceFileName != this.txtSelectedFile.Text)
 				{
 					mapping.SourceFileName = this.txtSelectedFile.Text;
-					string DestinationName = mProject.ReconstructPath(mapping.SourceFileName);
+					string sourcePath = mProject.ReconstructPath(mapping.SourceFileName);
 					try
 					{
-						mapping.DestinationFileName = Path.GetFileName(DestinationName);
+						mapping.DestinationFileName = Path.GetFileName(sourcePath);
 					}
 					catch (ArgumentException)
 					{
 						// Path.GetFileName throws on invalid path characters. In that case the
 						// text after the last backslash is used, or else after the last slash. For
 						// example "a\b|c" gives "b|c".
-						int separator = DestinationName.LastIndexOf('\\');
+						int separator = sourcePath.LastIndexOf('\\');
 						if (separator == -1)
 						{
-							separator = DestinationName.LastIndexOf('/');
+							separator = sourcePath.LastIndexOf('/');
 						}
 						if (separator == -1)
 						{
-							mapping.DestinationFileName = DestinationName;
+							mapping.DestinationFileName = sourcePath;
 						}
 						else
 						{
-							mapping.DestinationFileName = DestinationName.Substring(separator+1);
+							mapping.DestinationFileName = sourcePath.Substring(separator+1);
 						}
 					}
 
