@@ -112,10 +112,10 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
             // Only one asynchronous operation may run at a time per instance. A second Begin call
             // before completion throws InvalidOperationException.
             beginAsync();
-            CheckUrlCallback cuc = new CheckUrlCallback(checkUrlWork);
+            CheckUrlCallback callback = new CheckUrlCallback(checkUrlWork);
             // The delegate is passed as its own async state so the callback can call EndInvoke on
             // that same instance.
-            cuc.BeginInvoke(mCheckUrlWorkCallbackDelegate, cuc);
+            callback.BeginInvoke(mCheckUrlWorkCallbackDelegate, callback);
         }
 
         /// <summary>
@@ -157,8 +157,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         /// the operation slot stays occupied.
         /// </summary>
         private void checkUrlWorkCallback(IAsyncResult asyncResult) {
-            CheckUrlCallback cuc = (CheckUrlCallback)asyncResult.AsyncState;
-            cuc.EndInvoke(asyncResult);
+            CheckUrlCallback callback = (CheckUrlCallback)asyncResult.AsyncState;
+            callback.EndInvoke(asyncResult);
         }
 
         /// <summary>
@@ -168,8 +168,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         /// <param name="publicCreds">The credentials to use when testing the URL.</param>
         public void TestPublicUrlAsync(string publicLocation, NetworkCredential publicCreds) {
             beginAsync();
-            TestPublicUrlCallback cuc = new TestPublicUrlCallback(testPublicUrlWork);
-            cuc.BeginInvoke(publicLocation, publicCreds, mTestPublicUrlCallbackDelegate, cuc);
+            TestPublicUrlCallback callback = new TestPublicUrlCallback(testPublicUrlWork);
+            callback.BeginInvoke(publicLocation, publicCreds, mTestPublicUrlCallbackDelegate, callback);
         }
 
         /// <summary>
@@ -209,8 +209,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         }
 
         private void testPublicUrlWorkCallback(IAsyncResult asyncResult) {
-            TestPublicUrlCallback cuc = (TestPublicUrlCallback)asyncResult.AsyncState;
-            cuc.EndInvoke(asyncResult);
+            TestPublicUrlCallback callback = (TestPublicUrlCallback)asyncResult.AsyncState;
+            callback.EndInvoke(asyncResult);
         }
 
         /// <summary>
@@ -243,8 +243,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         /// <param name="applicationId">The application ID to create a set of directories for.</param>
         public void CreateDirectoryAsync(Guid applicationId) {
             beginAsync();
-            CreateDirectoryCallback cuc = new CreateDirectoryCallback(createDirectoryWork);
-            cuc.BeginInvoke(applicationId, mCreateDirectoryCallbackDelegate, cuc);
+            CreateDirectoryCallback callback = new CreateDirectoryCallback(createDirectoryWork);
+            callback.BeginInvoke(applicationId, mCreateDirectoryCallbackDelegate, callback);
         }
 
         /// <summary>
@@ -276,8 +276,8 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
         }
 
         private void createDirectoryWorkCallback(IAsyncResult asyncResult) {
-            CreateDirectoryCallback cuc = (CreateDirectoryCallback)asyncResult.AsyncState;
-            cuc.EndInvoke(asyncResult);
+            CreateDirectoryCallback callback = (CreateDirectoryCallback)asyncResult.AsyncState;
+            callback.EndInvoke(asyncResult);
         }
 
         private delegate void CheckUrlCallback();
