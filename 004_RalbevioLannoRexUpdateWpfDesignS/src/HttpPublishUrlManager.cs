@@ -132,11 +132,11 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     string query = @"method=put+document%3a6.0.0.0&service_name=%2f&document=[document_name={0};meta_info=[]]&put_option=createdir&comment=&keep_checked_out=false
 ";
                     byte[] cmd = new[] { (byte)0x00 };
-                    string part1 = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(workingList[i]));
+                    string requestString = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(workingList[i]));
 
                     // Form the request data package
                     List<byte> requestData = new List<byte>();
-                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(part1));
+                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(requestString));
                     requestData.AddRange(cmd);
 
                     // OK, send it
@@ -163,9 +163,9 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                             // The put creates the folder by storing a placeholder "make.dir"
                             // document in it, which is then deleted; failure to delete is ignored.
                             query = @"method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
-                            part1 = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(workingList[i]));
+                            requestString = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(workingList[i]));
                             requestData.Clear();
-                            requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(part1));
+                            requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(requestString));
                             result = string.Empty;
                             using (WebClient client = new WebClient()) {
                                 setCredentials(client);
@@ -209,17 +209,17 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     string directorPath = this.mPath + "Director.Xml";
 
                     // Get our relative path
-                    string relativePath2 = directorPath.Substring(webRoot.Length + 1);
+                    string directorRelativePath = directorPath.Substring(webRoot.Length + 1);
 
                     // Get the director data as a response-ed byte array
                     byte[] directorData = System.Text.Encoding.UTF8.GetBytes(getDirector(applicationId));
 
                     // Form the request data package
-                    string part1 = string.Format(
-                        CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(relativePath2));
+                    string requestString = string.Format(
+                        CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(directorRelativePath));
 
                     List<byte> requestData = new List<byte>();
-                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(part1));
+                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(requestString));
                     requestData.AddRange(directorData);
 
                     // OK, send it
@@ -288,10 +288,10 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
             byte[] data = System.Text.Encoding.UTF8.GetBytes(Properties.Resources.PublishFolderTestContents);
 
             // Form the request data package
-            string part1 = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(relativePath));
+            string requestString = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(relativePath));
 
             List<byte> requestData = new List<byte>();
-            requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(part1));
+            requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(requestString));
             requestData.AddRange(data);
 
             // OK, send it
@@ -322,10 +322,10 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
                     // Cleanup runs whether or not the read-back matched; its failures are
                     // swallowed so they never change the result.
                     query = @"method=remove+documents:6.0.0.0&service_name=/&url_list=[{0}]";
-                    part1 = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(relativePath));
+                    requestString = string.Format(CultureInfo.InvariantCulture, query, HttpUtility.UrlEncode(relativePath));
 
                     requestData.Clear();
-                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(part1));
+                    requestData.AddRange(System.Text.Encoding.UTF8.GetBytes(requestString));
 
                     result = string.Empty;
                     using (WebClient client = new WebClient()) {
