@@ -69,7 +69,7 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared {
 
         public bool UseHostAssemblyVersion {
             // The cast assumes IsChecked is never null; the radio buttons are not three-state.
-            get { return (bool)this.rdoUseHoseAssemblyVersion.IsChecked; }
+            get { return (bool)this.rdoUseHostAssemblyVersion.IsChecked; }
         }
 
         public bool RegisterApplication {
