@@ -138,9 +138,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				{
 					// A throwaway RapidSpellAsYouType supplies the library's built-in autocorrect
 					// entries. They are copied once, and the user's table is kept from then on.
-					Hashtable temp = new RapidSpellAsYouType().AutoCorrectionMap;
+					Hashtable builtInMap = new RapidSpellAsYouType().AutoCorrectionMap;
 					AutocorrectDictionary dictionary = new AutocorrectDictionary();
-					foreach (DictionaryEntry entry in temp)
+					foreach (DictionaryEntry entry in builtInMap)
 						dictionary.Add(entry.Key, entry.Value);
 					settings.AutocorrectTable = dictionary;
 				}
@@ -524,18 +524,18 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				// disabled.
 				asYouType.Options.Enabled = false;
 
-				AutocorrectDictionary temp = settings.AutocorrectTable;
-				if (temp == null)
+				AutocorrectDictionary autocorrectTable = settings.AutocorrectTable;
+				if (autocorrectTable == null)
 				{
-					Hashtable idealMap = new RapidSpellAsYouType().AutoCorrectionMap;
-					temp = new AutocorrectDictionary();
-					foreach (DictionaryEntry entry in idealMap)
-						temp.Add(entry.Key, entry.Value);
+					Hashtable builtInMap = new RapidSpellAsYouType().AutoCorrectionMap;
+					autocorrectTable = new AutocorrectDictionary();
+					foreach (DictionaryEntry entry in builtInMap)
+						autocorrectTable.Add(entry.Key, entry.Value);
 
-					settings.AutocorrectTable = temp;
+					settings.AutocorrectTable = autocorrectTable;
 				}
 
-				asYouType.AutoCorrectionMap = temp;
+				asYouType.AutoCorrectionMap = autocorrectTable;
 			}
 			finally
 			{
