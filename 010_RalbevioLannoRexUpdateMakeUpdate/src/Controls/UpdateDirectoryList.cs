@@ -1069,9 +1069,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 				int alpha;
 				getUpdateImageTransparencyAndGrayscale(update, out image, out alpha);
 
-				DrawingItem isValid = new DrawingImage(image, alpha);
+				DrawingItem stateImage = new DrawingImage(image, alpha);
 				DrawingItem status = new DrawingText(getToolTipStateText(update.State, update.Error), Font, forecolor, false);
-				DrawingItem valid = new DrawingSequence(DrawingOrientation.Horizontal, isValid, status);
+				DrawingItem stateRow = new DrawingSequence(DrawingOrientation.Horizontal, stateImage, status);
 
 				DrawingItem spacer = new DrawingSpacer(DrawingOrientation.Horizontal, update != null ? ToolTipStateSpacer : 0);
 
@@ -1092,7 +1092,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 					title,
 					date,
 					spacer,
-					valid,
+					stateRow,
 					test);
 				if (mPairedList != null)
 				{
