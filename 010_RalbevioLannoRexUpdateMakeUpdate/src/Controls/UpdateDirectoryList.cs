@@ -1073,13 +1073,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
 				DrawingItem status = new DrawingText(getToolTipStateText(update.State, update.Error), Font, forecolor, false);
 				DrawingItem stateRow = new DrawingSequence(DrawingOrientation.Horizontal, stateImage, status);
 
-				DrawingItem spacer = new DrawingSpacer(DrawingOrientation.Horizontal, update != null ? ToolTipStateSpacer : 0);
+				DrawingItem spacer = new DrawingSpacer(DrawingOrientation.Horizontal, ToolTipStateSpacer);
 
 				DrawingItem test;
 				if (update.Update.IsTest)
 				{
-					DrawingItem testImage = new DrawingImage(update.Update.IsTest ? TestImage : null);
-					DrawingItem testText = new DrawingText(getTestText(update.Update.IsTest), mSmallFont, forecolor, false);
+					DrawingItem testImage = new DrawingImage(TestImage);
+					DrawingItem testText = new DrawingText(getTestText(true), mSmallFont, forecolor, false);
 					DrawingItem subSpacer = new DrawingSpacer(DrawingOrientation.Horizontal, ToolTipTestSpacer);
 					test = new DrawingSequence(DrawingOrientation.Horizontal, subSpacer, testImage, testText);
 				}
