@@ -24,14 +24,14 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                                   IWin32Window dialogOwner, 
                                                   string fileName, out UpdateProject project, out Exception error)
         {
-            ProjectLoadHelper slv = new ProjectLoadHelper();
-            slv.loadProject(mainForm, dialogOwner, fileName);
+            ProjectLoadHelper helper = new ProjectLoadHelper();
+            helper.loadProject(mainForm, dialogOwner, fileName);
 
-            project = slv.mProject;
-            error = slv.mError;
+            project = helper.mProject;
+            error = helper.mError;
 
             // A null project means the load failed or was cancelled. The error field tells which.
-            return slv.mProject != null;
+            return helper.mProject != null;
         }
         #endregion
 
