@@ -273,25 +273,25 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate {
             if ((this.Project != null) && (existingClassNames != null)) {
                 foreach (ProjectActionList actionList in this.Project.ActionLists) {
                     foreach (ActionBuilder builder in actionList.ActionBuilders) {
-                        DynamicActionBuilder teb = builder as DynamicActionBuilder;
-                        if ((builder != this) && (teb != null) && (teb.Action.Language == this.Action.Language)) {
-                            string cn = teb.GetActionClassName();
-                            if (!String.IsNullOrEmpty(cn)) {
+                        DynamicActionBuilder otherBuilder = builder as DynamicActionBuilder;
+                        if ((builder != this) && (otherBuilder != null) && (otherBuilder.Action.Language == this.Action.Language)) {
+                            string className = otherBuilder.GetActionClassName();
+                            if (!String.IsNullOrEmpty(className)) {
                                 // Full names are split at the last dot.
                                 // "DynamicCodeActions.DynamicAction1" gives namespace
                                 // "DynamicCodeActions" and class "DynamicAction1"; a name without
                                 // a dot is at root level.
-                                int index = cn.LastIndexOf('.');
-                                string cnns;
+                                int index = className.LastIndexOf('.');
+                                string classNamespace;
                                 if (index >= 0) {
-                                    cnns = cn.Substring(0, index);
-                                    cn = cn.Substring(index + 1);
+                                    classNamespace = className.Substring(0, index);
+                                    className = className.Substring(index + 1);
                                 } else {
-                                    cnns = String.Empty;
+                                    classNamespace = String.Empty;
                                 }
 
-                                if ((String.Compare(namespaceName, cnns, comparison) == 0) && (!String.IsNullOrEmpty(cn))) {
-                                    existingClassNames[cn] = null;
+                                if ((String.Compare(namespaceName, classNamespace, comparison) == 0) && (!String.IsNullOrEmpty(className))) {
+                                    existingClassNames[className] = null;
                                 }
                             }
                         }
@@ -366,21 +366,21 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate {
                     if (cn != null) {
                         foreach (ProjectActionList actionList in this.Project.ActionLists) {
                             foreach (ActionBuilder builder in actionList.ActionBuilders) {
-                                DynamicActionBuilder teb = builder as DynamicActionBuilder;
+                                DynamicActionBuilder otherBuilder = builder as DynamicActionBuilder;
                                 // Skipped builders are ignored for duplicates. A clash marks both
                                 // builders: this one gets the error and the other is revalidated
                                 // so it shows the error too.
-                                if (!actionList.ActionBuilders.IsBuilderSkipped(builder) && (builder != this) && (teb != null) && (teb.Action.Language == this.Action.Language)) {
-                                    string tebCn = teb.getActionClassName(null);
+                                if (!actionList.ActionBuilders.IsBuilderSkipped(builder) && (builder != this) && (otherBuilder != null) && (otherBuilder.Action.Language == this.Action.Language)) {
+                                    string otherClassName = otherBuilder.getActionClassName(null);
                                     if (this.Action.Language == DynamicActionLanguage.VBNet) {
-                                        if (String.Compare(tebCn, cn, StringComparison.OrdinalIgnoreCase) == 0) {
+                                        if (String.Compare(otherClassName, cn, StringComparison.OrdinalIgnoreCase) == 0) {
                                             errors.AddError(String.Format(CultureInfo.CurrentCulture, Resources.DynamicActionBuilder_Error_DuplicateClassNameFormat, cn));
-                                            teb.Invalidate(false);
+                                            otherBuilder.Invalidate(false);
                                         }
                                     } else if (this.Action.Language == DynamicActionLanguage.CSharp) {
-                                        if (String.Compare(tebCn, cn, StringComparison.Ordinal) == 0) {
+                                        if (String.Compare(otherClassName, cn, StringComparison.Ordinal) == 0) {
                                             errors.AddError(String.Format(CultureInfo.CurrentCulture, Resources.DynamicActionBuilder_Error_DuplicateClassNameFormat, cn));
-                                            teb.Invalidate(false);
+                                            otherBuilder.Invalidate(false);
                                         }
                                     } else {
                                         throw new NotSupportedException();
