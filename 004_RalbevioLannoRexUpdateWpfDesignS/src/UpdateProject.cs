@@ -154,11 +154,11 @@ namespace Ralbevio.LannoRex.Update.Wpf.Design.Shared
                 {
                     StringBuilder mappedFiles = new StringBuilder();
                     string xmlEntry = "<FileMappingInfo SourceFileName=\"{0}\" DestinationFileName=\"{1}\" />";
-                    foreach (string path2 in mFileMappings)
+                    foreach (string mappedFile in mFileMappings)
                     {
                         // Source is stored relative to the project file; the destination is only
                         // the bare file name.
-                        mappedFiles.AppendLine(String.Format(CultureInfo.InvariantCulture, xmlEntry, encodeForXml(getRelativeOrAbsolutePath(path, path2)), encodeForXml(Path.GetFileName(path2))));
+                        mappedFiles.AppendLine(String.Format(CultureInfo.InvariantCulture, xmlEntry, encodeForXml(getRelativeOrAbsolutePath(path, mappedFile)), encodeForXml(Path.GetFileName(mappedFile))));
                     }
                     template = template.Replace("[FILEMAPPINGS]", mappedFiles.ToString());
                 }

@@ -260,16 +260,16 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
 							string s = this.CurrentCell.EditedFormattedValue as string;
 							if(string.IsNullOrEmpty(s))
 							{
-								int rowi = this.CurrentCell.RowIndex;
-								DataGridViewRow rowe = this.Rows[rowi];
+								int rowIndex = this.CurrentCell.RowIndex;
+								DataGridViewRow row = this.Rows[rowIndex];
 								
 								// Must run before RemoveAt, while e.Row.Index still points at the
 								// row being removed.
-								this.OnUserDeletingRow(new DataGridViewRowCancelEventArgs(rowe));
+								this.OnUserDeletingRow(new DataGridViewRowCancelEventArgs(row));
 								
-								this.Rows.RemoveAt(rowi);
+								this.Rows.RemoveAt(rowIndex);
 								
-								this.OnUserDeletedRow(new DataGridViewRowEventArgs(rowe));
+								this.OnUserDeletedRow(new DataGridViewRowEventArgs(row));
 								
 								return true;
 							}

@@ -3621,8 +3621,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 					VisualStyleElement element = VisualStyleElement.Tab.Pane.Normal;
 					if (VisualStyleRenderer.IsElementDefined(element))
 					{
-						VisualStyleRenderer backFiller = new VisualStyleRenderer(element);
-						backFiller.DrawEdge(e.Graphics, bounds, Edges.Bottom, EdgeStyle.Etched, EdgeEffects.None);
+						VisualStyleRenderer renderer = new VisualStyleRenderer(element);
+						renderer.DrawEdge(e.Graphics, bounds, Edges.Bottom, EdgeStyle.Etched, EdgeEffects.None);
 					}
 				}
 				catch (InvalidOperationException)

@@ -400,33 +400,33 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			// indexer looks the binding up by the property name it was created with.
 			if (this.txtDescription.DataBindings.Count > 0)
 			{
-				Binding item = this.txtDescription.DataBindings["Text"];
-				item.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
-				this.txtDescription.DataBindings.Remove(item);
+				Binding descriptionBinding = this.txtDescription.DataBindings["Text"];
+				descriptionBinding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
+				this.txtDescription.DataBindings.Remove(descriptionBinding);
 			}
 			if (this.txtBaseFolder.DataBindings.Count > 0)
 			{
-				Binding binding = this.txtBaseFolder.DataBindings["Text"];
-				binding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
-				this.txtBaseFolder.DataBindings.Remove(binding);
+				Binding baseFolderBinding = this.txtBaseFolder.DataBindings["Text"];
+				baseFolderBinding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
+				this.txtBaseFolder.DataBindings.Remove(baseFolderBinding);
 			}
 			if (this.txtCompareFolder.DataBindings.Count > 0)
 			{
-				Binding item1 = this.txtCompareFolder.DataBindings["Text"];
-				item1.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
-				this.txtCompareFolder.DataBindings.Remove(item1);
+				Binding compareFolderBinding = this.txtCompareFolder.DataBindings["Text"];
+				compareFolderBinding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
+				this.txtCompareFolder.DataBindings.Remove(compareFolderBinding);
 			}
 			if (this.chkRecursive.DataBindings.Count > 0)
 			{
-				Binding binding1 = this.chkRecursive.DataBindings["Checked"];
-				binding1.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
-				this.chkRecursive.DataBindings.Remove(binding1);
+				Binding recursiveBinding = this.chkRecursive.DataBindings["Checked"];
+				recursiveBinding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
+				this.chkRecursive.DataBindings.Remove(recursiveBinding);
 			}
 			if (this.chkDeleteRemovedFiles.DataBindings.Count > 0)
 			{
-				Binding item2 = this.chkDeleteRemovedFiles.DataBindings["Checked"];
-				item2.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
-				this.chkDeleteRemovedFiles.DataBindings.Remove(item2);
+				Binding deleteRemovedFilesBinding = this.chkDeleteRemovedFiles.DataBindings["Checked"];
+				deleteRemovedFilesBinding.BindingComplete -= new BindingCompleteEventHandler(this.binding_BindingComplete);
+				this.chkDeleteRemovedFiles.DataBindings.Remove(deleteRemovedFilesBinding);
 			}
 		}
 

@@ -1250,8 +1250,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         //need a timer here because sometimes (most of the time for us) apache 2.0.46 httpd
         //will just not respond to the put request so we should time out
 
-        Stopwatch _sw = new Stopwatch ();
-        _sw.Start ();
+        Stopwatch stopwatch = new Stopwatch ();
+        stopwatch.Start ();
 
         request.BeginGetRequestStream (beginGetRequestStreamCompleted, request);
 
@@ -1263,7 +1263,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
             // 30000 ms is measured from just before BeginGetRequestStream. Throwing here leaves
             // request non-null, so the finally block aborts it.
-            if (_sw.ElapsedMilliseconds >= 30000)
+            if (stopwatch.ElapsedMilliseconds >= 30000)
               throw new WebException (Resources.WebException_TimeoutExceeded, WebExceptionStatus.Timeout);
 
             lock (mAsyncLock)

@@ -453,7 +453,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			for (int i = 0; i < mUpdateStatesInner.Length; i++)
 			{
 				Exception error = null;
-				PublishedUpdateState state2 = PublishedUpdateState.Unknown;
+				PublishedUpdateState updateState = PublishedUpdateState.Unknown;
 				try
 				{
 					checkCanceled();
@@ -476,11 +476,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 					checkCanceled();
 					
 					if (fileState == RemoteFileState.NotFound)
-						state2 = PublishedUpdateState.Missing;
+						updateState = PublishedUpdateState.Missing;
 					else if (fileState == RemoteFileState.Found || mDirectory.Updates[i].FileSize == 0) // empty files can't be validated against their size
-						state2 = PublishedUpdateState.Good;
+						updateState = PublishedUpdateState.Good;
 					else
-						state2 = PublishedUpdateState.Invalid;
+						updateState = PublishedUpdateState.Invalid;
 				}
 				catch (Exception ex)
 				{
@@ -503,7 +503,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 							if (error != null)
 								mUpdateStatesInner[i] = PublishedUpdateState.Error;
 							else
-								mUpdateStatesInner[i] = state2;
+								mUpdateStatesInner[i] = updateState;
 							// One event is raised per update, but each is queued separately on the
 							// thread pool, so handlers may run out of order.
 							if (! mDisposed)

@@ -423,7 +423,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         if ((targetList == null && list.IsInUse) || object.ReferenceEquals(list, targetList))
         {
           int index = 1;
-          List<KeyValuePair<int, ActionBuilder>> list2 = null;
+          List<KeyValuePair<int, ActionBuilder>> invalidBuilders = null;
 
           for (int i = 0; i < list.ActionBuilders.Count; i++)
           {
@@ -433,13 +433,13 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             {
               if (!builder.IsValid)
               {
-                if (list2 == null)
+                if (invalidBuilders == null)
                 {
-                  list2 = new List<KeyValuePair<int, ActionBuilder>>();
-                  invalidActionLists.Add(new KeyValuePair<string, List<KeyValuePair<int, ActionBuilder>>>(list.Name, list2));
+                  invalidBuilders = new List<KeyValuePair<int, ActionBuilder>>();
+                  invalidActionLists.Add(new KeyValuePair<string, List<KeyValuePair<int, ActionBuilder>>>(list.Name, invalidBuilders));
                 }
 
-                list2.Add(new KeyValuePair<int, ActionBuilder>(index, builder));
+                invalidBuilders.Add(new KeyValuePair<int, ActionBuilder>(index, builder));
               }
 
               index++;

@@ -152,8 +152,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 						state.VisibleIndex++;
 
-						var ara = ab.Action as RunActionListAction;
-						if (ara == null)
+						var runListAction = ab.Action as RunActionListAction;
+						if (runListAction == null)
 							continue;
 
 						if (produceErrors == false && list.ActionBuilders.UseCondition(ab) && !String.IsNullOrEmpty(list.ActionBuilders.Condition(ab)))
@@ -161,7 +161,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 						// A recursive call is any call to a list already on the stack, not only a
 						// list calling itself directly.
-						ProjectActionList nextList = listsByName[ara.ListName];
+						ProjectActionList nextList = listsByName[runListAction.ListName];
 						bool callIsRecursive = false;
 						foreach (var item in callStack)
 						{
