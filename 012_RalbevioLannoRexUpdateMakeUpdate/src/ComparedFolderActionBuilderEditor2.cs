@@ -152,7 +152,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
 			{
 				// The dialog opens at the folder already typed, resolved against the project.
-				Utilities.SetFBDBaseBaseDirectory(folderBrowserDialog, this.Builder.Project, this.txtBaseFolder.Text);
+				Utilities.SetFolderBrowserStartFolder(folderBrowserDialog, this.Builder.Project, this.txtBaseFolder.Text);
 				if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
 				{
 					// The chosen folder is stored relative to the project where the project allows
@@ -166,7 +166,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		{
 			using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
 			{
-				Utilities.SetFBDBaseBaseDirectory(folderBrowserDialog, this.Builder.Project, this.txtCompareFolder.Text);
+				Utilities.SetFolderBrowserStartFolder(folderBrowserDialog, this.Builder.Project, this.txtCompareFolder.Text);
 				if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
 				{
 					this.txtCompareFolder.Text = this.Builder.Project.GetRelativeOrAbsolutePath(folderBrowserDialog.SelectedPath);

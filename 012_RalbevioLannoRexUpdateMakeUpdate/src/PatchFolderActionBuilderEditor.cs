@@ -111,7 +111,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			{
 				// The dialog starts from the folder already typed, resolved against the project;
 				// an empty box falls back to whatever that helper chooses.
-				Utilities.SetFBDBaseBaseDirectory(dlg, Builder.Project, txtBaseSourceFolder.Text);
+				Utilities.SetFolderBrowserStartFolder(dlg, Builder.Project, txtBaseSourceFolder.Text);
 
 				if(dlg.ShowDialog(this) == DialogResult.OK)
 				{
@@ -125,7 +125,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
             using (var dlg = new System.Windows.Forms.FolderBrowserDialog())
             {
-                Utilities.SetFBDBaseBaseDirectory(dlg, Builder.Project, txtTargetSourceFolder.Text);
+                Utilities.SetFolderBrowserStartFolder(dlg, Builder.Project, txtTargetSourceFolder.Text);
 
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {

@@ -12,7 +12,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		/// Starts a folder browser at the folder typed in an editor (relative to the project), or at
 		/// the project's folder when nothing usable is typed.
 		/// </summary>
-		internal static void SetFBDBaseBaseDirectory(FolderBrowserDialog dialog, IActionProject project, string path)
+		internal static void SetFolderBrowserStartFolder(FolderBrowserDialog dialog, IActionProject project, string path)
 		{
 			if (project == null)
 				return;
