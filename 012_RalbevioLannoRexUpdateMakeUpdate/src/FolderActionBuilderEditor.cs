@@ -343,7 +343,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             }
         }
 
-        private void cmbRefresh_Click(object sender, EventArgs e)
+        private void cmdRefresh_Click(object sender, EventArgs e)
         {
             foreach (ListViewItem item in lvwFiles.Items)
             {
@@ -1005,7 +1005,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             this.cmdRefresh.Image = Properties.Resources.Refresh2;
             resources.ApplyResources(this.cmdRefresh, "cmdRefresh");
             this.cmdRefresh.Name = "cmdRefresh";
-            this.cmdRefresh.Click += new System.EventHandler(this.cmbRefresh_Click);
+            this.cmdRefresh.Click += new System.EventHandler(this.cmdRefresh_Click);
             // 
             // panel1
             // 
