@@ -211,7 +211,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 }
                 Assert.True(client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsApp).HasAup);
 
-                PublishedUpdateInfo latest = client.GetLatestPublishedUdateInfoAsync(AnnsApp).Result;
+                PublishedUpdateInfo latest = client.GetLatestPublishedUpdateInfoAsync(AnnsApp).Result;
                 Assert.Equal(new Version(1, 1), latest.Version);
                 using (UpdateDirectoryChecker checker = new UpdateDirectoryChecker())
                 {

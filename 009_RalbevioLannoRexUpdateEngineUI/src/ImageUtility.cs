@@ -27,7 +27,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
             if (SystemInformation.HighContrast)
             {
                 // High Contrast
-                var moreElement = createHighConrastCircleBitmap(SystemColors.ControlText, scaleFactor);
+                var moreElement = createHighContrastCircleBitmap(SystemColors.ControlText, scaleFactor);
                 // Copied before any arrow is drawn so each bitmap gets only its own arrow.
                 var lessElement = new Bitmap(moreElement);
 
@@ -206,7 +206,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         /// Draws a one-pixel ring on a transparent bitmap. No smoothing is set, so the edge is not
         /// blended into partial colors.
         /// </summary>
-        private static Bitmap createHighConrastCircleBitmap(Color borderColor, SizeF scaleFactor)
+        private static Bitmap createHighContrastCircleBitmap(Color borderColor, SizeF scaleFactor)
         {
             // Customized for high resolution scaling
             var width = (int)Math.Round(19f * scaleFactor.Width);

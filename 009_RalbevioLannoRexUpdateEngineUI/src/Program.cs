@@ -951,7 +951,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                         }
                         finally
                         {
-                            UpdateContext.WaitForAcknowlegement(timeout);
+                            UpdateContext.WaitForAcknowledgement(timeout);
                         }
                     }
                     else
@@ -1091,7 +1091,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                     }
                     finally
                     {
-                        UpdateContext.WaitForAcknowlegement(timeout);
+                        UpdateContext.WaitForAcknowledgement(timeout);
                     }
 
                     while (mExitStatus == 0 && !mFormClosed &&
@@ -2294,7 +2294,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                         }
                         finally
                         {
-                            UpdateContext.WaitForAcknowlegement(timeout);
+                            UpdateContext.WaitForAcknowledgement(timeout);
                         }
                     }
                     else

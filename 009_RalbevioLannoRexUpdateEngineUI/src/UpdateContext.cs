@@ -89,7 +89,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         }
 
         /// <summary>
-        /// This must run before each WaitForAcknowlegement, because the wait disposes the event and
+        /// This must run before each WaitForAcknowledgement, because the wait disposes the event and
         /// clears the field afterwards.
         /// </summary>
         public static void InitializeAcknowledgement()
@@ -101,7 +101,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
         /// Returns false on timeout. The event is closed and cleared in the finally block whatever
         /// the outcome, so each wait needs a fresh InitializeAcknowledgement first.
         /// </summary>
-        public static bool WaitForAcknowlegement(int timeout)
+        public static bool WaitForAcknowledgement(int timeout)
         {
             try
             {

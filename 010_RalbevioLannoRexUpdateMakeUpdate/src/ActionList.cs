@@ -2204,7 +2204,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 
                         // Only a run of strictly consecutive ascending indexes can be moved. Any
                         // gap or duplicate rejects the drop. An empty array counts as contiguous.
-                        if (!isContigous(sourceIndexes))
+                        if (!isContiguous(sourceIndexes))
                         {
                             return;
                         }
@@ -2250,7 +2250,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             }
         }
 
-        private static bool isContigous(int[] sourceIndexes)
+        private static bool isContiguous(int[] sourceIndexes)
         {
             int startIndex = -1;
             for (int i = 0; i < sourceIndexes.Length; i++)

@@ -34,7 +34,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnCancel;
 
-			this.popuplateVersionDropDown(project);
+			this.populateVersionDropDown(project);
 
 			// An empty target list or a single all-versions entry both mean all versions.
 			this.mIsAll = targets.Count == 0
@@ -87,7 +87,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 			}
 		}
 
-		void popuplateVersionDropDown(UpdateProject project)
+		void populateVersionDropDown(UpdateProject project)
 		{
 			if (project != null)
 			{

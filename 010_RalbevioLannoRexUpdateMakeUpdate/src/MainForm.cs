@@ -1235,7 +1235,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                      // The request fails with HttpRequestException when the user is not logged in
                      // and the project has no anonymous access. In that case the label is cleared.
-                     result = await ServerLoginManager.BuilderServer.GetLatestPublishedUdateInfoAsync(mUpdateProject.ApplicationId);
+                     result = await ServerLoginManager.BuilderServer.GetLatestPublishedUpdateInfoAsync(mUpdateProject.ApplicationId);
 
                 }
                 catch (HttpRequestException)

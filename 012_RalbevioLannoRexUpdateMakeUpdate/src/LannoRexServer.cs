@@ -176,17 +176,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 				using( var fs = File.OpenRead( localAupLocation ) )
 				{
-					using (var compressMemem = new MemoryStream())
+					using (var compressedStream = new MemoryStream())
 					{
 						// leaveOpen is true so that closing the DeflateStream flushes the last
 						// compressed block without disposing the MemoryStream. The stream is then
 						// rewound and sent as content.
-						using (DeflateStream compresor = new DeflateStream( compressMemem, CompressionMode.Compress, true ))
+						using (DeflateStream compressor = new DeflateStream( compressedStream, CompressionMode.Compress, true ))
 						{
-							fs.CopyTo( compresor );
-							compresor.Close();
-							compressMemem.Seek( 0, SeekOrigin.Begin );
-							var streamContent = new StreamContent( compressMemem );
+							fs.CopyTo( compressor );
+							compressor.Close();
+							compressedStream.Seek( 0, SeekOrigin.Begin );
+							var streamContent = new StreamContent( compressedStream );
 							streamContent.Headers.Add( "Content-Type", "application/octet-stream" );
 							streamContent.Headers.Add( "Content-Disposition", "form-data; name=\"file\"; filename=\"project.aup\"" );
 
@@ -504,7 +504,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 		}
 
-		public async Task<PublishedUpdateInfo> GetLatestPublishedUdateInfoAsync(Guid applicationId)
+		public async Task<PublishedUpdateInfo> GetLatestPublishedUpdateInfoAsync(Guid applicationId)
 		{
 			mClient.DefaultRequestHeaders.Clear();
 			mClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

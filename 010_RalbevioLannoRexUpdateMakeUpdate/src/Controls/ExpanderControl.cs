@@ -424,7 +424,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
                 // hover and press show no visual change.
                 if (SystemInformation.HighContrast)
                 {
-                    Bitmap circleBitmap = createHighConrastCircleBitmap(SystemColors.ControlText , scaleFactor);
+                    Bitmap circleBitmap = createHighContrastCircleBitmap(SystemColors.ControlText , scaleFactor);
                     // The circle is copied before any arrow is drawn, so each arrow is drawn onto
                     // a clean circle.
                     Bitmap upArrowBitmap = new Bitmap(circleBitmap);
@@ -563,7 +563,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
                 }
             }
 
-            private static Bitmap createHighConrastCircleBitmap(Color borderColor, SizeF scaleFactor)
+            private static Bitmap createHighContrastCircleBitmap(Color borderColor, SizeF scaleFactor)
             {
                 int width = (int)Math.Round(19 * scaleFactor.Width);
                 int height = (int)Math.Round(19 * scaleFactor.Height);
