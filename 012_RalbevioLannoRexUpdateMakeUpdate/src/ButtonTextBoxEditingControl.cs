@@ -319,7 +319,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate{
 				else
 					rightMargin = 0;
 				// EM_SETMARGINS with EC_RIGHTMARGIN
-				NativeMethods.SendMessage(new HandleRef(this, this.Handle), 211u, (IntPtr)2, (IntPtr)(rightMargin << 16));
+				NativeMethods.SendMessage(new HandleRef(this, this.Handle), NativeMethods.EM_SETMARGINS, (IntPtr)NativeMethods.EC_RIGHTMARGIN, (IntPtr)(rightMargin << 16));
 			}
 
 		}

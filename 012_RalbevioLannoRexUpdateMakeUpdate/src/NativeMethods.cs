@@ -54,6 +54,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 		internal static extern IntPtr LoadLibrary(string fileName);
 
 		internal const uint EM_SETMARGINS = 0xD3;
+		internal const int EC_LEFTMARGIN = 1;
+		internal const int EC_RIGHTMARGIN = 2;
 
 		[StructLayout(LayoutKind.Sequential)]
 		internal struct RECT

@@ -445,9 +445,6 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 		#region Margin Handling
 
-		const int EC_RIGHTMARGIN = 2;
-		const int EC_LEFTMARGIN = 1;
-
 		/// <summary>
 		/// Both margins are reset first, so switching UseNearMargin does not leave the old side
 		/// padded. Example: a 16 px image gives an 18 px margin.
@@ -559,7 +556,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			if (near)
 			{
 				// Left
-				marginIndex = EC_LEFTMARGIN;
+				marginIndex = NativeMethods.EC_LEFTMARGIN;
 				// The left margin goes in the low word and the right margin in the high word of
 				// the lParam.
 				margin = (size & 0x0000FFFF);
@@ -567,7 +564,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			else
 			{
 				// Right
-				marginIndex = EC_RIGHTMARGIN;
+				marginIndex = NativeMethods.EC_RIGHTMARGIN;
 				margin = (size << 16);
 			}
 
