@@ -84,8 +84,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                                 // name nor a number throws ArgumentException, and that falls back
                                 // to Direct.
                                 publishMode = (PublishVersionMode)Math.Max(Math.Min(
-                                    2,
-                                    (int)Enum.Parse(typeof(PublishVersionMode), attributeText)), 0);
+                                    (int)PublishVersionMode.FileVersion,
+                                    (int)Enum.Parse(typeof(PublishVersionMode), attributeText)), (int)PublishVersionMode.Direct);
                             }
                             catch (ArgumentException)
                             {

@@ -238,10 +238,10 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 			}
 			set
 			{
-				// Only the four lowest enum values, 0 through 3, are accepted; anything else
+				// Only the named values, KJUpdate through LannoRexManager, are accepted; anything else
 				// throws before the field changes, so the stored type is never out of range.
 				if (value == mUpdateType) return;
-				else if ((int)value < 0 || (int)value > 3) throw new InvalidEnumArgumentException("value", (int)value, typeof(UpdateType));
+				else if (value < UpdateType.KJUpdate || value > UpdateType.LannoRexManager) throw new InvalidEnumArgumentException("value", (int)value, typeof(UpdateType));
 				mUpdateType = value;
 
 				// CustomUpdaterFileName is reported as well because its getter depends on the

@@ -99,7 +99,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
                 }
                 else
                 {
-                    this.lstAccessLists.Enabled = this.cboAccessMode.SelectedIndex == 1;
+                    this.lstAccessLists.Enabled = this.cboAccessMode.SelectedIndex == (int)AccessMode.VersionSetting;
                     this.cboAccessMode.Enabled = true;
 
                     foreach (ServerAccessList list in this.ServerLists)
@@ -229,9 +229,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI.Controls
         private void cboAccessMode_SelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBox combo = (ComboBox)sender;
-            // The access lists can be edited only while the item at index 1 is selected.
-            // Reordering the AccessMode enum changes which mode this is.
-            this.lstAccessLists.Enabled = combo.SelectedIndex == 1;
+            // The access lists can be edited only while VersionSetting is selected. The item index
+            // is the AccessMode value, as in Initialize.
+            this.lstAccessLists.Enabled = combo.SelectedIndex == (int)AccessMode.VersionSetting;
         }
 
         private void lstAccessLists_ItemCheck(object sender, ItemCheckEventArgs e)
