@@ -443,7 +443,7 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
                     propertyTable.Add("UpdateLocation", newProject.UpdateLocation);
                     // PublicKey is read after Save, which may have generated it.
                     propertyTable.Add("PublicKeyToken", newProject.PublicKey);
-                    propertyTable.Add("ElevationType", getUpdateElevationType((int)dialog.ElevationType));
+                    propertyTable.Add("ElevationType", getUpdateElevationType(dialog.ElevationType));
                     propertyTable.Add("UpdateLocationUserName", dialog.UpdateLocationUsername);
                     propertyTable.Add("UpdateLocationPassword", dialog.UpdateLocationPassword);
                     propertyTable.Add("UpdateLocationDomain", dialog.UpdateLocationDomain);
@@ -505,18 +505,18 @@ namespace Ralbevio.LannoRex.Update.Controller.Design
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        static string getUpdateElevationType(int elevationNum)
+        static string getUpdateElevationType(LannoRexElevationType elevation)
         {
-            // Dialog value 1 maps to UAC and 2 to the service. Any other value keeps the enum's
-            // default, whose name is returned as a string. Enum.GetName returns null if the
-            // default has no named member.
+            // UACExpected maps to UAC and ServiceHostApp to the service. Any other choice keeps
+            // the enum's default, whose name is returned as a string. Enum.GetName returns null
+            // if the default has no named member.
             UpdateElevationType elevationType = default(UpdateElevationType);
-            switch (elevationNum)
+            switch (elevation)
             {
-                case 1:
+                case LannoRexElevationType.UACExpected:
                     elevationType = UpdateElevationType.UAC;
                     break;
-                case 2:
+                case LannoRexElevationType.ServiceHostApp:
                     elevationType = UpdateElevationType.LannoRexUpdateService;
                     break;
                 default:
