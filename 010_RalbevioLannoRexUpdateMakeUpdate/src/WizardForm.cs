@@ -129,7 +129,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI {
             }
             // else => page retrieved from cache
 
-            return (TPage)(object)result;
+            return (TPage)result;
         }
 
         protected override void OnClosing(CancelEventArgs e) {

@@ -63,7 +63,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
         {
             get
             {
-                return (SetRegistryValuesActionBuilder)(object)base.Builder;
+                return (SetRegistryValuesActionBuilder)base.Builder;
             }
         }
         protected override void BindAction()
@@ -308,7 +308,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
             // through the button dialog, String, ExpandString and DWord are typed in and show the
             // image, Binary and QWord are typed in without the image.
             if (gridValues.CurrentCell.ColumnIndex == 2) {
-                ButtonTextBoxEditingControl ctrl = (ButtonTextBoxEditingControl)(object)e.Control;
+                ButtonTextBoxEditingControl ctrl = (ButtonTextBoxEditingControl)e.Control;
                 RegistryValue val;
                 if (gridValues.CurrentCell.RowIndex == mEditingRowIndex && this.mEditingValue != null) {
                     val = this.mEditingValue;
@@ -364,7 +364,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     // back the same.
                     if (frm.ShowDialog(this) == DialogResult.OK && oldValue != frm.ValueText) {
                         val.ValueText = frm.ValueText;
-                        ((ButtonTextBoxEditingControl)(object)gridValues.EditingControl).Text = val.ValueText;
+                        ((ButtonTextBoxEditingControl)gridValues.EditingControl).Text = val.ValueText;
                         Builder.Invalidate();
                     }
                 }
@@ -393,7 +393,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         style = style.Clone();
                         style.ForeColor = SystemColors.GrayText;
                     }
-                    ((IPaintableTextBoxCell)(object)gridValues.Rows[e.RowIndex].Cells[e.ColumnIndex]).Paint(e.Graphics, e.ClipBounds, e.CellBounds, e.RowIndex, e.State, e.Value, Resources.RegistryValue_Default, e.ErrorText, style, e.AdvancedBorderStyle, e.PaintParts);
+                    ((IPaintableTextBoxCell)gridValues.Rows[e.RowIndex].Cells[e.ColumnIndex]).Paint(e.Graphics, e.ClipBounds, e.CellBounds, e.RowIndex, e.State, e.Value, Resources.RegistryValue_Default, e.ErrorText, style, e.AdvancedBorderStyle, e.PaintParts);
                     e.Handled = true;
                 }
             }
