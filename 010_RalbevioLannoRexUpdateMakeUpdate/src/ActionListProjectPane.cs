@@ -240,7 +240,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 					{
 						if (mSerializer == null)
 						{
-							mSerializer = new Ralbevio.LannoRex.Update.Engine.ActionSerializer((string)null);
+							mSerializer = new Ralbevio.LannoRex.Update.Engine.ActionSerializer(null);
 						}
 					}
 				}

@@ -331,17 +331,17 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 
 		public static UpdateProject LoadUpdateProject(string loadLocation, System.ComponentModel.ISynchronizeInvoke synchronizingObject)
 		{
-			return LoadUpdateProject(loadLocation, synchronizingObject, (LoadProjectCallback)null, (string)null);
+			return LoadUpdateProject(loadLocation, synchronizingObject, null, null);
 		}
 
 		public static UpdateProject LoadUpdateProject(string loadLocation, System.ComponentModel.ISynchronizeInvoke synchronizingObject, LoadProjectCallback callback)
 		{
-			return LoadUpdateProject(loadLocation, synchronizingObject, callback, (string)null);
+			return LoadUpdateProject(loadLocation, synchronizingObject, callback, null);
 		}
 
 		public static UpdateProject LoadUpdateProject(string loadLocation, System.ComponentModel.ISynchronizeInvoke synchronizingObject, string keyPairPassword)
 		{
-			return LoadUpdateProject(loadLocation, synchronizingObject, (LoadProjectCallback)null, keyPairPassword);
+			return LoadUpdateProject(loadLocation, synchronizingObject, null, keyPairPassword);
 		}
 
 		public static UpdateProject LoadUpdateProject(string loadLocation, System.ComponentModel.ISynchronizeInvoke synchronizingObject, LoadProjectCallback callback, string keyPairPassword)
