@@ -1613,7 +1613,7 @@ namespace Ralbevio.LannoRex.Update.Wpf
                 // This is rounded to two decimals. For example, 512 of 2048 bytes gives 25.00.
                 // With no current update or an unknown total of 0, the value stays 0 and nothing
                 // is divided by zero.
-                percentCompleted = Math.Round(((double)BytesDownloaded / (double)mCore.TotalBytes) * 100, 2);
+                percentCompleted = Math.Round(((double)BytesDownloaded / mCore.TotalBytes) * 100, 2);
             }
 
             PercentDownloaded = percentCompleted;

@@ -157,7 +157,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                     // KB patch for a 1000 KB target gives 0.2.
                     if (targetSize > 0)
                     {
-                        float compression = (float)patchSize / (float)targetSize;
+                        float compression = (float)patchSize / targetSize;
                         context.Log.WriteLine(string.Format(CultureInfo.CurrentCulture, Resources.PatchFileActionBuilder_PatchCompressionFormat, compression));
                     }
                 }
@@ -170,7 +170,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                         context.Log.Indent();
                         if (targetSize > 0)
                         {
-                            float compression = (float)patchSize / (float)targetSize;
+                            float compression = (float)patchSize / targetSize;
                             context.Log.WriteLine(string.Format(CultureInfo.CurrentCulture, Resources.PatchFileActionBuilder_PatchShortWithPercent, targetSize / 1024f, patchSize / 1024f, compression));
                         }
                         else
