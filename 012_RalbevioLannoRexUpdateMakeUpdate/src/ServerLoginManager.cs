@@ -89,11 +89,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 				{
 					using (WebResponse response = request.GetResponse())
 					{
-                        foreach (object headerName in response.Headers)
+                        foreach (string headerName in response.Headers)
                         {
                             // The presence of an "LannoRex" header marks a server; its value must
                             // parse as a Version or the constructor throws.
-                            if ((string)headerName == "LannoRex")
+                            if (headerName == "LannoRex")
                             {
                                 // This is an LannoRex server
                                 string version = response.Headers["LannoRex"];
