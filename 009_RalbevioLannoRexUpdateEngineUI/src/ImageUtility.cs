@@ -304,9 +304,7 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                             // crescent on the upper-left rim. The shadow there fades diagonally
                             // from alpha 160 to transparent.
                             var shadowRect = (RectangleF)rect;
-                            var d1 = 1.5f * scaleFactor.Width;
-                            var d2 = 1.5f * scaleFactor.Height;
-                            shadowRect.Offset(d1, d2);
+                            shadowRect.Offset(1.5f * scaleFactor.Width, 1.5f * scaleFactor.Height);
                             shadowPath.AddEllipse(shadowRect);
                             g.SetClip(shadowPath, CombineMode.Exclude);
 
