@@ -188,21 +188,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
 							}
 
 							result.Add(actionList);
+							int tries = 2;
+							string tempName = actionList.Name;
+							// A clash gets the number appended using the resource format,
+							// counting up from 2 until the name is free among the project
+							// lists and the other pasted lists.
+							while (isListNameTaken(actionList, project, result))
 							{
-								int tries = 2;
-								string tempName = actionList.Name;
-								// A clash gets the number appended using the resource format,
-								// counting up from 2 until the name is free among the project
-								// lists and the other pasted lists.
-								while (isListNameTaken(actionList, project, result))
-								{
-									// Hmm. The name is already used! Let's fix that.
-									actionList.Name = String.Format(
-										System.Globalization.CultureInfo.CurrentCulture,
-										Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.Project_NewListDuplicateNameFormat,
-										tempName, tries++
-										);
-								}
+								// Hmm. The name is already used! Let's fix that.
+								actionList.Name = String.Format(
+									System.Globalization.CultureInfo.CurrentCulture,
+									Ralbevio.LannoRex.Update.MakeUpdate.Properties.Resources.Project_NewListDuplicateNameFormat,
+									tempName, tries++
+									);
 							}
 
 							// Duplicate original names in one payload keep only the last list
