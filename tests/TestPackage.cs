@@ -70,7 +70,10 @@ namespace Ralbevio.LannoRex.Update.Tests
                 if (customUIFileName != null)
                     writer.WriteAttributeString("customUpdateUIFilename", customUIFileName);
                 writer.WriteElementString("CustomUIDependencies", string.Empty);
-                writer.WriteElementString("TranslatedTitleTexts", string.Empty);
+                // The engine takes a culture's first title and passes over a repeated culture.
+                writer.WriteStartElement("TranslatedTitleTexts");
+                writer.WriteRaw("<Item culture=\"fr\">Mise à jour</Item><Item culture=\"fr\">Mise à jour de l'application</Item>");
+                writer.WriteEndElement();
                 writer.WriteEndElement();
                 writer.WriteElementString("Target", string.Empty);
                 writer.WriteStartElement("Actions");

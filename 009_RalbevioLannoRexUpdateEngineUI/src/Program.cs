@@ -1797,6 +1797,10 @@ namespace Ralbevio.LannoRex.Update.Engine.UI
                                     translatedTexts[culture] =
                                         xr.ReadElementContentAsString();
                                 }
+                                else
+                                {
+                                    xr.Skip();
+                                }
                                 if (xr.NodeType == XmlNodeType.Element &&
                                     xr.LocalName == @"Item")
                                 {
