@@ -1,3 +1,5 @@
+extern alias editor;
+
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -216,6 +218,9 @@ namespace Ralbevio.LannoRex.Update.Tests
 				LoadedAssemblyReference reference = ActionAssemblyManager.AddTemporaryReferenceFromFile(assembly);
 				ActionLoadErrorInfo errors;
 				Assert.True(ActionAssemblyManager.FixProjectItems(project, reference.Assembly, out errors));
+				// An action whose replacement failed gets its line in the editor's message (MainForm.showReplacementErrors).
+				errors.AddError(project.ActionLists[0], 0, new InvalidOperationException("Greeting unreadable"));
+				Assert.EndsWith("Action 1: Greeting unreadable" + Environment.NewLine, editor::Ralbevio.LannoRex.Update.MakeUpdate.UI.Utilities.GetReplacementErrorText(project, errors));
 				project.AssemblyReferences.Add(new AssemblyReference(reference.Assembly));
 				ActionBuilder builder = project.ActionLists[0].ActionBuilders[0];
 				Assert.Equal("CustomActions.HelloAction", builder.Action.GetType().FullName);

@@ -113,9 +113,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
 				}
 			}
 
-			// This method never returns the built text; the message travels in the exception, so
-			// callers must catch it.
-			throw new ArgumentException(message.ToString());
+			return message.ToString();
 		}
 
 		internal static string GetFileSizeText(long size)
