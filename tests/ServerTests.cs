@@ -72,7 +72,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             using (Server server = new Server())
             {
                 Assert.Equal("Invalid Credentials You username or password does not match.;Enter Email code:;Bob's app;Logged in as: bob;New Project Information;New Project;LannoRex Update;Bob's new app True;"
-                    + "opened Bob's new app;Logout;Not logged in", onStartPane(server, (form, pane, steps) =>
+                    + "opened Bob's new app;Logout;LannoRex Update;Logged in as: bob;Logout;LannoRex Update;Not logged in", onStartPane(server, (form, pane, steps) =>
                 {
                     signInWith(pane, "ann", "wrong");
                     waitFor(() => steps.Count == 1);
@@ -96,11 +96,18 @@ namespace Ralbevio.LannoRex.Update.Tests
                     MyApplicationListItem item = (MyApplicationListItem)projects.Items[0].Tag;
                     steps.Add(item.Name + " " + item.HasAup);
 
-                    // Opened again from the list, then signed out.
+                    // Opened again from the list, then signed out; Cancel at the save prompt of its
+                    // unpushed changes keeps the project open and the user signed in.
                     projects.Items[0].Selected = true;
                     ((Button)field(pane, "btnSelectProject")).PerformClick();
                     waitFor(() => field(form, "mUpdateProject") != null);
                     steps.Add("opened " + ((UpdateProject)field(form, "mUpdateProject")).ApplicationName);
+                    ((UpdateProject)field(form, "mUpdateProject")).SavedSincePushed = true;
+                    cancelSavePrompt = true;
+                    ((ToolStripSplitButton)field(form, "tsLogoutButton")).PerformButtonClick();
+                    waitFor(() => steps.Count == 11);
+                    steps.Add(loginLabel.Text);
+                    cancelSavePrompt = false;
                     ((ToolStripSplitButton)field(form, "tsLogoutButton")).PerformButtonClick();
                     waitFor(() => loginLabel.Text == "Not logged in");
                     steps.Add(loginLabel.Text);
@@ -113,6 +120,9 @@ namespace Ralbevio.LannoRex.Update.Tests
         /// or message box is noted by its title (ErrorInfoDialog: its main text) and closed
         /// (message boxes with Yes, others with OK).
         /// </summary>
+        /// <summary>Set by a scenario: the editor's save prompt is answered Cancel.</summary>
+        private static bool cancelSavePrompt;
+
         private static string onStartPane(Server server, Action<EditorForms.MainForm, object, List<string>> scenario)
         {
             List<string> steps = new List<string>();
@@ -138,7 +148,8 @@ namespace Ralbevio.LannoRex.Update.Tests
                         if (open != null)
                             open.PerformClick();
                         else
-                            dialog.DialogResult = dialog.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.OK;
+                            dialog.DialogResult = dialog.GetType().Name != "MessageBoxForm" ? DialogResult.OK
+                                : cancelSavePrompt && dialog.Text == "LannoRex Update" ? DialogResult.Cancel : DialogResult.Yes;
                     }
                 };
                 answerer.Start();
@@ -243,7 +254,8 @@ namespace Ralbevio.LannoRex.Update.Tests
             using (Server server = new Server())
             {
                 LannoRexServer client = signIn();
-                string localFile = Path.Combine(server.Data, "local.aup"), otherFile = Path.Combine(server.Data, "other.aup");
+                string localFile = Path.Combine(server.Data, "local.aup"), otherFile = Path.Combine(server.Data, "other.aup"), installerFile = Path.Combine(server.Data, "installer.aup");
+                string notAProject = Path.Combine(server.Data, "notes.aup");
                 string publicKey;
                 UpdateProject project = newProject(AnnsPublishedApp, "Published app");
                 try
@@ -252,8 +264,14 @@ namespace Ralbevio.LannoRex.Update.Tests
                     project.PublishLocations.Add(new PublishLocation { RawUploadDirectory = ServerLoginManager.PUBLISHLOCATION, IsActive = true });
                     project.SaveUpdateProject(localFile);
                     publicKey = project.PublicKey;
-                    runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default),
+                    Dictionary<object, object> properties = runTasks(project, new Version(2, 0), new BuildUpdateTask(null, ForceElevationMode.Default),
                         new CLIPublishTask(AnnsPublishedApp, new Guid(CliToken), "ann", new List<string> { "Staff" }));
+
+                    // A token the server doesn't know: the publish fails with the server's answer.
+                    CLIPublishTask refused = new CLIPublishTask(AnnsPublishedApp, Guid.NewGuid(), "ann");
+                    refused.PerformNonInteractive(new BackgroundThreadManager(), project, properties, new BackgroundTaskLogger(null));
+                    Assert.Equal(BackgroundTaskState.Failed, refused.State);
+                    Assert.Equal("Unknown user, token or application", refused.Error.Message);
                 }
                 finally
                 {
@@ -265,14 +283,25 @@ namespace Ralbevio.LannoRex.Update.Tests
                     project.SaveUpdateProject(otherFile);
                     project.CloseFile();
                 }
+                using (project = newProject(AnnsPublishedApp, "Installer app"))
+                {
+                    project.UpdateType = UpdateType.WindowsInstaller;
+                    project.SaveUpdateProject(installerFile);
+                    project.CloseFile();
+                }
+                File.WriteAllText(notAProject, "Notes");
                 MyApplicationListItem item = client.GetMyProjects().Result.Single(p => p.ApplicationId == AnnsPublishedApp);
                 Assert.False(item.HasAup);
                 Assert.Equal(new Version(2, 0), item.Version);
 
                 // The published application has no project file: the start pane attaches the one chosen
-                // in its file dialog; a file of another application is refused.
+                // in its file dialog; a file of another application, one that isn't an action list and
+                // one that isn't a project are refused, and leave nothing that stops the next attach.
                 string attached = Path.Combine(Path.GetTempPath(), AnnsPublishedApp + ".aup");
-                Assert.Equal("Open;Error Opening Project Unexpected error opening project:\n\nApplication ID doesn't match.;Open;New Project Information;attached Bob's new app;Latest published update: 2.0, ",
+                Assert.Equal("Open;Error Opening Project Unexpected error opening project:\n\nApplication ID doesn't match.;"
+                    + "Open;Error Opening Project Unexpected error opening project:\n\nProject not an Action List;"
+                    + "Open;Error Opening Project Unexpected error opening project:\n\nData at the root level is invalid. Line 1, position 1.;"
+                    + "Open;New Project Information;attached Bob's new app;Latest published update: 2.0, ",
                     onStartPane(server, (form, pane, steps) =>
                 {
                     signInWith(pane, "ann", "secret");
@@ -280,12 +309,13 @@ namespace Ralbevio.LannoRex.Update.Tests
                     waitFor(() => projects.Items.Count > 1);
                     ListViewItem row = projects.Items.Cast<ListViewItem>().Single(i => i.Text == "Published app");
                     OpenFileDialog dialog = (OpenFileDialog)field(pane, "openFileDialog");
-                    foreach (string file in new[] { otherFile, localFile })
+                    foreach (string file in new[] { otherFile, installerFile, notAProject, localFile })
                     {
+                        int shown = steps.Count;
                         dialog.FileName = file;
                         row.Selected = true;
                         ((Button)field(pane, "btnSelectProject")).PerformClick();
-                        waitFor(() => field(form, "mUpdateProject") != null || steps.Count == 2);
+                        waitFor(() => field(form, "mUpdateProject") != null || steps.Count > shown && steps.Last().StartsWith("Error"));
                     }
                     steps.Add("attached " + ((UpdateProject)field(form, "mUpdateProject")).ApplicationName);
                     ToolStripItem latest = (ToolStripItem)field(form, "sslLatestPublished");
@@ -380,7 +410,7 @@ namespace Ralbevio.LannoRex.Update.Tests
             File.Delete(path + "l");
         }
 
-        private static void runTasks(UpdateProject project, Version version, params BackgroundTask[] tasks)
+        private static Dictionary<object, object> runTasks(UpdateProject project, Version version, params BackgroundTask[] tasks)
         {
             var properties = new Dictionary<object, object> { { "UpdateVersion", version } };
             var log = new BackgroundTaskLogger(null);
@@ -389,6 +419,7 @@ namespace Ralbevio.LannoRex.Update.Tests
                 task.PerformNonInteractive(new BackgroundThreadManager(), project, properties, log);
                 Assert.True(task.Error == null && task.State == BackgroundTaskState.Complete, task.Name + ": " + task.Error + Environment.NewLine + log.GetText());
             }
+            return properties;
         }
 
         /// <summary>

@@ -273,7 +273,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
             focusToolStripItem(sender);
 
             await detachProject();
-            await startPane.refreshMyProjects();
+            if (ServerLoginManager.BuilderServer.IsLoggedIn)
+                await startPane.refreshMyProjects();
         }
 
         private async void cmdExitProject_Click(object sender, EventArgs e)
@@ -1233,14 +1234,19 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 PublishedUpdateInfo result = null;
                 try
                 {
-                     // The request fails with HttpRequestException when the user is not logged in
-                     // and the project has no anonymous access. In that case the label is cleared.
+                     // The request fails with ServerApiException when the user is not logged in
+                     // and the project has no anonymous access, and with HttpRequestException when
+                     // the server can't be reached. In either case the label is cleared.
                      result = await ServerLoginManager.BuilderServer.GetLatestPublishedUpdateInfoAsync(mUpdateProject.ApplicationId);
 
                 }
-                catch (HttpRequestException)
+                catch (ServerApiException)
                 {
                     // Not logged in and no anonymous access for this project. 
+                }
+                catch (HttpRequestException)
+                {
+                    // The server can't be reached.
                 }
 
                 if (result == null)
@@ -1280,9 +1286,11 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                 {
                     try
                     {
-                        await detachProject();
+                        if (!await detachProject())
+                            return;
                         // Logging out expires the session cookies for the publish location. The
-                        // project is detached first so the save prompt still has a live session.
+                        // project is detached first so the save prompt still has a live session;
+                        // when it stays open (Cancel, or its push failed), the user stays logged in.
                         foreach (Cookie cookie in ServerLoginManager.BuilderServer.CookieContainer.GetCookies(new Uri(ServerLoginManager.PUBLISHLOCATION)))
                         {
                             cookie.Expired = true;

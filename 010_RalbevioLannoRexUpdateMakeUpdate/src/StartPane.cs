@@ -520,7 +520,16 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                             File.Copy(logFile, localLogLocation);
                                         }
 
-                                        project = UpdateProject.LoadUpdateProject(localAupLocation, this);
+                                        try
+                                        {
+                                            project = UpdateProject.LoadUpdateProject(localAupLocation, this);
+                                        }
+                                        catch
+                                        {
+                                            if (File.Exists(localAupLocation)) File.Delete(localAupLocation);
+                                            if (File.Exists(localLogLocation)) File.Delete(localLogLocation);
+                                            throw;
+                                        }
 
                                         // The file must belong to the selected application. The
                                         // temp copies are deleted before throwing, and the catch
@@ -537,6 +546,9 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.UI
                                         if (project.UpdateType != UpdateType.KJUpdate && 
                                             project.UpdateType != UpdateType.LannoRexManager)
                                         {
+                                            project.CloseFile();
+                                            if (File.Exists(localAupLocation)) File.Delete(localAupLocation);
+                                            if (File.Exists(localLogLocation)) File.Delete(localLogLocation);
                                             throw new InvalidOperationException("Project not an Action List");
                                         }
 

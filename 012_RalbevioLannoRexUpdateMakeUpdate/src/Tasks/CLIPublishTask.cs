@@ -64,8 +64,8 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks
             // Cancellation is not checked during the upload.
             var cliJsonResponse = ServerLoginManager.BuilderServer.PublishPackageForCLI(mAppId, mUsername, mCLIToken, buildInfo, accessLists);
 
-            // A server rejection returns false, which performInternal treats as Canceled rather
-            // than Failed. Error stays null, and the server's message appears only in the log.
+            // A server rejection throws with the server's message, so the task ends Failed with it
+            // as its Error.
             if (cliJsonResponse.Result)
             {
                 log.WriteLine("Publish successful");
@@ -75,7 +75,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate.Tasks
             {
                 log.WriteLine("Publish failed");
                 log.WriteLine(cliJsonResponse.Message);
-                return false;
+                throw new InvalidOperationException(cliJsonResponse.Message);
             }
         }
     }
