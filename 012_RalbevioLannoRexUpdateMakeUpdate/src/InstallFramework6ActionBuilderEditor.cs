@@ -79,7 +79,7 @@ namespace Ralbevio.LannoRex.Update.MakeUpdate
                 rdoRuntimeDesktop.Checked = true;
 
             // Only DownloadedInstaller leaves the box unchecked, so any other source type shows as
-            // included. Toggling the box then writes ApplicationRelative.
+            // included. Toggling the box then writes FullInstaller.
             if (Builder.Action.InstallerSourceType == InstallerSourceType.DownloadedInstaller)
                 chkIncludeInstallers.Checked = false;
             else

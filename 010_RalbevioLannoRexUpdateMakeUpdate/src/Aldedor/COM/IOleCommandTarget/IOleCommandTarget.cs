@@ -17,7 +17,7 @@ namespace Aldedor.COM.IOleCommandTarget
 		/// it.
 		/// </summary>
 		[PreserveSig]
-		int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] OLECMD prgCmds, ref IntPtr pCmdText);
+		int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] OLECMD[] prgCmds, ref IntPtr pCmdText);
 
 		[PreserveSig]
 		int Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdExecOpt, ref object pvaIn, ref object pvaOut);
