@@ -104,8 +104,9 @@ namespace Ralbevio.LannoRex.Update.Tests
                     steps.Add("opened " + ((UpdateProject)field(form, "mUpdateProject")).ApplicationName);
                     ((UpdateProject)field(form, "mUpdateProject")).SavedSincePushed = true;
                     cancelSavePrompt = true;
+                    int shown = steps.Count;
                     ((ToolStripSplitButton)field(form, "tsLogoutButton")).PerformButtonClick();
-                    waitFor(() => steps.Count == 11);
+                    waitFor(() => steps.Count == shown + 2);
                     steps.Add(loginLabel.Text);
                     cancelSavePrompt = false;
                     ((ToolStripSplitButton)field(form, "tsLogoutButton")).PerformButtonClick();
@@ -115,14 +116,14 @@ namespace Ralbevio.LannoRex.Update.Tests
             }
         }
 
-        /// <summary>
-        /// The main window's start pane as a user works it, on a UI thread of its own; each dialog
-        /// or message box is noted by its title (ErrorInfoDialog: its main text) and closed
-        /// (message boxes with Yes, others with OK).
-        /// </summary>
         /// <summary>Set by a scenario: the editor's save prompt is answered Cancel.</summary>
         private static bool cancelSavePrompt;
 
+        /// <summary>
+        /// The main window's start pane as a user works it, on a UI thread of its own; each dialog
+        /// or message box is noted by its title (ErrorInfoDialog: its main text) and closed
+        /// (message boxes with Yes, the save prompt with Cancel while cancelSavePrompt is set, others with OK).
+        /// </summary>
         private static string onStartPane(Server server, Action<EditorForms.MainForm, object, List<string>> scenario)
         {
             List<string> steps = new List<string>();
